@@ -1,0 +1,8 @@
+namespace LicenseCheckerCommon.CommonClasses
+{
+    public struct Maintenance
+    {
+        public string Start;
+        public string End;
+    }
+}

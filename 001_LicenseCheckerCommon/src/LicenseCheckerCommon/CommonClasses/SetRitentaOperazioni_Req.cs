@@ -1,0 +1,9 @@
+namespace LicenseCheckerCommon
+{
+    public struct SetRitentaOperazioni_Req
+    {
+        public string release;
+        public int? licenseID;
+    }
+
+}

@@ -1,0 +1,9 @@
+namespace LicenseCheckerCommon
+{
+    public class Esito
+    {
+        //----------------------------Proprietà------------------------------------------
+        public EsitoLC esitoLC { get; set; }
+        public string messaggio { get; set; }
+    }
+}

@@ -1,0 +1,62 @@
+using TOPak.Net.dll;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.GraphicsInterface;
+using Autodesk.AutoCAD.GraphicsSystem;
+
+namespace ACStart
+{
+    public static class Globals
+    {
+        public static LandXMLDlg? LandXMLDlg = new LandXMLDlg();
+    }
+
+    // Declare Application as an Extension Application. The class must implement IExtensionApplication interface
+    public class AdskApplication : IExtensionApplication
+    {
+        Editor ed => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+
+        // Explicit Application initialization handler
+        public void Initialize()
+        {
+            ed.WriteMessage("Modulo aggiuntivo TOPak (AC), caricato - (2027)!\n");
+        }
+
+        // Application Termination handler - once called memebers can return fail if accessed
+        public void Terminate()
+        {
+        }
+
+        // Expose the CommandMethod attribute to the user
+        [CommandMethod("CPAK_LandXML")]
+        public void CPAK_LandXML()
+        {
+            //* Si controlla se il modulo e' abilitato...
+            if (!CADPak.Util.Abilita("TOPak"))
+            {
+                ed.WriteMessage("Modulo 'TOPak' Non abilitato (AC).!\n");
+                return;
+            };
+
+            var db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+
+            string fileProvinceName = "provinceOA.csv";
+            string fileProvinceNamePath = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(fileProvinceName, db, FindFileHint.Default);
+
+            LandXMLDlg? _LandXMLDlg = new LandXMLDlg
+            {
+                m_Province = fileProvinceNamePath
+            };
+
+            string fileCodiciName = "CODICI1.TXT";
+            fileCodiciName = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(fileCodiciName, db, FindFileHint.Default);
+            _LandXMLDlg.m_Codici = fileCodiciName ?? string.Empty;
+
+            _LandXMLDlg.ShowDialog();
+        }
+    }
+}

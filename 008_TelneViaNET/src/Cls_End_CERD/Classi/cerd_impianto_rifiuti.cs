@@ -1,0 +1,41 @@
+namespace TelneVia.DBClasses.cerd
+{
+	#region [Classe]
+
+	[MDB_DBClass_Def(TableName = "cerd_impianto_rifiuti")]
+	public class MDB_cerd_impianto_rifiuti : MDB_DBClass
+	{
+
+		[MDB_DBColumn]
+		public int id {get; set;}
+
+		[MDB_DBColumn]
+		public int id_cerd_impianto {get; set;}
+
+		[MDB_DBColumn(Size=6)]
+		public string codice_cer {get; set;}
+
+		[MDB_DBColumn]
+		public int? id_tipo_utenza {get; set;}
+
+		[MDB_DBColumn]
+		public int? ordine {get; set;}
+
+		public MDB_cerd_impianto_rifiuti() : base() {
+		}
+
+		public MDB_cerd_impianto_rifiuti(MDBApplication p_Application) : base(p_Application) 
+		{
+			Initialize(this);
+		}
+
+		public MDB_cerd_impianto_rifiuti(MDBApplication p_Application, int p_id) : base(p_Application) 
+		{
+			Initialize(this);
+			this.Load_FromDB(p_id);
+		}
+
+	}
+	#endregion
+
+}

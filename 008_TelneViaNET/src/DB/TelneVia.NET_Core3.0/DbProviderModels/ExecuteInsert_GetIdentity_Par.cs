@@ -1,0 +1,7 @@
+namespace TelneVia.DbProviderModels
+{
+    public class ExecuteInsert_GetIdentity_Par: ExecuteInsert_Par
+    {
+        public string ID_FieldName { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace TelneVia.DbProviderModels
+{
+    public class LastTableUpdate
+    {
+        public string TableName { get; set; }
+        public DateTime? Date { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace TelneVia.DbProviderModels
+{
+    public class UpdateFields_Par
+    {
+        public string LinkedServer { get; set; }
+        public string Schema { get; set; }
+        public string TableName { get; set; }
+        public EVTAFENMap Values { get; set; }
+        public EVTAFENMap Filter { get; set; }
+
+    }
+}

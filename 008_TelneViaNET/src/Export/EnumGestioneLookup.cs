@@ -1,0 +1,9 @@
+namespace TelneVia.Export
+{
+	public enum EnumGestioneLookup
+	{
+		id = 0,
+		lookup = 1,
+		all = 2,
+	}
+}

@@ -1,0 +1,50 @@
+using Newtonsoft.Json;
+using Dapper;
+using NetTopologySuite.IO;
+using GeoDataFrame;
+using TelneVia.BgesDbClasses.Propagazioni;
+using TelneVia.BgesDbClasses.Utils;
+using TelneVia.DbProviderModels;
+using TelneVia.DbProviderModels.Completamento;
+using TelneVia.DbProviderModels.DBClasses;
+using TelneVia.DbProviderModels.Events.Models;
+using TelneVia.DbProviderModels.Model;
+using TelneVia.DbProviderModels.Tabelle.FormPreDefiniti;
+using TelneVia.NET.Classes.ClassiTemporanee.Completamento;
+using NLog;
+using static TelneVia.NET.Classes.ClassiTemporanee.Completamento.FormPreDefiniti;
+using GeoDataTable;
+
+namespace TelneVia.DBClasses.carceri{
+	[MDB_DBClass_Def(TableName = "LG_MittentiDestinatariDocumenti", KeyFieldName = "id_mittentedestinatario_documento")]
+	public class LG_MittentiDestinatariDocumenti : MDB_DBClass
+	{
+		private MDBDataRow m_MDBRow;
+
+		[MDB_DBColumn]
+		public int? id_documento { get; set; }
+		[MDB_DBColumn]
+		public int? id_mittentedestinatario { get; set; }
+		[MDB_DBColumn]
+		public int id_mittentedestinatario_documento { get; set; }
+		[MDB_DBColumn]
+		public int? id_direzione { get; set; }
+		[MDB_DBColumn]
+		public int? id_competenza { get; set; }
+
+		/// <summary>
+		/// Carica (se non eisste già) la riga relativa al campo KeyFieldName
+		/// </summary>
+		public MDBDataRow MDBRow
+		{
+			get {
+				if (m_MDBRow == null)
+					m_MDBRow = MDBApp.GetClass(this.TableName).DataProvider.LoadRow(id_mittentedestinatario_documento.ToString());
+				return m_MDBRow;
+			}
+		}
+
+		public LG_MittentiDestinatariDocumenti() : base() { }
+		public LG_MittentiDestinatariDocumenti(MDBApplication p_Application) : base(p_Application) { Initialize(this); }
+	}
+}

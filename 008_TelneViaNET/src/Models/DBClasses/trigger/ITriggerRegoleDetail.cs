@@ -1,0 +1,7 @@
+namespace TelneVia.DBClasses.trigger
+{
+	public interface ITriggerRegoleDetail
+	{
+		int id_regola { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace TelneVia.DbProviderModels.Documents
+{
+    public class downloadAll_req
+    {
+        public string nomeTabella { get; set; }
+        public string recordKey { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelneVia.DbProviderModels.Scheduler
+{
+    public class SchedulerEventBaseApiModel : SchedulerEventCustomeTableApiModel
+    {
+        public int appointment_id { get; set; }
+    }
+}
