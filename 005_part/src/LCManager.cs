@@ -240,7 +240,7 @@ namespace LCManager
             string errMsg = string.Empty;
 
             // estraggo il file zip dal percorso dove risiede l'eseguibile
-            string bundlePath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+            string bundlePath = typeof(LCManager).Assembly.Location;
 
             string zipPath = Path.GetDirectoryName(bundlePath);
 
@@ -248,7 +248,7 @@ namespace LCManager
 
             Func<string, string, bool> ExtractFile = (src, dest) =>
             {
-                string fullsrc = zipPath + src;
+                string fullsrc = Path.Combine(zipPath, src.TrimStart('\\'));
                 nrFase++;
                 try
                 {
@@ -258,7 +258,7 @@ namespace LCManager
                         {
                             IsSti = true;
                         }
-                        string fulldest = zipPath + dest;
+                        string fulldest = Path.Combine(zipPath, dest.TrimStart('\\'));
                         if (dest != "")
                         {
                             if (!Directory.Exists(fulldest))

@@ -10,7 +10,7 @@ using C = DocumentFormat.OpenXml.Drawing.Charts;
 using A = DocumentFormat.OpenXml.Drawing;
 using DW = DocumentFormat.OpenXml.Drawing.Spreadsheet;
 
-using ADODB;
+
 using System.Data;
 
 namespace ObneRex
