@@ -10,7 +10,7 @@ namespace WaterBalance
         {
             ApplicationConfiguration.Initialize();
 
-            string connectionString = "Persist Security Info=True;Data Source=sqlserver.example;Initial Catalog=Net_ReteAcqua_PDA_DDA;Integrated Security=SSPI;TrustServerCertificate=True;";
+            string connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["WaterBalance"]?.ConnectionString ?? "Persist Security Info=True;Data Source=sqlserver.example;Initial Catalog=Net_ReteAcqua_PDA_DDA;Integrated Security=SSPI;TrustServerCertificate=True;";
 
             int tipoConnessione = 1;
 

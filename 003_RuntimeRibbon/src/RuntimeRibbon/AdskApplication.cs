@@ -127,7 +127,7 @@ namespace RuntimeRibbon
                         m_menuFullNameMns = bravolin_findFile(supportPath);
                         if (m_menuFullNameMns == null)
                         {
-                            ed.WriteMessage("Menu " + m_menuFullNameMns + " non trovato!\n");
+                            ed.WriteMessage("Menu " + m_menuName + " non trovato!\n");
                             return false;
                         }
                         else

@@ -162,7 +162,7 @@ namespace FDO_Com
 
         private MgResourceIdentifier CreateCustomConnection(string source, out ESpatialProvider provider)
         {
-            provider = source.Contains("PostgreSQL") ? ESpatialProvider.PostgreSQL : ESpatialProvider.SQLServerSpatial;
+            provider = source.Contains("PostgreSQL") ? ESpatialProvider.PostgreSQL : ESpatialProvider.SQLServer;
             string service = string.Empty;
             string dbName = string.Empty;
             string user = string.Empty;

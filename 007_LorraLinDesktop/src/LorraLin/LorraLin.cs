@@ -7,8 +7,6 @@ using System.Xml;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Gis.Map.Platform;
 using Autodesk.AutoCAD.Geometry;
-using OSGeo.FDO.Common;
-using OSGeo.FDO.Expressions;
 
 #region Attributes class
 
@@ -545,7 +543,7 @@ namespace FDO_Com
         /// </summary>
         public void RefreshViewOrder()
         {
-            AcMapMapCollection maps = MapService.GetMaps();
+            AcMapMapCollection maps = FDO_Com.MapService.GetMaps();
             for (int m = 0; m < maps.Count; ++m)
             {
                 OSGeo.MapGuide.MgLayerCollection layers = maps[m].GetLayers();

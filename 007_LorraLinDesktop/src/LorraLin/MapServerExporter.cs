@@ -487,7 +487,7 @@ namespace FDO_Com
         public void BuildMapFile(string mainPath, string projName, string symbolfile, string layerfile, double minX, double minY, double maxX, double maxY)
 		{
             // Create project directory
-            string projectPath = $@"{mainPath}{projName}\"; 
+            string projectPath = System.IO.Path.Combine(mainPath, projName) + System.IO.Path.DirectorySeparatorChar; 
 			try
 			{
 				mapnamefile = projName + ".map";

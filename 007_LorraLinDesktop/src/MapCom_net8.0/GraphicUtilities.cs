@@ -363,7 +363,7 @@ namespace FDO_Com
             instline.ParameterOverrides = parOvr;
 
             instline.GeometryContext = OSGeo.MapGuide.Schema.LayerDefinition.GeometryContextType.Polygon;
-            instline.SizeContext = OSGeo.MapGuide.Schema.LayerDefinition.SizeContextType.MappingUnits;
+            instline.SizeContext = OSGeo.MapGuide.Schema.LayerDefinition.DimensionContextType.MapUnits;
 
             OSGeo.MapGuide.Schema.LayerDefinition.CompositeSymbolization symz = new OSGeo.MapGuide.Schema.LayerDefinition.CompositeSymbolization();
             symz.SymbolInstance = new OSGeo.MapGuide.Schema.LayerDefinition.SymbolInstance[] { inst, instline };

@@ -3,7 +3,7 @@ using TOPak.Net.dll;
 
 namespace ZWStart
 {
-    public class ZWStart
+    public class ZWStart : ZW.Runtime.IExtensionApplication
     {
         public static class Globals
         {

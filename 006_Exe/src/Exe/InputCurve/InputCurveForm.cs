@@ -375,6 +375,10 @@ namespace InputCurve
 			column.ExtendedProperties.Add("ColType", colType);
 
 			DataGridViewTextBoxColumn col = (DataGridViewTextBoxColumn)dataGridView.Columns[column.ColumnName];
+			if (col == null) // Mono non genera la colonna per la DataView: la si crea qui
+			{
+				dataGridView.Columns.Add(col = new DataGridViewTextBoxColumn());
+			}
 			col.DataPropertyName = column.ColumnName;
 			col.Name = column.ColumnName;
 			col.HeaderText = column.ColumnName;
@@ -529,6 +533,8 @@ namespace InputCurve
 				Size = size;
 			}
 			ScreenOperations.FitFormToScreen(this);
+			dataGridView.CurrentCell = null; // Mono: lascia e scarta la riga nuova che la griglia ha aperto
+			BindingContext[dataView].CancelCurrentEdit();
 		}
 
 		private void InputCurveForm_FormClosing(object sender, FormClosingEventArgs e)

@@ -361,7 +361,7 @@ namespace FDO_Com
 
         public static AcMapLayer GetLayerById(MapComLayer layer)
         {
-            AcMapMapCollection maps = MapService.GetMaps();
+            AcMapMapCollection maps = FDO_Com.MapService.GetMaps();
             if (!maps.Contains(layer.sMap))
                 return null;
             return GetLayerById(maps.GetItem(layer.sMap).GetLayers(), ObtainLayerIdentifier(layer));
