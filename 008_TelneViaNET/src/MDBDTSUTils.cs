@@ -55,7 +55,7 @@ namespace TelneVia
                         {
                             Attachments = new List<string>() { l_log_file_path },
                             Body = l_mail_body,
-                            MDBApp = p_app,
+                            EVTAFENApp = p_app,
                             Subject = "Segnalazione errore importazione automatica " + p_import.tabella_destinazione,
                             To = p_import.destinatari_email_errori
                         });
@@ -211,7 +211,7 @@ namespace TelneVia
                                     {
                                         l_sInsert.AppendFormat("{0}{1}", h == 0 ? "" : ",", p_app.Vn(l_col.FieldName));
                                         l_sValues.AppendFormat("{0}{1}", h == 0 ? "" : ",", p_app.Vv(l_val, l_csvColumns.ElementAt(h)));
-                                        if (l_col.DataType == DataType.Character && l_val.Length > l_col.ColumnProperty.Size)
+                                        if (l_col.DataType == EColumnDataType.Char && l_val.Length > l_col.ColumnProperty.Size)
                                         {
                                             l_ret.errors.Add(string.Format("Riga {0} valore troppo lungo per la colonna {1} (valore '{2}' lunghezza {3} dimensione massima {4})", l_lineCount, l_col.FieldName, l_val, l_val.Length, l_col.ColumnProperty.Size));
                                             if (p_import.interrompi_al_primo_errore)

@@ -149,7 +149,7 @@ namespace TelneVia
                 m_Application.DbProvider.ExecuteCommand(sSQL);
             
                 m_Application.DbProvider.CommitTransaction();
-                m_Application.DocumentCatalog.Aliases.Delete(this);
+                m_Application.DocumentCatalog.Aliases.RemoveAll(a => a.ID == ID);
             }
             catch (MDBException e)
             {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Data;
 using System.Xml.Linq;
 using System.Collections.Generic;
-using Itenso.TimePeriod;
 
 
 namespace TelneVia
@@ -235,7 +234,7 @@ namespace TelneVia
 				MDBMap fm = new MDBMap();
 				fm.Add("Parent_ID = {0}", a_nReportId);
 
-				System.Data.DataRowCollection t = tab.Filter(fm);
+				System.Data.DataRow[] t = tab.Filter(fm);
 				foreach (DataRow row in t)
 				{
 					Add(new MDBReportDocument(a_Application, row));
@@ -288,7 +287,7 @@ namespace TelneVia
 	#endregion
 
 	// Classi che gestiscono la serie parametri personalizzati dei report
-	public enum EReportParameterType { Long, Double, String, DateTime };
+	// EReportParameterType: una sola dichiarazione, in Models/MDBEnums.cs
 
 	public class MDBReportParameter
 	{

@@ -6,7 +6,7 @@ namespace TelneVia
 /// <summary>
 /// Summary description for EVTAFENClassLayouts.
 /// </summary>
-public class EVTAFENClassLayouts : EVTAFENCollection<EVTAFENClassLayout>
+public class EVTAFENClassLayouts : MDBCollection<EVTAFENClassLayout>
 {
 	//Variables
 	private EVTAFENApplication m_Application;

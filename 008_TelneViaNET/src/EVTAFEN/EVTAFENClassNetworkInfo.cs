@@ -260,7 +260,7 @@ namespace TelneVia
 				int l_EraclitoClassID =0;
 				if (value!=null)
 				{
-					l_EraclitoClassID =value.EVTAFENClassID;
+					l_EraclitoClassID =value.MDBClassID;
 				}
 
 				if (this.m_nEraclitoClassID==l_EraclitoClassID) 

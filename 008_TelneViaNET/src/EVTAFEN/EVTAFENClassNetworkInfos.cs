@@ -6,7 +6,7 @@ namespace TelneVia
 	/// <summary>
     /// Summary description for EVTAFENClassNetworkInfos.
     /// </summary>
-	public class EVTAFENClassNetworkInfos : EVTAFENCollection<EVTAFENClassNetworkInfo>
+	public class EVTAFENClassNetworkInfos : MDBCollection<EVTAFENClassNetworkInfo>
 	{
         /// <summary>
         /// Initializes a new instance of the <see cref="EVTAFENClassNetworkInfos" /> class.

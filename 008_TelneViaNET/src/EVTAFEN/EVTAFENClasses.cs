@@ -9,7 +9,7 @@ namespace TelneVia
 /// <summary>
 /// Summary description for EVTAFENClasses.
 /// </summary>
-public class EVTAFENClasses : EVTAFENCollection<EVTAFENClass>
+public class EVTAFENClasses : MDBCollection<EVTAFENClass>
 {
 	//Variables
     private EVTAFENApplication m_Application;

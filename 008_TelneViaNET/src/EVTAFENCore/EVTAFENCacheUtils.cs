@@ -14,7 +14,7 @@ namespace TelneVia
             IEnumerable<EVTAFEN_Api_Paths> l_paths = p_app.GetCacheValue<IEnumerable<EVTAFEN_Api_Paths>>("ApiPaths");
             if (l_paths == null)
             {
-                var l_dbPaths = new EVTAFEN_DBClassList<EVTAFEN_Api_Paths>(p_app);
+                var l_dbPaths = new MDB_DBClassList<EVTAFEN_Api_Paths>(p_app);
                 await l_dbPaths.Load_FromDBAsync();
                 l_paths = l_dbPaths.ToList();
                 p_app.SetCacheValue("ApiPaths", l_dbPaths);

@@ -11,13 +11,8 @@ using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TelneVia.DbProviderModels.MySql;
-using TelneVia.DbProviderModels.SqLite;
-using TelneVia.DbProviderModels.SqlServer;
-using EVTAFENExtensionsNS;
 using TelneVia.DbProviderModels;
-using TelneVia.GenericDatabase;
-using static EVTAFENUtilities;
+using static TelneVia.MDBUtilities;
 
 namespace TelneVia.Export
 {

@@ -1,3 +1,4 @@
+using NetTopologySuite;
 using System;
 using System.Data.Common;
 using System.IO;
@@ -10,13 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections;
-using TelneVia.DbProviderModels.MySql;
-using TelneVia.DbProviderModels.SqLite;
-using TelneVia.DbProviderModels.SqlServer;
-using EVTAFENExtensionsNS;
 using TelneVia.DbProviderModels;
-using TelneVia.GenericDatabase;
-using static EVTAFENUtilities;
+using static TelneVia.MDBUtilities;
 
 namespace TelneVia.Export
 {
@@ -47,17 +43,17 @@ namespace TelneVia.Export
             var l_lastPerc = 0;
             var l_geometryColumnIndex = -1;
 
-            var commandTimeout = p_par.evtafenApplication.db.CommandTimeout;
+            var commandTimeout = p_par.mdbApplication.db.CommandTimeout;
             totalCount = p_par.totalCount != null ? totalCount = (Int32)p_par.totalCount :
                 p_sync
-                ? EVTAFENUtilities.ToInt(p_par.evtafenApplication.db.ExecuteScalar(string.Format("select count(1) from ({0})q", p_par.query).Replace("order by " + p_par.sortExpression, "")))
-                : EVTAFENUtilities.ToInt(await p_par.evtafenApplication.db.ExecuteScalarAsync(string.Format("select count(1) from ({0})q", p_par.query).Replace("order by " + p_par.sortExpression, "")));
+                ? EVTAFENUtilities.ToInt(p_par.mdbApplication.db.ExecuteScalar(string.Format("select count(1) from ({0})q", p_par.query).Replace("order by " + p_par.sortExpression, "")))
+                : EVTAFENUtilities.ToInt(await p_par.mdbApplication.db.ExecuteScalarAsync(string.Format("select count(1) from ({0})q", p_par.query).Replace("order by " + p_par.sortExpression, "")));
             if (totalCount > 100000)
             {
                 l_percentuale_avanzamento = 5;
             }
             var percentage_chunk = totalCount / l_percentuale_avanzamento;
-            tableSrid = string.IsNullOrEmpty(p_par.tableSrid) ? p_par.evtafenApplication.SRID : p_par.tableSrid;
+            tableSrid = string.IsNullOrEmpty(p_par.tableSrid) ? p_par.mdbApplication.SRID : p_par.tableSrid;
             targetSrid = string.IsNullOrEmpty(p_par.srid) ? tableSrid : p_par.srid;
 
             if (!p_par.DateFormat.HasValue())
@@ -69,29 +65,29 @@ namespace TelneVia.Export
                 p_par.TimeFormat = "HH:mm:ss";
             }
 
-            if (!p_par.evtafenApplication.db.TransactionActive)
+            if (!p_par.mdbApplication.db.TransactionActive)
             {
                 if (p_sync)
                 {
-                    p_par.evtafenApplication.db.OpenConnection();
+                    p_par.mdbApplication.db.OpenConnection();
                 }
                 else
                 {
-                    await p_par.evtafenApplication.db.OpenConnectionAsync();
+                    await p_par.mdbApplication.db.OpenConnectionAsync();
                 }
             }
 
             try
             {
-                if (p_par.evtafenClass != null)
+                if (p_par.mdbClass != null)
                 {
                     if (p_sync)
                     {
-                        p_par.evtafenClass.GetColumns();
+                        p_par.mdbClass.GetColumns();
                     }
                     else
                     {
-                        await p_par.evtafenClass.GetColumnsAsync();
+                        await p_par.mdbClass.GetColumnsAsync();
                     }
                 }
 
@@ -101,11 +97,11 @@ namespace TelneVia.Export
 
                 if (p_sync)
                 {
-                    dr = p_par.evtafenApplication.db.ExecuteSelect(p_par.query);
+                    dr = p_par.mdbApplication.db.ExecuteSelect(p_par.query);
                 }
                 else
                 {
-                    dr = await p_par.evtafenApplication.db.ExecuteSelectAsync(p_par.query);
+                    dr = await p_par.mdbApplication.db.ExecuteSelectAsync(p_par.query);
                 }
 
                 var l_columns_name = Enumerable.Range(0, dr.FieldCount).Select(dr.GetName).ToList();
@@ -121,7 +117,7 @@ namespace TelneVia.Export
                         continue;
                     }
 
-                    if (EVTAFENExportUtils.SkipColumn(dr, i, p_par.evtafenClass, p_par.evtafenApplication))
+                    if (EVTAFENExportUtils.SkipColumn(dr, i, p_par.mdbClass, p_par.mdbApplication))
                     {
                         continue;
                     }
@@ -147,9 +143,9 @@ namespace TelneVia.Export
                     var dbfCol = new DbaseFieldDescriptor();
                     dbfCol.Name = columnNameDbf;
 
-                    if (p_par.evtafenClass != null)
+                    if (p_par.mdbClass != null)
                     {
-                        var evtafenCol = p_par.evtafenClass.GetColumns()[columnName];
+                        var evtafenCol = p_par.mdbClass.GetColumns()[columnName];
                         if (evtafenCol != null)
                         {
                             setDbfColType(dbfCol, evtafenCol);
@@ -198,9 +194,9 @@ namespace TelneVia.Export
             }
             finally
             {
-                if (!p_par.evtafenApplication.DbProvider.TransactionActive)
+                if (!p_par.mdbApplication.DbProvider.TransactionActive)
                 {
-                    p_par.evtafenApplication.DbProvider.Connection.Close();
+                    p_par.mdbApplication.DbProvider.Connection.Close();
                 }
                 if (this.shpWriter != null)
                 {
@@ -282,7 +278,7 @@ namespace TelneVia.Export
                     continue;
                 }
 
-                if (EVTAFENExportUtils.SkipColumn(p_par.dr, i, p_par.par.evtafenClass, p_par.par.evtafenApplication))
+                if (EVTAFENExportUtils.SkipColumn(p_par.dr, i, p_par.par.mdbClass, p_par.par.mdbApplication))
                 {
                     continue;
                 }
@@ -313,9 +309,9 @@ namespace TelneVia.Export
                 }
 
                 EVTAFENColumn evtafenCol = null;
-                if (p_par.par.evtafenClass != null)
+                if (p_par.par.mdbClass != null)
                 {
-                    evtafenCol = p_par.par.evtafenClass.GetColumns()[l_columnName];
+                    evtafenCol = p_par.par.mdbClass.GetColumns()[l_columnName];
                 }
 
                 if (p_par.dr[i].GetType().Name.ToLower().Contains("datetime") && DateTime.TryParse(p_par.dr[i].ToString(), out dt))

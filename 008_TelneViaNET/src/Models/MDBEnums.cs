@@ -40,6 +40,7 @@ namespace TelneVia
 		Data = 4,
 		Other = 5,
 		Redline = 6,
+		MapData = Data,
 	}
 
 	public enum EColumnDataType
@@ -55,6 +56,7 @@ namespace TelneVia
 		Document = 7,
 		SqlGeometry = 8,
 		Boolean = 9,
+		String = Char,
 	}
 
 	public enum EColumnDefaultValue
@@ -105,6 +107,8 @@ namespace TelneVia
 		ComboBox = 0,
 		Text = 1,
 		TagBox = 2,
+		LookUp = ComboBox,
+		LookupTable = ComboBox,
 	}
 
 	public enum EDbProvider
@@ -117,6 +121,7 @@ namespace TelneVia
 		MySql = 4,
 		Shape = 5,
 		SQLite = 6,
+		odbc_mssql = 7,
 	}
 
 	public enum EDbVersion
@@ -344,6 +349,8 @@ namespace TelneVia
 		Checkbox = 7,
 		RadiobuttonList = 8,
 		Font = 9,
+		MenuNode = 0,
+		Normale = Elemento,
 	}
 
 	public enum ParseType

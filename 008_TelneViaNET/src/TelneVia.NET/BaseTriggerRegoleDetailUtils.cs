@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace TelneVia.Trigger.Detail
 {
-	public abstract class BaseTriggerRegoleDetailUtils<T, J> : IBaseTriggerRegoleDetailUtils where T : MDB_DBClass, DBClasses.trigger.ITriggerRegoleDetail where J : DbProviderModels.Trigger.ITriggerRegoleDetailApiModel
+	public abstract partial class BaseTriggerRegoleDetailUtils<T, J> : IBaseTriggerRegoleDetailUtils where T : MDB_DBClass, DBClasses.trigger.ITriggerRegoleDetail where J : DbProviderModels.Trigger.ITriggerRegoleDetailApiModel
 	{
 		private MDB_DBClass Classe { get; }
 

@@ -48,19 +48,20 @@ namespace TelneVia
             for (int i = 0; i < l_parts; i++)
             {
                 string l_sql = $"{l_sqlFrom} {p_par.appSource.db.GetSkipTakeClause(i * p_par.chunkSize, p_par.chunkSize)}";
-                List<dynamic> l_rows = await p_par.appSource.db.GetDataAsync<dynamic>(l_sql);
+                List<dynamic> l_rows = (await p_par.appSource.db.GetDataAsync<dynamic>(l_sql)).ToList();
                 foreach (var l_obj in l_rows)
                 {
-                    Dapper.SqlMapper.DapperRow l_row = l_obj;
+                    IDictionary<string, object> l_row = l_obj;
+                    List<string> l_rowFieldNames = l_row.Keys.ToList();
                     EVTAFENMap l_map = new EVTAFENMap();
-                    for (int j = 0; j < l_row.table.FieldCount; j++)
+                    for (int j = 0; j < l_rowFieldNames.Count; j++)
                     {
-                        var l_isGeometry = EVTAFENUtilities.isGeometryColumnByName(l_row.table.fieldNames[j]);
+                        var l_isGeometry = EVTAFENUtilities.isGeometryColumnByName(l_rowFieldNames[j]);
 
                         EVTAFENMapSingle l_single = new EVTAFENMapSingle
                         {
-                            Key = l_row.table.fieldNames[j],
-                            Value = l_row.GetValueByName(l_row.table.fieldNames[j]),
+                            Key = l_rowFieldNames[j],
+                            Value = l_row.GetValueByName(l_rowFieldNames[j]),
                         };
                         
                         // as dapper is unboxing the shapefiles as byte arrays, we need to convert them back

@@ -759,7 +759,7 @@ namespace TelneVia
             return QueryToFileAsync(p_par, true).GetAwaiter().GetResult();
         }
 
-        public static Task<int> QueryToFileAsync(QueryToFile_Par p_par)
+        public static Task<int> QueryToFileAsync(this QueryToFile_Par p_par)
         {
             return QueryToFileAsync(p_par, false);
         }

@@ -1134,7 +1134,7 @@ namespace TelneVia
         {
         }
 
-        public MDBGroupLayout(IDataRecord a_Row, MDBApplication a_Application )
+        public MDBGroupLayout(EVTAFENTableRow a_Row, MDBApplication a_Application )
         {
                 m_sClassCode=a_Row["ClassCode"].ToString();
 				m_sGroupName=a_Row["GroupName"].ToString();

@@ -948,8 +948,8 @@ namespace TelneVia {
             return CheckApiPathAsync(p_path, p_action, true).GetAwaiter().GetResult();
         }
 
-        public async Task<MDB_DBClassList<MDBGridLayouts>> GetGridLayoutsAsync(string p_TableNameOrClassCode) {
-            var l_ret = new MDB_DBClassList<MDBGridLayouts>(m_Application);
+        public async Task<MDB_DBClassList<DBClasses.EVTAFENGridLayouts>> GetGridLayoutsAsync(string p_TableNameOrClassCode) {
+            var l_ret = new MDB_DBClassList<DBClasses.EVTAFENGridLayouts>(m_Application);
 
             var l_class = await m_Application.GetClassAsync(p_TableNameOrClassCode);
 
@@ -961,14 +961,14 @@ namespace TelneVia {
             return l_ret;
         }
 
-        public async Task<MDBGridLayouts> GetGridDefaultLayoutAsync(string p_TableNameOrClassCode) {
-            MDB_DBClassList<MDBGridLayouts> l_layouts = await GetGridLayoutsAsync(p_TableNameOrClassCode);
+        public async Task<DBClasses.EVTAFENGridLayouts> GetGridDefaultLayoutAsync(string p_TableNameOrClassCode) {
+            MDB_DBClassList<DBClasses.EVTAFENGridLayouts> l_layouts = await GetGridLayoutsAsync(p_TableNameOrClassCode);
 
             // CICLO I LAYOUT CERCANDO PER UTENTE E DEFAULT
             if (l_layouts.Count == 0)
                 return null;
 
-            MDBGridLayouts l_result = l_layouts.FirstOrDefault(p => p.Default==true && p.UserID==m_Application.CurrentUser.ID);
+            DBClasses.EVTAFENGridLayouts l_result = l_layouts.FirstOrDefault(p => p.Default==true && p.UserID==m_Application.CurrentUser.ID);
 
             if (l_result != null)
                 return l_result;
@@ -1240,7 +1240,7 @@ namespace TelneVia {
             }
             
             try {
-                MDBEMailUtils.Send(new DbProviderModels.Email.MDBEmailModel() { Body=l_mailBody, MDBApp=m_Application, Subject= email_subject, To= l_user.EMail });
+                MDBEMailUtils.Send(new DbProviderModels.Email.MDBEmailModel() { Body=l_mailBody, EVTAFENApp=m_Application, Subject= email_subject, To= l_user.EMail });
             }
             catch {
                 throw new MDBEndUserException("Impossibile procedere all'invio dell'email. Contattare il supporto");

@@ -22,12 +22,12 @@ namespace TelneVia.Trigger
             }
         }
 
-        public static Task<IEnumerable<TriggerRegoleModelliEmailApiModel>> GetAsync(MDBApplication app, int? idRegola)
+        public static Task<IEnumerable<TriggerRegoleModelliEmailApiModel>> GetAsync(MDBApplication app, int? idRegola = null)
         {
             return GetAsync(app, idRegola, false);
         }
 
-		internal static IEnumerable<TriggerRegoleModelliEmailApiModel> Get(MDBApplication app, int? idRegola)
+		internal static IEnumerable<TriggerRegoleModelliEmailApiModel> Get(MDBApplication app, int? idRegola = null)
 		{
 			return GetAsync(app, idRegola, true).GetAwaiter().GetResult();
 		}

@@ -316,16 +316,16 @@ namespace TelneVia
             else l_row = await MDBApp.DbProvider.GetDataSingleAsync<dynamic>(l_sql);
 
             if (l_row == null) return;
-            LoadFromDapperRow((SqlMapper.DapperRow)l_row);
+            LoadFromDapperRow((IDictionary<string, object>)l_row);
         }
 
 
 
-        private void LoadFromDapperRow(SqlMapper.DapperRow p_obj)
+        private void LoadFromDapperRow(IDictionary<string, object> p_obj)
         {
             foreach (ColumnProperty l_prop in ColumnProperties)
             {
-                if (p_obj.table.fieldNames.Any(p => string.Equals(p, l_prop.ColumnName, StringComparison.InvariantCultureIgnoreCase)))
+                if (p_obj.Keys.Any(p => string.Equals(p, l_prop.ColumnName, StringComparison.InvariantCultureIgnoreCase)))
                     SetProperty(l_prop.ColumnName, p_obj.GetValueByName(l_prop.ColumnName));
             }
             RefreshOriginalValues();
@@ -372,7 +372,7 @@ namespace TelneVia
             if (p_sync) l_row = MDBApp.DbProvider.GetDataSingle<dynamic>(p_sql);
             else l_row = await MDBApp.DbProvider.GetDataSingleAsync<dynamic>(p_sql);
             if (l_row == null) return;
-            LoadFromDapperRow((SqlMapper.DapperRow)l_row);
+            LoadFromDapperRow((IDictionary<string, object>)l_row);
 
         }
 
@@ -492,7 +492,7 @@ namespace TelneVia
                 else l_row = await MDBApp.DbProvider.GetDataSingleAsync<dynamic>(l_sql);
                 if (l_row != null)
                 {
-                    SqlMapper.DapperRow l_dapperRow = (SqlMapper.DapperRow)l_row;
+                    IDictionary<string, object> l_dapperRow = (IDictionary<string, object>)l_row;
                     foreach (ColumnProperty l_property in ColumnProperties)
                     {
                         m_OriginalValues.Add(l_property.ColumnName.ToLower(), l_dapperRow.GetValueByName(l_property.ColumnName));

@@ -207,12 +207,12 @@ namespace TelneVia
 				string[] fields = m_sFromFields.Split(new char[]{','});
 				MDBColumns linkColumns = new MDBColumns(m_Application);
 				
-				foreach (string field in fields)
+				foreach (string @field in fields)
 				{
-					MDBColumn column = columns[field];
+					MDBColumn column = columns[@field];
 					if (column == null)
 					{
-						throw new MDBException("[MDBLinnk]: 'FromTable' has no column ["+ field+"]");
+						throw new MDBException("[MDBLinnk]: 'FromTable' has no column ["+ @field+"]");
 					}
 
 					linkColumns.Add(column);
@@ -247,12 +247,12 @@ namespace TelneVia
 				string[] fields = m_sToFields.Split(new char[]{','});
 				MDBColumns linkColumns = new MDBColumns(m_Application);
 				
-				foreach (string field in fields)
+				foreach (string @field in fields)
 				{
-					MDBColumn column = columns[field];
+					MDBColumn column = columns[@field];
 					if (column == null)
 					{
-						throw new MDBException("[MDBLinnk]: 'ToTable' has no column ["+ field+"]");
+						throw new MDBException("[MDBLinnk]: 'ToTable' has no column ["+ @field+"]");
 					}
 
 					linkColumns.Add(column);

@@ -960,7 +960,7 @@ namespace TelneVia
 		public async Task<EVTAFENDocumentCategories> GetDocumentCategoriesAsync()
 		{
 			EVTAFENDocumentCategories l_ret = new EVTAFENDocumentCategories();
-			EVTAFEN_DBClassList<EVTAFEN_DocumentCategory> l_categories = new EVTAFEN_DBClassList<EVTAFEN_DocumentCategory>(m_Application);
+			MDB_DBClassList<EVTAFEN_DocumentCategory> l_categories = new MDB_DBClassList<EVTAFEN_DocumentCategory>(m_Application);
 
 			string l_sQuery = string.Format
 			(

@@ -3,9 +3,6 @@ using TelneVia.DbProviderModels;
 using Dapper;
 using Newtonsoft.Json;
 using NLog;
-using TelneVia.Models;
-using TelneVia.Enums;
-using TelneVia.Interfaces;
 
 namespace TelneVia
 {

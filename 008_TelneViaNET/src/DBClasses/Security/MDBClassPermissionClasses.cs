@@ -1,4 +1,3 @@
-using TelneVia.DBClasses.configuration;
 using System.Collections.Generic;
 
 namespace TelneVia.DBClasses.security

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using TelneVia.DBClasses.configuration;
 using Dapper;
 
 namespace TelneVia.DBClasses.security

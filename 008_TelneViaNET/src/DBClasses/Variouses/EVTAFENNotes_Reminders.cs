@@ -52,7 +52,7 @@ namespace TelneVia.DBClasses
                 if (m_Destinatari == null)
                 {
                     m_Destinatari = new List<EVTAFENNotes_Reminders_Destinatari>();
-                    DbBaseProvider dbprovider = this.m_evtafenApplication.DbProvider;
+                    DbBaseProvider dbprovider = this.m_mdbApplication.DbProvider;
 
                     GetData_Par getDataPar = new GetData_Par();
                     getDataPar.TableName = "$$NOTES_REMINDERS_DESTINATARI";
@@ -60,7 +60,7 @@ namespace TelneVia.DBClasses
 
                     foreach (System.Data.DataRow dataRow in dbprovider.GetTableData(getDataPar).Rows)
                     {
-                        EVTAFENNotes_Reminders_Destinatari reminder = new EVTAFENNotes_Reminders_Destinatari(m_evtafenApplication);
+                        EVTAFENNotes_Reminders_Destinatari reminder = new EVTAFENNotes_Reminders_Destinatari(m_mdbApplication);
                         reminder.Load_FromDB(dataRow);
                         m_Destinatari.Add(reminder);
                     }

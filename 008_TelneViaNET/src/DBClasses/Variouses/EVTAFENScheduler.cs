@@ -153,7 +153,7 @@ namespace TelneVia.DBClasses
         /// <summary>
         /// Applicazione di riferimento
         /// </summary>
-        public EVTAFENApplication evtafenApplication;
+        public EVTAFENApplication mdbApplication;
 
         /// <summary>
         /// Costruttore con elenco di appuntamenti
@@ -170,7 +170,7 @@ namespace TelneVia.DBClasses
         /// <param name="p_App"></param>
         public EVTAFEN_AppointmentDataSource(EVTAFENApplication p_App) : this(new EVTAFEN_AppointmentListBase())
         {
-            evtafenApplication = p_App;
+            mdbApplication = p_App;
         }
 
         /// <summary>

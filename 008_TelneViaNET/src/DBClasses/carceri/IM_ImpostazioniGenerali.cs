@@ -29,7 +29,7 @@ namespace TelneVia.DBClasses.carceri
     {
         public IM_ImpostazioniGenerali_List(MDBApplication p_Application)
         {
-            MDBApp = p_Application;
+            EVTAFENApp = p_Application;
             Load_FromDB();
         }
         public string getValore(string p_nome)
@@ -43,7 +43,7 @@ namespace TelneVia.DBClasses.carceri
             IM_ImpostazioniGenerali l_impostazione = this.Where(p => p.nome.ToLower() == p_nome.ToLower()).FirstOrDefault();
             if (l_impostazione == null)
             {
-                l_impostazione = new IM_ImpostazioniGenerali(MDBApp);
+                l_impostazione = new IM_ImpostazioniGenerali(EVTAFENApp);
                 l_impostazione.nome = p_nome;
             }
             l_impostazione.valore = p_valore;

@@ -18,7 +18,7 @@ namespace TelneVia.DBClasses.carceri
         private int m_ID_Tipo;
         private int m_ID_Alias;
         private string m_NoteDocumenti;
-        private MDBDocumentAlias m_Alias;
+        private DBClasses.documents.MDBDocumentAlias m_Alias;
         private MDBDocumentType m_Type;
         private MDBDocumentCategory m_Category;
         private bool m_CaricamentoScansioniDocumenti;

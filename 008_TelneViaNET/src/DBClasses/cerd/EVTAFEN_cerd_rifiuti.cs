@@ -1,3 +1,4 @@
+using TelneVia.DbProviderModels;
 using System;
 using System.Collections.Generic;
 
@@ -65,16 +66,16 @@ namespace TelneVia.DBClasses.cerd
                 if (m_UnitaMisura == null)
                 {
                     m_UnitaMisura = new List<EVTAFEN_cerd_rifiuti_unita_misura>();
-                    var g = m_evtafenApplication.DbProvider;
+                    var g = m_mdbApplication.DbProvider;
 					var l_parameters = new GetData_Par()
 					{
 						TableName= "cerd_rifiuti_unita_misura",
-						Filter = $"codice_cer = { m_evtafenApplication.DbProvider.ValidateValue(codice_cer) }"
+						Filter = $"codice_cer = { m_mdbApplication.DbProvider.ValidateValue(codice_cer) }"
 					};
 					var l_tbl = g.GetTableData(l_parameters);
                     foreach (System.Data.DataRow dr in l_tbl.Rows)
                     {
-                        m_UnitaMisura.Add(new EVTAFEN_cerd_rifiuti_unita_misura(m_evtafenApplication, dr));
+                        m_UnitaMisura.Add(new EVTAFEN_cerd_rifiuti_unita_misura(m_mdbApplication, dr));
                     }
                 }
                 return m_UnitaMisura;
@@ -103,13 +104,13 @@ namespace TelneVia.DBClasses.cerd
         #endregion
 
         #region Methods
-        public EVTAFEN_DBClassList<EVTAFEN_cerd_causali> getCausaliAbilitate()
+        public MDB_DBClassList<EVTAFEN_cerd_causali> getCausaliAbilitate()
         {
-            var causaliRifiuto = new EVTAFEN_DBClassList<EVTAFEN_cerd_causali_rifiuto>(EVTAFENApp);
+            var causaliRifiuto = new MDB_DBClassList<EVTAFEN_cerd_causali_rifiuto>(MDBApp);
             causaliRifiuto.Load_FromDB($"codice_cer = {Vv(codice_cer)}");
 
             //carico la lista di tutte le causali
-            var listCausali = new EVTAFEN_DBClassList<EVTAFEN_cerd_causali>(EVTAFENApp);
+            var listCausali = new MDB_DBClassList<EVTAFEN_cerd_causali>(MDBApp);
             listCausali.Load_FromDB();
             listCausali.Sort(CompareCausali);
 

@@ -1,6 +1,5 @@
 using System.Web;
 using System.Web.UI;
-using DBWizard;
 using TelneVia;
 using TelneVia.DBClasses.cerd;
 

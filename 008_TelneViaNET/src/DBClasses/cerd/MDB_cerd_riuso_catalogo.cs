@@ -70,7 +70,7 @@ namespace TelneVia.DBClasses.cerd
 
 
 
-        public override void Delete_FromDB()
+        public override void Delete_FromDB(bool p_escludiControlloMetodiCustom = false, string p_note_storico = null)
         {
             try
             {

@@ -20,7 +20,7 @@ namespace TelneVia.Trigger
             var l_list = new MDB_DBClassList<trigger_eventi>(app);
             l_list.AddRange(idTipiEventi.Select(x => new trigger_eventi(app) { id_regola = idRegola, id_tipo_evento = x }));
 
-            return l_list.BulkInsertAsync(batchSize: 100);
+            return l_list.BulkInsertAsync(p_batchsize: 100);
         }
         internal static async Task UpdateAsync(MDBApplication app, List<int> idTipiEventi, int idRegola)
         {

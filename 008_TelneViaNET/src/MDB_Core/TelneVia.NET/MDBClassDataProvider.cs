@@ -10,8 +10,6 @@ using System.Threading.Tasks;
 using TelneVia;
 
 using TelneVia.DbProviderModels;
-using TelneVia.DbProviderModels.Select;
-using TelneVia.DbProviderModels.Select.Keys;
 using TelneVia.DbProviderModels.MultiSelect;
 
 
@@ -541,7 +539,7 @@ namespace TelneVia
 						// leggo ricorsivamente sulle columns che hanno TagBox e per ognuna faccio una fill per verificare se la chiave è legata in tabMultiselect a quelli contenute in column.MultiSelectValue (validate values)
 						foreach (var tagbox in tagBoxColumns)
 						{
-							var tagbxData = new MDB_DBClassList<DBClasses.MDBMultiselect>(this.m_Application);
+							var tagbxData = new MDB_DBClassList<DBClasses.EVTAFENMultiselect>(this.m_Application);
 
 							var keyRif = MDBExtensions.HasValue(tagbox.key_rif_no_sql) ? m_Rows[0].Values[tagbox.key_rif_no_sql] : l_key;
 							tagbxData.Load_FromDB(new Load_FromDB_Params()

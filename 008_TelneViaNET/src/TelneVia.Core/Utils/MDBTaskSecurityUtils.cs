@@ -1,5 +1,4 @@
 using Dapper;
-using Itenso.TimePeriod;
 using TelneVia.DbProviderModels;
 using Newtonsoft.Json;
 using NLog;

@@ -1,4 +1,3 @@
-using Npgsql.PostgresTypes;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -350,7 +349,7 @@ namespace TelneVia
 				if (nOrderNumber != -1)
 					oClass.m_nPosition = nOrderNumber;
 
-				ICollection<MDBColumn> _ColumnsCollection = a_IDColumns;
+				IEnumerable<MDBColumn> _ColumnsCollection = a_IDColumns;
 				foreach (MDBColumn oColumn in _ColumnsCollection)
 					oColumn.Required = true;
 

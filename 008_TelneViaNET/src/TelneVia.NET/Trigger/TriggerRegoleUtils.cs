@@ -2,7 +2,6 @@ using TelneVia.DbProviderModels;
 using TelneVia.DbProviderModels.Trigger;
 using TelneVia.Trigger.Detail;
 using TelneVia.Trigger.Email;
-using TelneVia.Trigger.TipiCondizione;
 using TelneVia.Trigger.TipiEventi;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using TelneVia.DbProviderModels.Trigger;
-using TelneVia.Trigger.TipiCondizione;
 using TelneVia.Trigger.TipiEventi;
 using System;
 using System.Collections.Generic;

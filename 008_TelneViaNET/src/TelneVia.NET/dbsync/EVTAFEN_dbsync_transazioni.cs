@@ -79,7 +79,7 @@ namespace TelneVia.dbsync
             }
             catch (Exception ee)
             {
-                EVTAFEN_dbsync_log log = new EVTAFEN_dbsync_log(m_evtafenApplication);
+                EVTAFEN_dbsync_log log = new EVTAFEN_dbsync_log(m_mdbApplication);
                 log.data = DateTime.Now;
                 log.id_operazione = id;
                 log.id_sessione = p_id_sessione;

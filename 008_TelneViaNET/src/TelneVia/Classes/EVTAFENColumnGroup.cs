@@ -7,7 +7,7 @@ namespace TelneVia {
     public class EVTAFENColumnGroup : EVTAFENColumns {
         internal EVTAFENTable m_Table;
 
-        EVTAFENUser.EVTAFENColumnGroupPermissions m_Permission;
+        EVTAFENUser.MDBColumnGroupPermissions m_Permission;
 
         string m_sGroupName;
 
@@ -258,10 +258,10 @@ namespace TelneVia {
         /// <summary>
         /// Permessi dei colonna_gruppo
         /// </summary>
-        public EVTAFENUser.EVTAFENColumnGroupPermissions Permissions {
+        public EVTAFENUser.MDBColumnGroupPermissions Permissions {
             get {
                 if (m_Permission == null)
-                    m_Permission = new EVTAFENUser.EVTAFENColumnGroupPermissions(this, m_Application.CurrentUser);
+                    m_Permission = new EVTAFENUser.MDBColumnGroupPermissions(this, m_Application.CurrentUser);
                 return m_Permission;
             }
         }

@@ -1,5 +1,5 @@
 namespace TelneVia {
-    public class EVTAFENColumnGroups : EVTAFENCollection<EVTAFENColumnGroup> {
+    public class EVTAFENColumnGroups : MDBCollection<EVTAFENColumnGroup> {
         private EVTAFENApplication m_Application;
         public EVTAFENColumnGroups(EVTAFENApplication a_Application) {
             m_Application = a_Application;

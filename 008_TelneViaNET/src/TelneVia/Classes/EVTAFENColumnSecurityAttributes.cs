@@ -4,7 +4,7 @@ using System.Linq;
 using TelneVia.DBClasses;
 
 namespace TelneVia {
-    internal class EVTAFENColumnSecurityAttributes : EVTAFENCollection<EVTAFENColumnSecurityAttribute> {
+    internal class EVTAFENColumnSecurityAttributes : MDBCollection<EVTAFENColumnSecurityAttribute> {
         EVTAFENApplication m_Application;
 
         int m_nID;

@@ -202,7 +202,7 @@ namespace TelneVia {
                 dtSecurity = await m_Application.DbProvider.GetTableDataAsync(Query);
 
             foreach(var Column in m_Columns) {                
-                var Perm = new EVTAFENUser.EVTAFENColumnPermissions(Column, m_Application.CurrentUser);
+                var Perm = new EVTAFENUser.MDBColumnPermissions(Column, m_Application.CurrentUser);
                 var SecurityRows = dtSecurity.Select(@"NAME = '" + (Column.Name ?? string.Empty).Replace("'", "''") + @"'");
                 DataRow Security = null;
                 if (SecurityRows.Length == 1)

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 namespace TelneVia {
-    internal class EVTAFENColumnsSecurity : EVTAFENCollection<EVTAFENColumnSecurityAttributes> {
+    internal class EVTAFENColumnsSecurity : MDBCollection<EVTAFENColumnSecurityAttributes> {
         private EVTAFENApplication m_Application;
 
         public EVTAFENColumnsSecurity(EVTAFENApplication p_Application) {

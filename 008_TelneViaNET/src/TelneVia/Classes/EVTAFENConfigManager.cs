@@ -32,9 +32,9 @@ namespace TelneVia
 			{
                 configProvider = Providers
                     .Where(p => p != null)
-                    .FirstOrDefault(p => p.EvtafenApplication != null
-                                        && string.Equals(p.EvtafenApplication.ConnectionString, evtafenApplication.ConnectionString, System.StringComparison.OrdinalIgnoreCase)
-                                        && string.Equals(p.EvtafenApplication.ApplicationName, evtafenApplication.ApplicationName, System.StringComparison.OrdinalIgnoreCase)
+                    .FirstOrDefault(p => p.MdbApplication != null
+                                        && string.Equals(p.MdbApplication.ConnectionString, evtafenApplication.ConnectionString, System.StringComparison.OrdinalIgnoreCase)
+                                        && string.Equals(p.MdbApplication.ApplicationName, evtafenApplication.ApplicationName, System.StringComparison.OrdinalIgnoreCase)
                     );
             }
 			catch (Exception)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using Npgsql;
 
 namespace TelneVia
 {

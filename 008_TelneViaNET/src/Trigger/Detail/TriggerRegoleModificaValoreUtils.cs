@@ -1,7 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using TelneVia.DbProviderModels.Trigger;
 using TelneVia.DBClasses.trigger;
 using TelneVia.Trigger.TipiEventi;
-using TelneVia.Trigger.TipiValore;
 
 namespace TelneVia.Trigger.Detail
 {

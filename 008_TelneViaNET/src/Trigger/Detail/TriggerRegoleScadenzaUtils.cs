@@ -1,3 +1,8 @@
+using TelneVia.DbProviderModels;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using Dapper;
 using TelneVia.DbProviderModels.Trigger;
 using TelneVia.DBClasses.trigger;
@@ -136,7 +141,7 @@ namespace TelneVia.Trigger.Detail
             }
             else
             {
-                string[] l_pkColumns = await l_app.db.GetDBPrimaryKeyColumnsAsync(l_regola.nome_tabella!);
+                string[] l_pkColumns = (await l_app.db.GetDBPrimaryKeyColumnsAsync(l_regola.nome_tabella!)).ToArray();
 
                 foreach (string l_col in l_pkColumns)
                 {
@@ -238,7 +243,7 @@ namespace TelneVia.Trigger.Detail
 
             foreach (dynamic l_riga in p_dati.Take(50))
             {
-                SqlMapper.DapperRow l_riga1 = l_riga;
+                IDictionary<string, object> l_riga1 = l_riga;
                 l_sb.AppendLine("<tr>");
 
                 foreach (MDBColumn l_col in p_columns)

@@ -44,7 +44,7 @@ namespace TelneVia.oa
 		{
 			EVTAFENMap map = new EVTAFENMap();
 			map.Add("id", p_id);
-			m_evtafenApplication.DbProvider.Delete(TableName, map);
+			m_mdbApplication.DbProvider.Delete(TableName, map);
 		}
 		#endregion
 	}

@@ -82,13 +82,13 @@ namespace TelneVia.oa
 				{
 					m_Orari = new List<EVTAFEN_oa_orari>();
 
-					DataTable _dt = m_evtafenApplication.DbProvider.GetTableData(string.Format("select * from oa_orari where id_tipo_entita={0} and chiave_entita={1} and id_modello {2} ",
-																	m_evtafenApplication.DbProvider.ValidateValue(id_tipo_entita),
-																	m_evtafenApplication.DbProvider.ValidateValue(chiave_entita),
-																	id == -1 ? "is null" : "=" + m_evtafenApplication.DbProvider.ValidateValue(id)));
+					DataTable _dt = m_mdbApplication.DbProvider.GetTableData(string.Format("select * from oa_orari where id_tipo_entita={0} and chiave_entita={1} and id_modello {2} ",
+																	m_mdbApplication.DbProvider.ValidateValue(id_tipo_entita),
+																	m_mdbApplication.DbProvider.ValidateValue(chiave_entita),
+																	id == -1 ? "is null" : "=" + m_mdbApplication.DbProvider.ValidateValue(id)));
 					foreach (DataRow dr in _dt.Rows)
 					{
-						EVTAFEN_oa_orari _Orario = new EVTAFEN_oa_orari(m_evtafenApplication);
+						EVTAFEN_oa_orari _Orario = new EVTAFEN_oa_orari(m_mdbApplication);
 						_Orario.Load_FromDB(dr);
 						m_Orari.Add(_Orario);
 					}
@@ -118,18 +118,18 @@ namespace TelneVia.oa
 		{			
 			try
 			{
-				m_evtafenApplication.DbProvider.BeginTransaction();
+				m_mdbApplication.DbProvider.BeginTransaction();
 				EVTAFENMap map = new EVTAFENMap();
 				map.Add("id_modello", p_id);
-				m_evtafenApplication.DbProvider.Delete("oa_orari", map);
+				m_mdbApplication.DbProvider.Delete("oa_orari", map);
 				map = new EVTAFENMap();
 				map.Add("id", p_id);
-				m_evtafenApplication.DbProvider.Delete(TableName, map);
-				m_evtafenApplication.DbProvider.CommitTransaction();
+				m_mdbApplication.DbProvider.Delete(TableName, map);
+				m_mdbApplication.DbProvider.CommitTransaction();
 			}
 			catch (Exception ex)
 			{
-				m_evtafenApplication.DbProvider.RollbackTransaction();
+				m_mdbApplication.DbProvider.RollbackTransaction();
 				throw ex;
 			}
 		}
@@ -142,7 +142,7 @@ namespace TelneVia.oa
 				map.Add("id_modello", null);
 			else
 				map.Add("id_modello", p_id_modello);
-			m_evtafenApplication.DbProvider.Delete("oa_orari", map);
+			m_mdbApplication.DbProvider.Delete("oa_orari", map);
 		}
 
 		#endregion

@@ -6,10 +6,10 @@ namespace TelneVia.DbProviderModels
     public class QueryToFile_Par
     {
         public string format { get; set; }
-        public EVTAFENApplication evtafenApplication { get; set; }
+        public EVTAFENApplication mdbApplication { get; set; }
         public string query { get; set; }
         public string sortExpression { get; set; }
-        public EVTAFENClass evtafenClass { get; set; }
+        public EVTAFENClass mdbClass { get; set; }
         public int? totalCount { get; set; }
         public string filePath { get; set; }
         public Action<int, int> progressHandler { get; set; }

@@ -128,7 +128,7 @@ namespace TelneVia.Email
 
         public async static Task<ResendMailErrorsFromLogResponseModel> ResendMailErrorsFromLogAsync(EVTAFENApplication p_app, DateTime p_dateFrom, DateTime p_dateTo)
         {
-            var l_logs = new EVTAFEN_DBClassList<DBClasses.email.log_email_smtp>(p_app);
+            var l_logs = new MDB_DBClassList<DBClasses.email.log_email_smtp>(p_app);
 
             await l_logs.Load_FromDBAsync("error is not null and data_invio >= " + p_app.Vv(p_dateFrom) + " and data_invio <= " + p_app.Vv(p_dateTo));
             ResendMailErrorsFromLogResponseModel res = new ResendMailErrorsFromLogResponseModel();

@@ -1,3 +1,4 @@
+using TelneVia.DbProviderModels;
 using System.Data;
 
 namespace TelneVia

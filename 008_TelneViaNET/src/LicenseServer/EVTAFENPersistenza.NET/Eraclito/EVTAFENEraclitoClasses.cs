@@ -3,7 +3,7 @@ using TelneVia;
 
 namespace TelneVia
 {
-    public class EVTAFENEraclitoClasses : EVTAFENCollection<EVTAFENEraclitoClass>
+    public class EVTAFENEraclitoClasses : MDBCollection<EVTAFENEraclitoClass>
     {
         protected EVTAFENEraclitoClass this[string a_sIndexingProperty]
         {
@@ -28,14 +28,14 @@ namespace TelneVia
             catch (Exception ex) { throw new EVTAFENException("[EVTAFENEraclitoClasses]: records loading error", ex); }
         }
 
-        public EVTAFENEraclitoClass GetItemById(int a_nEVTAFENClassID)
+        public EVTAFENEraclitoClass GetItemById(int a_nMDBClassID)
         {
-            return base[a_nEVTAFENClassID.ToString()];
+            return base[a_nMDBClassID.ToString()];
         }
 
         protected override string GetIndexingProperty(EVTAFENEraclitoClass a_Class)
         {
-            return a_Class.EVTAFENClassID.ToString();
+            return a_Class.MDBClassID.ToString();
         }
     }
 }

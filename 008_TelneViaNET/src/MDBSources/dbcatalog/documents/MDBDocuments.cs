@@ -280,7 +280,7 @@ namespace TelneVia
                 {
                     if (Application.CurrentUser != null)
                     {
-                        if ( doc.Permission.View != EPermissionType.Deny)
+                        if ( doc.Permission.View != ESecurityState.Denied)
                             auths.Add(doc);
                     }
                     else { auths.Add(doc); }

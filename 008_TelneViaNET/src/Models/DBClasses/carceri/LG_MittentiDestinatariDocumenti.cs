@@ -1,19 +1,8 @@
 using Newtonsoft.Json;
 using Dapper;
 using NetTopologySuite.IO;
-using GeoDataFrame;
-using TelneVia.BgesDbClasses.Propagazioni;
-using TelneVia.BgesDbClasses.Utils;
 using TelneVia.DbProviderModels;
-using TelneVia.DbProviderModels.Completamento;
-using TelneVia.DbProviderModels.DBClasses;
-using TelneVia.DbProviderModels.Events.Models;
-using TelneVia.DbProviderModels.Model;
-using TelneVia.DbProviderModels.Tabelle.FormPreDefiniti;
-using TelneVia.NET.Classes.ClassiTemporanee.Completamento;
 using NLog;
-using static TelneVia.NET.Classes.ClassiTemporanee.Completamento.FormPreDefiniti;
-using GeoDataTable;
 
 namespace TelneVia.DBClasses.carceri{
 	[MDB_DBClass_Def(TableName = "LG_MittentiDestinatariDocumenti", KeyFieldName = "id_mittentedestinatario_documento")]

@@ -36,7 +36,7 @@ namespace TelneVia.dbsync
 
 		public void Load_FromDB()
 		{			
-			using (DataTable dt = m_evtafenApplication.DbProvider.GetTableData(new DbProviderModels.GetData_Par() { TableName = this.TableName }))
+			using (DataTable dt = m_mdbApplication.DbProvider.GetTableData(new DbProviderModels.GetData_Par() { TableName = this.TableName }))
 			{
 				DataRow[] rows;
 				if (dt.Rows.Count == 0)

@@ -36,7 +36,7 @@ namespace TelneVia.dbsync
 			{
 				if (m_Operazione is null)
 				{
-					m_Operazione = new EVTAFEN_dbsync_operazioni(m_evtafenApplication, id_operazione);
+					m_Operazione = new EVTAFEN_dbsync_operazioni(m_mdbApplication, id_operazione);
 				}
 				return m_Operazione;
 			}			

@@ -12,7 +12,7 @@ namespace TelneVia.DbProviderModels.Email
         public string MessageId { get; set; }
         public string InReplyTo { get; set; }
         public IEnumerable<string> References { get; set; }
-        public MDBApplication MDBApp { get; set; }
+        public MDBApplication EVTAFENApp { get; set; }
         public int? Port { get; set; }
         public bool SkipLog { get; set; }
         public string SMTP { get; set; }

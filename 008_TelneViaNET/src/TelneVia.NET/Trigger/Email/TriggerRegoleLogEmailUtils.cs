@@ -2,7 +2,6 @@ using TelneVia.DBClasses.trigger;
 using TelneVia.DbProviderModels;
 using TelneVia.DbProviderModels.Trigger;
 using TelneVia.Trigger.Email;
-using TelneVia.Trigger.TipiCondizione;
 using TelneVia.Trigger.TipiEventi;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace TelneVia.Trigger.Email
         public static void CreateList(EVTAFENApplication app, TriggerRegoleExtendedApiModel regola, int idLog, 
             List<TriggerRegoleModifiedDataApIModel> modData)
         {
-            var list = new EVTAFEN_DBClassList<trigger_regole_log_email>(app);
+            var list = new MDB_DBClassList<trigger_regole_log_email>(app);
             if (modData != null && modData.Any())
             {
                 list.AddRange(modData.Select(x => new trigger_regole_log_email(app)

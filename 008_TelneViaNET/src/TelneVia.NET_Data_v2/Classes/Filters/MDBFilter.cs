@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using System.Xml;
 using System.Linq;
-using TelneVia.DBRepo;
 using TelneVia.DBClasses.filters;
-using DBSchema.DBClasses;
 
 namespace TelneVia
 {

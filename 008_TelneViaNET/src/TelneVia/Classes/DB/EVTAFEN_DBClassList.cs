@@ -12,7 +12,7 @@ using TelneVia.DbProviderModels;
 
 namespace TelneVia
 {
-    public class EVTAFEN_DBClassList<T> : List<T> where T : EVTAFEN_DBClass
+    public class MDB_DBClassList<T> : List<T> where T : EVTAFEN_DBClass
     {
         public EVTAFENApplication m_Application;
         private object m_Instance;
@@ -47,15 +47,15 @@ namespace TelneVia
         [JsonIgnore]
         public EVTAFENApplication EVTAFENApp { get => m_Application; set => m_Application = value; }
 
-        public EVTAFEN_DBClassList() : base()
+        public MDB_DBClassList() : base()
         {
 
         }
-        public EVTAFEN_DBClassList(EVTAFENApplication p_Application)
+        public MDB_DBClassList(EVTAFENApplication p_Application)
         {
             this.m_Application = p_Application;
         }
-        public EVTAFEN_DBClassList(EVTAFENApplication p_Application, bool p_LoadFromDB)
+        public MDB_DBClassList(EVTAFENApplication p_Application, bool p_LoadFromDB)
         {
             this.m_Application = p_Application;
             if (p_LoadFromDB) { Load_FromDB(); }
@@ -215,11 +215,11 @@ namespace TelneVia
                 EVTAFENTable l_t = EVTAFENApp.GetTable(ClassDef.TableName, ClassDef.Schema, false);
                 if (p_sync)
                 {
-                    return l_t.GetQueryTotalCount(p_params.Filtro);
+                    return l_t.GetQueryTotalCount(p_params.Filtro, null);
                 }
                 else
                 {
-                    return await l_t.GetQueryTotalCountAsync(p_params.Filtro);
+                    return await l_t.GetQueryTotalCountAsync(p_params.Filtro, null);
                 }
 
             }
@@ -261,8 +261,8 @@ namespace TelneVia
                 this[i].TableName = ClassDef.TableName;
                 this[i].IDFieldName = l_key;
                 this[i].Instance = this[i];
-                this[i].EVTAFENApp = this.m_Application;
-                this[i].EVTAFENApp.DbProvider.SkipSecurity = true;
+                this[i].MDBApp = this.m_Application;
+                this[i].MDBApp.DbProvider.SkipSecurity = true;
                 if (i > 0)
                 {
                     this[i].ColumnProperties = l_colPro;
@@ -289,7 +289,7 @@ namespace TelneVia
             {
                 foreach (T item in this)
                 {
-                    if (item.EVTAFENApp == null) { item.EVTAFENApp = EVTAFENApp; }
+                    if (item.MDBApp == null) { item.MDBApp = EVTAFENApp; }
                     item.Save_ToDB(null, false, null);
                 }
             }
@@ -297,18 +297,18 @@ namespace TelneVia
             {
                 foreach (T item in this)
                 {
-                    if (item.EVTAFENApp == null) { item.EVTAFENApp = EVTAFENApp; }
+                    if (item.MDBApp == null) { item.MDBApp = EVTAFENApp; }
                     await item.Save_ToDBAsync(null, false, null);
                 }
             }
         }
 
-        public void BulkInsert(int p_batchsize, bool p_skipIdentitySet = false, Action<int, int> p_progressHandler = null, bool p_avoidTransactions = false)
+        public void BulkInsert(int p_batchsize = 1000, bool p_skipIdentitySet = false, Action<int, int> p_progressHandler = null, bool p_avoidTransactions = false)
         {
             BulkInsertAsync(p_batchsize, p_progressHandler, p_skipIdentitySet, true, null, p_avoidTransactions).GetAwaiter().GetResult();
         }
 
-        public Task BulkInsertAsync(int p_batchsize, bool p_skipIdentitySet = false, Action<int, int> p_progressHandler = null, bool p_avoidTransactions = false)
+        public Task BulkInsertAsync(int p_batchsize = 1000, bool p_skipIdentitySet = false, Action<int, int> p_progressHandler = null, bool p_avoidTransactions = false)
         {
             return BulkInsertAsync(p_batchsize, p_progressHandler, p_skipIdentitySet, false, null, p_avoidTransactions);
         }
@@ -330,7 +330,7 @@ namespace TelneVia
             int documentCounter = 0;
             int counter = 0;
 
-            if (this[0].EVTAFENApp == null) { this[0].EVTAFENApp = this.EVTAFENApp; }
+            if (this[0].MDBApp == null) { this[0].MDBApp = this.EVTAFENApp; }
             //prendo la prima colonna se è identity del primo elemento
             string l_identityCol = this[0].GetIdentitycolumn();
             IEnumerable<ColumnProperty> l_colPro = this[0].ColumnProperties.Where(p => !String.Equals(p.ColumnName, l_identityCol, StringComparison.OrdinalIgnoreCase));

@@ -1,6 +1,3 @@
-using EVTAFENCommon;
-using EVTAFENCommon.Attributes;
-using EVTAFENCommon.Authorization;
 using TelneVia;
 using System.Data;
 using System.Data.SqlTypes;

@@ -1,6 +1,3 @@
-using EVTAFENCommon;
-using EVTAFENCommon.Attributes;
-using EVTAFENCommon.Authorization;
 using TelneVia;
 using System;
 using System.Collections.Generic;
@@ -40,7 +37,7 @@ namespace TelneVia.dbsync
         {
             get
             {
-                if(m_Stato == null) { m_Stato = new EVTAFEN_dbsync_stati(m_evtafenApplication, id_stato); }
+                if(m_Stato == null) { m_Stato = new EVTAFEN_dbsync_stati(m_mdbApplication, id_stato); }
                 return m_Stato;
             }
         }
@@ -51,7 +48,7 @@ namespace TelneVia.dbsync
                 if(m_Logs == null) 
                 {
                     m_Logs = new List<EVTAFEN_dbsync_log>();
-                    foreach(DataRow dr in m_evtafenApplication.DbProvider.GetTableData("select * from dbsync_log where id_sessione = " + id.ToString()).Rows) { m_Logs.Add(new EVTAFEN_dbsync_log(m_evtafenApplication, dr)); }
+                    foreach(DataRow dr in m_mdbApplication.DbProvider.GetTableData("select * from dbsync_log where id_sessione = " + id.ToString()).Rows) { m_Logs.Add(new EVTAFEN_dbsync_log(m_mdbApplication, dr)); }
                 }
                 return m_Logs;
             }

@@ -555,7 +555,7 @@ namespace TelneVia
 
 				TriggerRegoleUtils regole = new TriggerRegoleUtils(m_Application, Classi.t_Trigger.IDEvento.OnCreate);
 
-				regole.Process(this);
+				regole.Process(this, null);
 			}
 			catch (MDBException e)
 			{
@@ -576,7 +576,7 @@ namespace TelneVia
 
 				TriggerRegoleUtils regole = new TriggerRegoleUtils(m_Application, Classi.t_Trigger.IDEvento.OnDelete);
 
-				regole.Process(this);
+				regole.Process(this, null);
 			}
 			catch (MDBException e)
 			{
@@ -609,7 +609,7 @@ namespace TelneVia
 				if (m_Rows.LoggedFields.Any())
 				{
 					TriggerRegoleUtils regole = new TriggerRegoleUtils(m_Application, Classi.t_Trigger.IDEvento.OnRowUpdate);
-					regole.Process(this);
+					regole.Process(this, null);
 				}
 			}
 			catch (MDBException e)

@@ -2,7 +2,7 @@ using System;
 
 namespace TelneVia
 {
-    public class EVTAFENGroupLayouts : EVTAFENCollection<EVTAFENGroupLayout>
+    public class EVTAFENGroupLayouts : MDBCollection<EVTAFENGroupLayout>
     {
         EVTAFENApplication m_Application;
         EVTAFENColumnGroup m_Group;

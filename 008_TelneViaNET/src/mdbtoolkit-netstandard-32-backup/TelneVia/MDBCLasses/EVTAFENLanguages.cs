@@ -67,7 +67,7 @@ namespace TelneVia
 
     }
 
-    public class EVTAFENLanguages : EVTAFENCollection<EVTAFENLanguage>
+    public class EVTAFENLanguages : MDBCollection<EVTAFENLanguage>
     {
         //Oggetto dell'applicazione.
         EVTAFENApplication m_Application;

@@ -1,3 +1,4 @@
+using TelneVia.DbProviderModels;
 using System;
 using System.Data;
 
@@ -102,7 +103,7 @@ namespace TelneVia.DBClasses.loc
         }
         #endregion
 
-        public override int Save_ToDB()
+        public override int Save_ToDB(object p_id = null, bool p_escludiControlloMetodiCustom = false, string p_note_storico = null)
         {
             if (this.ID != -1)
                 return base.Save_ToDB();
@@ -125,7 +126,7 @@ namespace TelneVia.DBClasses.loc
 
         }
 
-        public override void Delete_FromDB()
+        public override void Delete_FromDB(bool p_escludiControlloMetodiCustom = false, string p_note_storico = null)
         {
 
             DataTable dt = m_mdbApplication.DbProvider.GetTableData(new GetData_Par() { TableName = "lp_anomalie", Filter = "id_pianificazione=" + this.ID });

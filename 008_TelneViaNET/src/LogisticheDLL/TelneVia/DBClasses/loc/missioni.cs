@@ -1,3 +1,4 @@
+using TelneVia.DbProviderModels;
 using System;
 using System.Collections.Generic;
 using System.Data;

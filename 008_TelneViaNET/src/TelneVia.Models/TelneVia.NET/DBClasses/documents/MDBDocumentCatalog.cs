@@ -29,7 +29,7 @@ namespace TelneVia
         #region P.R.I.V.A.T.E.
         private MDBApplication m_Application;
         private MDBDocuments m_Documents;
-        private MDB_DBClassList<MDBDocumentAlias> m_DocumentAliases;
+        private MDB_DBClassList<DBClasses.documents.MDBDocumentAlias> m_DocumentAliases;
         private MDBDocumentTypes m_DocumentTypes;
         private MDBDocumentCategories m_DocumentCategories;
         private MDBDocumentAuthorities m_DocumentAuthorities;
@@ -61,7 +61,7 @@ namespace TelneVia
         /// <summary>
         /// Elenco Document Alias di una libreria
         /// </summary>
-        public MDB_DBClassList<MDBDocumentAlias> Aliases
+        public MDB_DBClassList<DBClasses.documents.MDBDocumentAlias> Aliases
         {
             get
             {
@@ -69,7 +69,7 @@ namespace TelneVia
                 //al primo accesso alla proprieta'
                 if (this.m_DocumentAliases == null)
                 {
-                    this.m_DocumentAliases = new MDB_DBClassList<MDBDocumentAlias>(this.m_Application);
+                    this.m_DocumentAliases = new MDB_DBClassList<DBClasses.documents.MDBDocumentAlias>(this.m_Application);
                     this.m_DocumentAliases.Load_FromDB();
                 }
 
@@ -376,7 +376,7 @@ namespace TelneVia
                     }
                 }
 
-                MDBDocumentAlias l_alias;
+                DBClasses.documents.MDBDocumentAlias l_alias;
                 if (p_model.aliasId.HasValue)
                     l_alias = this.Aliases.FirstOrDefault(p => p.ID == p_model.aliasId);
                 else
@@ -527,7 +527,7 @@ namespace TelneVia
         /// <returns></returns>
         public async Task<List<string>> ConvertAliasToHashAsync(int p_aliasID, string path, string p_logSqlPath)
         {
-            MDBDocumentAlias l_alias = this.Aliases.First(p => p.ID == p_aliasID);
+            DBClasses.documents.MDBDocumentAlias l_alias = this.Aliases.First(p => p.ID == p_aliasID);
 
             if (l_alias.hash_structure)
             {
@@ -1525,7 +1525,7 @@ namespace TelneVia
             if (IsVideoLink(p_req.FileName))
             {
                 //recupero l'alias corretto
-                MDBDocumentAlias l_alias = m_Application.DocumentCatalog.Aliases.Where(a => a.NAME == "URL").FirstOrDefault();
+                DBClasses.documents.MDBDocumentAlias l_alias = m_Application.DocumentCatalog.Aliases.Where(a => a.NAME == "URL").FirstOrDefault();
                 if (l_alias == null)
                 {
                     throw new Exception("Alias URL non impostato");
@@ -1562,7 +1562,7 @@ namespace TelneVia
                 MDB_DBClassList<MDB_Documents> l_docs = new MDB_DBClassList<MDB_Documents>(m_Application);
                 foreach (FilePathDocument allegato in allegati)
                 {
-                    MDBDocumentAlias l_alias = m_Application.DocumentCatalog.Aliases.FirstOrDefault(p => string.Equals(p.PATH, allegato.path, StringComparison.OrdinalIgnoreCase));
+                    DBClasses.documents.MDBDocumentAlias l_alias = m_Application.DocumentCatalog.Aliases.FirstOrDefault(p => string.Equals(p.PATH, allegato.path, StringComparison.OrdinalIgnoreCase));
                     if (l_alias != null)
                     {
                         MDB_Documents l_doc = new MDB_Documents(m_Application)

@@ -1,0 +1,17 @@
+namespace TelneVia
+{
+    /// <summary>
+    /// Collezione di tabelle, indicizzata per nome.
+    /// </summary>
+    public class MDBTables : MDBCollection<EVTAFENTable>
+    {
+        public MDBTables()
+        {
+        }
+
+        protected override string GetIndexingProperty(EVTAFENTable a_Table)
+        {
+            return a_Table.Name;
+        }
+    }
+}
