@@ -7,6 +7,9 @@ using Autodesk.Gis.Map.Platform;
 using FDO_Com;
 using Xunit;
 
+// The CAD host stand-ins keep the active drawing in a static: tests that start the host runner must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BackEnd.Tests
 {
     // 007 LorraLin on the AutoCAD and MapGuide stand-ins: each test makes its data store and layer definitions in a temp folder.
