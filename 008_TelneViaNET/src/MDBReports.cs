@@ -335,6 +335,7 @@ namespace TelneVia
 			switch (a_Parameters.datatype)
 			{
 			case "Long":
+			case "Int":
 				_DataType = EReportParameterType.Long;
 				break;
 
@@ -343,6 +344,7 @@ namespace TelneVia
 				break;
 
 			case "String":
+			case "Text":
 				_DataType = EReportParameterType.String;
 				break;
 

@@ -57,6 +57,9 @@ namespace TelneVia
 		SqlGeometry = 8,
 		Boolean = 9,
 		String = Char,
+		Double = Float,
+		Image = 10,
+		edtLink = 11,
 	}
 
 	public enum EColumnDefaultValue
@@ -109,6 +112,9 @@ namespace TelneVia
 		TagBox = 2,
 		LookUp = ComboBox,
 		LookupTable = ComboBox,
+		Lookup = ComboBox,
+		Default = Text,
+		MultiSelect = TagBox,
 	}
 
 	public enum EDbProvider
@@ -122,6 +128,15 @@ namespace TelneVia
 		Shape = 5,
 		SQLite = 6,
 		odbc_mssql = 7,
+		ACCESS = MSAccess,
+		MSSQL = MSSqlServer,
+		POSTGRE = PostgreSql,
+		SQLITE = SQLite,
+		PostgreSQL = PostgreSql,
+		SQLServer = MSSqlServer,
+		dtSQLServer = MSSqlServer,
+		dtPostGreSQL = PostgreSql,
+		dtSQLite = SQLite,
 	}
 
 	public enum EDbVersion
@@ -228,6 +243,7 @@ namespace TelneVia
 		Desc = 0,
 		Asc = 1,
 		Custom = 2,
+		eObjOrderAlphabetical = Asc,
 	}
 
 	public enum EParamType
@@ -257,6 +273,8 @@ namespace TelneVia
 		Double = 1,
 		String = 2,
 		DateTime = 3,
+		Int = Long,
+		Text = String,
 	}
 
 	public enum ESchedulerLegendType

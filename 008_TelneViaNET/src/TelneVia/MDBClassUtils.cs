@@ -197,7 +197,7 @@ namespace TelneVia {
         /// <summary>Importa la classe rappresentata dal documento XML nel database.</summary>
         private static void ImportClass(MDBApplication p_app, MDB_Lista p_classe) {
             // inserimento o aggiornamento della classe in database
-            if (p_classe.ExistInDB) {
+            if (p_app.db.GetDataSingle<int>($"SELECT COUNT(1) FROM {p_app.db.ValidateName("$$Lista")} WHERE {p_app.db.ValidateName("CodificaElemento")} = {p_app.db.ValidateValue(p_classe.CodificaElemento)}") > 0) {
                 // aggiornamento della classe dei dati
                 p_classe.Save_ToDB();
             } else {

@@ -43,6 +43,9 @@ namespace TelneVia
 				throw new Exception(string.Format("Impossibile recuperare il provider delle configurazioni (Providers: {0}, EvtafenApp: {1})", evtafenApplication == null ? "null" : evtafenApplication.ApplicationName + "(" + evtafenApplication.ConnectionString + ")", jsonLastData));
 			}
 
+            if (configProvider != null)
+                configProvider.MdbApplication = evtafenApplication; // l'applicazione che l'ha creato puo' essere stata chiusa
+
             if (configProvider == null)
             {
                 configProvider = new EVTAFENConfigProvider(evtafenApplication);

@@ -173,7 +173,7 @@ namespace TelneVia
 							continue;
 					}
 
-					if (this[colName] == null && col.Required == true)
+					if ((this[colName] == null || this[colName] == DBNull.Value) && col.Required == true)
 						throw new MDBException(this, "can't store the 'null' value into required field [" + colName + "]");
 				}
 			}
@@ -206,7 +206,7 @@ namespace TelneVia
 					value.Value = defVal.LoadValue(this);
 				value.m_bRecalc = false;
 			}
-			if (this[colName] == null && Column.Required == true)
+			if ((this[colName] == null || this[colName] == DBNull.Value) && Column.Required == true)
 				throw new MDBException(this, "can't store the 'null' value into required field [" + colName + "]");
 
 			return true;

@@ -7,5 +7,9 @@ namespace TelneVia.DBClasses.reports.Enum
 		Pdf = 2,
 		Rtf = 3,
 		Xlsx = 4,
+		csv = Csv,
+		docx = Docx,
+		rtf = Rtf,
+		xlsx = Xlsx,
 	}
 }

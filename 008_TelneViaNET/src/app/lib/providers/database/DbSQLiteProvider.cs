@@ -348,7 +348,15 @@ namespace TelneVia
 
         internal override MDBTable CreateView(string a_sName, string a_sQuery)
         {
-            throw new NotImplementedException("Funzione 'DbSQLiteProvider.CreateView' non implementata");
+            try
+            {
+                ExecuteCommand(string.Format("create view {0} as {1}", ValidateName(a_sName), a_sQuery));
+                return new MDBTable(m_Application, a_sName, false);
+            }
+            catch (MDBException e)
+            {
+                throw new MDBException(this, "[DbSQLiteProvider]: view [" + a_sName + "] can't be created. ", e);
+            }
         }
 
         /// <summary>
@@ -424,7 +432,7 @@ namespace TelneVia
                     l_Query += ValidateName(l_Col.Name) + " ";
                     if (l_Col.Real_AutoIncrement)
                     {
-                        l_Query += "int primary key auto_increment";
+                        l_Query += "integer primary key autoincrement,";
                     }
                     else
                     {
@@ -448,7 +456,16 @@ namespace TelneVia
         /// <inheritdoc/>
         public override void CreateColumn(MDBTable a_Table, MDBColumn a_Column)
         {
-            throw new NotImplementedException("Funzione 'DbSQLiteProvider.CreateColumn' non implementata");
+            // SQLite aggiunge colonne senza chiave primaria/unique; not null solo con un default
+            try
+            {
+                string l_Query = string.Format("alter table {0} add column {1} {2}", ValidateName(a_Table.Name), ValidateName(a_Column.Name), MapDataType(a_Column));
+                ExecuteCommand(l_Query);
+            }
+            catch (MDBException e)
+            {
+                throw new MDBException(this, "[DbSQLiteProvider]: column [" + a_Column.Name + "] can't be created. ", e);
+            }
         }
 
         /// <inheritdoc/>
@@ -470,7 +487,7 @@ namespace TelneVia
 
             if (a_DataType.HasValue && a_DataType == EColumnDataType.DateTime)
             { 
-                return "strftime(DATETIME('" + ((DateTime)a_Value).ToString("yyyy-MM-dd HH:mm:ss") + "'))";
+                return "strftime(DATETIME('" + Convert.ToDateTime(a_Value).ToString("yyyy-MM-dd HH:mm:ss") + "'))";
             }
 
 
@@ -485,7 +502,8 @@ namespace TelneVia
         /// <inheritdoc/>
         public override object GetIdentityValue(MDBTable a_Table)
         {
-            throw new NotImplementedException("Funzione 'DbSQLiteProvider.GetIdentityValue' non implementata");
+            // ultimo rowid inserito sulla connessione
+            return ExecuteScalar("select last_insert_rowid()");
         }
 
         /// <inheritdoc/>

@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Linq;
+using LicenseServerStandIn;
+using TelneVia;
+using TelneVia.DBClasses;
+using TelneVia.Security;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    // Jobs 9-13 of 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
+    public class TelneViaJobsTests
+    {
+        // new database from the script, with an administrator in the Administrators group; logged on
+        static MDBApplication NewDb()
+        {
+            string dir = Path.GetDirectoryName(typeof(TelneViaJobsTests).Assembly.Location);
+            while (!File.Exists(Path.Combine(dir, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql"))) dir = Path.GetDirectoryName(dir);
+            var app = new MDBApplication("Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db")) { ApplicationName = "Fluo" };
+            app.DbProvider.ExecuteCommand(File.ReadAllText(Path.Combine(dir, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql")));
+            var admins = app.Security.CreateUserGroup("Administrators");
+            var admin = new EVTAFEN_User(app) { Name = "administrator", Password = "Admin.2024", Enabled = true };
+            admin.Save_ToDB();
+            admins.AttachUser(new MDBUser(app, admin.ID));
+            app.LogonAsync("administrator").GetAwaiter().GetResult();
+            return app;
+        }
+
+        static string[] Col(MDBApplication app, string sql) => app.DbProvider.GetData<string>(sql).ToArray();
+
+        // Job 11: table from an entity and from columns, view, column; class "clienti" imported from XML
+        static MDBClass MakeClass(MDBApplication app)
+        {
+            MDB_DBClassUtils.CreateTable(app, typeof(EVTAFEN_S_LDAP_Hosts), false);
+            new EVTAFEN_S_LDAP_Hosts(app) { Url = "ldap://127.0.0.1", UseSSL = true }.Save_ToDB(1);
+            app.DbProvider.ExecuteCommand("create table comuni (id integer primary key, nome varchar(50)); insert into comuni values (1, 'Trento')");
+            var cols = new EVTAFENColumns(app);
+            cols.Add(new MDBColumn("id", EColumnDataType.Int, 0, true, true, false, false));
+            cols.Add(new MDBColumn("nome", EColumnDataType.Char, 50, false, false, false, false));
+            cols.Add(new MDBColumn("id_comune", EColumnDataType.Int, 0, false, false, true, false));
+            EVTAFENTable.CreateTable(app, "clienti", cols, false).CreateColumn(new MDBColumn("email", EColumnDataType.Char, 150, false, false, true, false));
+            EVTAFENTable.CreateView(app, "v_clienti", "select c.nome, m.nome as comune from clienti c join comuni m on m.id = c.id_comune");
+            string xml = Path.GetTempFileName();
+            File.WriteAllText(xml, "<I><Service CODE='AN' DESC='A'><Classes><Class CodificaElemento='AN001' NomeTabella='clienti' Descrizione='Clienti' NomeCampoID='id' Tipo='DAT'>"
+                + "<Group Nome='Dati' Visibile='true'><Column NomeCampo='id' TipoCampo='INT' /><Column NomeCampo='nome' TipoCampo='CHAR' IsRequired='true' />"
+                + "<Column NomeCampo='id_comune' TipoCampo='INT' TipoVisualizzazioneCampo='COMBOBOX' OrigineValori='select id as CODICE, nome as DESCRIZIONE from comuni' />"
+                + "<Column NomeCampo='email' TipoCampo='CHAR' /></Group></Class>"
+                + "<Class CodificaElemento='AN002' NomeTabella='comuni' Descrizione='Comuni' NomeCampoID='id' Tipo='DAT'><Group Nome='Dati'><Column NomeCampo='id' /><Column NomeCampo='nome' /></Group></Class>"
+                + "<Class CodificaElemento='AN009' NomeTabella='clienti' Descrizione='Doppia' NomeCampoID='id' Tipo='DAT' /></Classes></Service></I>");
+            var refused = MDBClassUtils.ImportClassesXml(app, xml);
+            Assert.Equal(new[] { "AN009" }, refused.Keys.ToArray());
+            app.DbProvider.ExecuteCommand("insert into \"$$S_ColumnSecurity\" select g.ID, c.ID, 1, 1 from \"$$S_Groups\" g, \"$$S_Columns\" c;"
+                + "insert or ignore into \"$$S_RowSecurity\" select g.ID, t.ID, '', 1, 1 from \"$$S_Groups\" g, \"$$S_Tables\" t");
+            app.RemoveTable(app.GetTable("clienti"));   // cached with the columns it was created from: read it again
+            app.RefreshAllClasses();
+            return app.GetClass("AN001");
+        }
+
+        [Fact]
+        public void Job9_EntityRecords_SaveLoadDelete_WithHistory()
+        {
+            using (var app = NewDb())
+            {
+                var a = new EVTAFEN_User(app) { Name = "mario", Enabled = true };
+                var b = new EVTAFEN_User(app) { Name = "lucia", Enabled = true };
+                a.Save_ToDB(); b.Save_ToDB();
+                var loaded = new EVTAFEN_User(app);
+                loaded.Load_FromDB(a.ID);
+                loaded.LastName = "Bianchi";
+                Assert.Equal(1, loaded.Save_ToDB());
+                b.Delete_FromDB();
+                var list = new MDB_DBClassList<EVTAFEN_User>(app);
+                list.Load_FromDB(app.Vn("Name") + " <> 'administrator'");
+                Assert.Equal("mario Bianchi", string.Join(";", list.Select(u => u.Name + " " + u.LastName)));
+                Assert.Throws<MDBEndUserException>(() => new EVTAFEN_User(app) { Name = new string('x', 51) }.Save_ToDB());
+                Assert.Equal(new[] { "CREATED", "CREATED", "MODIFIED", "DELETED" }, Col(app, "select Action from \"$$HistoryOfValues\" order by ID"));
+                Assert.Equal("Bianchi", Col(app, "select newvalue from \"$$HistoryOfValuesDetail\" where fieldname = 'LastName'").Single());
+            }
+        }
+
+        [Fact]
+        public void Job11_Schema_TablesViewColumn_AndClassImport()
+        {
+            using (var app = NewDb())
+            {
+                MDBClass cls = MakeClass(app);
+                Assert.Equal("ldap://127.0.0.1", app.DbProvider.ExecuteScalar("select Url from \"$$S_LDAP_Hosts\" where ID = 1 and UseSSL = 1"));
+                Assert.Equal("id,nome,id_comune,email", string.Join(",", app.DbProvider.GetDBTableColumns("clienti", null).Select(c => c.ColumnName)));
+                Assert.True(app.DbProvider.CheckIfObjectIsView("v_clienti", null));
+                Assert.Equal("clienti", cls.TableName);
+                Assert.Equal(4, cls.GetColumns().Count);
+            }
+        }
+
+        [Fact]
+        public void Job10_ClassRows_FillFilterUpdateDelete_LookupAndLink()
+        {
+            using (var app = NewDb())
+            {
+                MDBClass cls = MakeClass(app);
+                var dp = new MDBClassDataProvider(app, cls);
+                foreach (string n in new[] { "Rossi", "Verdi" })
+                {
+                    MDBDataRow r = dp.NewRow();
+                    r["nome"] = n; r["id_comune"] = 1;
+                    r.Update();
+                }
+                MDBDataRow bad = dp.NewRow();
+                var ex = Assert.Throws<EVTAFENException>(() => bad.Update());
+                Assert.Contains("required field [nome]", ex.Message);
+                dp = new MDBClassDataProvider(app, cls, app.Vn("nome") + " = 'Verdi'", null);
+                dp.Load();
+                MDBDataRow verdi = dp.Rows[0];
+                verdi["email"] = "v@example.org";
+                Assert.True(verdi.Update());
+                Assert.Equal("Trento", app.DbProvider.GetTableData(new MDBClassDataProvider(app, cls).GetLookupDecodedQuery("nome,id_comune")).Rows[1]["id_comune_LOOKUP"]);
+                var from = new EVTAFENColumns(); from.Add(cls.GetColumns()["id_comune"]);
+                var to = new EVTAFENColumns(); to.Add(app.GetClass("AN002").GetColumns()["id"]);
+                MDBLink link = MDBLink.CreateLink("cl_co", cls.Table, from, app.GetTable("comuni"), to, app);
+                Assert.Equal(1, verdi.GetLinkedRecordsDataTable(link).Rows.Count);
+                verdi.Delete();
+                EVTAFENTable t = app.GetTable("clienti");
+                t.Fill();
+                Assert.Equal("Rossi", t.DataSource.Rows.Cast<System.Data.DataRow>().Single()["nome"]);
+            }
+        }
+
+        [Fact]
+        public void Job12_Config_MergesSources_AndFallsBackToCachedLcConfig()
+        {
+            using (new RefusingLicenseServer("http://127.0.0.1:8771/LC/"))
+            using (var app = NewDb())
+            {
+                Environment.SetEnvironmentVariable("LICENSECHECKER_URL", "http://127.0.0.1:8771/LC/");
+                new EVTAFENConfig(app) { nome = "LC_LicenseID", valore = "42" }.Save_ToDB();
+                new EVTAFENConfig(app) { nome = "ClientName", valore = "ACME" }.Save_ToDB();
+                new TelneVia.DBClasses.lc.LC_Config(app) { id_application = 2, nome = "InitialPage", valore = "cached.aspx", data_ins = DateTime.Now }.Save_ToDB();
+                new TelneVia.DBClasses.lc.LC_Config(app) { id_application = 2, nome = "Extra", valore = "lc", data_ins = DateTime.Now }.Save_ToDB();
+                app.RefreshProvider();
+                Environment.SetEnvironmentVariable("LICENSECHECKER_URL", null);
+                Assert.Equal("FLUO", app.GetConfigValue("ApplicationTitle"));      // default of the application
+                Assert.Equal("cached.aspx", app.GetConfigValue("InitialPage"));    // cached licence value replaces the default
+                Assert.Equal("lc", app.GetConfigValue("Extra"));
+                Assert.Equal("ACME", app.GetConfigValue("ClientName"));            // $$CONFIG
+                Assert.StartsWith("Error", app.GetConfigProvider().OriginStatus[MDBConfigOrigin.LicenseChecker]);
+                Assert.Equal(2, Col(app, "select nome from lc_config").Length);    // refusal keeps the cache
+            }
+        }
+
+        [Fact]
+        public void Job13_Logon_LockOut_PasswordRules_Permissions_ApiPaths()
+        {
+            using (var app = NewDb())
+            {
+                MDBClass cls = MakeClass(app);
+                app.DbProvider.ExecuteCommand("insert into \"$$applications_sections\" values (1, 2, 'security');"
+                    + "insert into \"$$CONFIG\" (nome, valore, id_application_section) values ('PasswordErrorControl', '3', 1), ('PasswordStrength', '1111', 1);"
+                    + "insert into \"$$S_Api_Paths\" (id, path, action) values (1, 'api/clienti/{id}', 'GET'); insert into \"$$S_Api_Authority\" (id_path, GroupID) values (1, 1)");
+                new EVTAFEN_User(app) { Name = "mario", Password = "Pwd.Mario1", Enabled = true }.Save_ToDB();
+                app.RefreshProvider();
+                MDBUser admin = app.CurrentUser;
+                Assert.True(admin.IsAdministrator);
+                Assert.Equal(ESecurityState.Allowed, admin.ClassPermissions(cls).Edit);
+                Assert.True(admin.CheckApiPath("api/clienti/{id}", "GET"));
+                Assert.False(admin.CheckApiPath("api/clienti/{id}", "DELETE"));
+                Assert.True(new MDBPasswordUtility(app).CheckPassword("Abc123!x").IsValid);
+                Assert.Equal(3, new MDBPasswordUtility(app).CheckPassword("administrator1").ResultStrings.Count);
+                Assert.False(admin.CheckPasswordComplexity("short"));
+
+                Func<string, EnumLoginResponse> logon = p => new MDBUser(app, "mario").LogonAsync("mario", p).GetAwaiter().GetResult().loginResponse;
+                Assert.Equal(EnumLoginResponse.SUCCESS, logon("Pwd.Mario1"));
+                Assert.Equal(EnumLoginResponse.INVALID_CREDENTIAL, logon("wrong"));
+                Assert.Equal(EnumLoginResponse.INVALID_CREDENTIAL, logon("wrong"));
+                Assert.Throws<MDBEndUserException>(() => { logon("wrong"); });       // third try locks, then the notice mail cannot go
+                Assert.Equal(EnumLoginResponse.USER_BLOCKED, logon("Pwd.Mario1"));
+                Assert.Equal("1", Col(app, "select cast(is_locked as text) from \"$$S_Users\" where Name = 'mario'").Single());
+            }
+        }
+    }
+}
