@@ -308,3 +308,99 @@ create table "cerd_gestione_accessi" (
 
 -- carceri: impostazioni generali (nome/valore)
 create table "IM_ImpostazioniGenerali" ("id_impostazione" integer primary key autoincrement, "nome" varchar(100), "valore" varchar(400), "tipo" varchar(100));
+
+-- metadati dell'interfaccia: menù, opzioni, layout delle classi, allarmi (scadenze) delle classi
+create table "menu" (
+  "id" integer primary key autoincrement, "id_application" int not null, "section" varchar(50), "function_name" varchar(100),
+  "text" varchar(255), "link" varchar(255), "image" varchar(255), "enabled" boolean not null default 1, "id_parent" int not null default 0,
+  "user_authorization" varchar(255), "position" int, "target" varchar(50), "type" int, "device_type" int, "options" int,
+  "color" varchar(20), "size" varchar(20), "note" text, "header" boolean not null default 0
+);
+
+create table "$$Options" ("ID" integer primary key autoincrement, "OptName" varchar(100), "OptValue" text, "OptUser" varchar(50), "OptClass" varchar(5));
+
+create table "$$ClassLayouts" (
+  "ID" integer primary key autoincrement, "ClassCode" varchar(5), "UserID" int, "GroupID" int, "Tipo" varchar(50), "Layout" text, "Def" int
+);
+
+create table "$$Alarms" (
+  "ID" integer primary key autoincrement, "ClassCode" varchar(5), "Name" varchar(100), "FieldName" varchar(64), "Filter" text,
+  "Anticipation" int, "Interval" int, "IntervalType" varchar(10), "Note" text
+);
+
+-- modelli di e-mail (MDBEmailTemplate, MDBEmailBodyTemplate)
+create table "MDB_EMAIL_TEMPLATES" (
+  "ID" integer primary key autoincrement, "NOME" varchar(255), "CLASSCODE" varchar(5), "MITTENTE" varchar(255),
+  "OGGETTO" varchar(255), "HEADER" text, "FOOTER" text, "OPERATORE" varchar(50), "DATAORA" datetime
+);
+
+create table "MDB_EMAIL_BODY_TEMPLATES" (
+  "ID" integer primary key autoincrement, "ID_MODEL" int, "NOME" varchar(255), "CLASSCODE" varchar(5), "MITTENTE" varchar(255),
+  "OGGETTO" varchar(255), "TITOLO" varchar(255), "BODY" text, "OPERATORE" varchar(50), "DATAORA" datetime
+);
+
+-- licence server (LC_Utils): clienti, prodotti, licenze, release e moduli
+create table "LC_Customer" (
+  "CustomerID" integer primary key autoincrement, "Username" varchar(50), "Password" varchar(50), "ID_Cliente" varchar(50), "IdCADPak" int,
+  "COMMENTI" text, "DataUltimoContatto" datetime, "CodRivenditore" varchar(50), "Rivenditore" int, "ConteggioLicenze" int,
+  "ConteggioLicRiv" int, "NDoc" int, "NumNote" int, "StatoCliente" int
+);
+
+create table "LC_Product" (
+  "ProductID" integer primary key autoincrement, "ProductName" varchar(255), "PublicName" varchar(255), "Version" varchar(50),
+  "ProductType" int, "ProductVersionType" int not null default 1, "FileName" varchar(255)
+);
+
+create table "LC_License" ("LicenseID" integer primary key autoincrement, "CustomerID" int not null, "ProductID" int not null, "LicenseTypeID" int);
+
+create table "LC_ReleaseTypes" ("ReleaseTypeID" integer primary key autoincrement, "Description" varchar(255));
+
+create table "LC_Release" (
+  "ReleaseID" integer primary key autoincrement, "ProductID" int not null, "Release" varchar(50), "Description" varchar(255),
+  "ReleaseDate" datetime, "ReleaseTypeID" int
+);
+
+create table "LC_License_Releases" ("id" integer primary key autoincrement, "LicenseID" int not null, "ReleaseID" int not null, "DataInizio" datetime, "DataFine" datetime);
+
+create table "LC_Modules" ("ModuleID" integer primary key autoincrement, "ModuleName" varchar(100));
+
+create table "LC_Product_Modules" ("ProductModulesID" integer primary key autoincrement, "LC_Product_ProductID" int not null, "LC_Modules_ModuleID" int not null);
+
+-- mail automatiche (MDB_ma_utils)
+create table "$$ma_regole" (
+  "id" integer primary key autoincrement, "nome_regola" varchar(100), "id_modello" int not null default 0,
+  "id_tipo_destinatario" int not null default 0, "nometabella" varchar(50), "nomecampo" varchar(64), "vecchio_valore" varchar(255),
+  "nuovo_valore" varchar(255), "espressione" text, "mail" varchar(250), "utente_creazione" varchar(50)
+);
+
+create table "$$ma_destinatari" ("id" integer primary key autoincrement, "id_regola" int not null, "user_id" int, "group_id" int);
+
+create table "$$ma_modelli" (
+  "id" integer primary key autoincrement, "descrizione" varchar(50), "nometabella" varchar(50),
+  "template_predefinito" boolean not null default 0, "testo" text, "mittente" varchar(250), "soggetto" varchar(250), "alias_mittente" varchar(250)
+);
+
+create table "$$ma_log" (
+  "id" integer primary key autoincrement, "nometabella" varchar(50), "nomecampo" varchar(64), "vecchio_valore" varchar(255),
+  "nuovo_valore" varchar(255), "destinatario" varchar(250), "testo" text, "data" datetime, "errore" boolean not null default 0, "note" text
+);
+
+-- importazioni da file csv (MDBDTSUtils.DTSImportAsync)
+create table "dts_import" (
+  "id" integer primary key autoincrement, "filepath" text, "tabella_destinazione" varchar(100), "colonna_lat" varchar(64),
+  "colonna_lng" varchar(64), "colonna_geometry" varchar(64), "id_tipologia_import" int not null default 2,
+  "destinatari_email_errori" text, "riga_intestazione" text, "valori_null" varchar(50), "interrompi_al_primo_errore" boolean not null default 0
+);
+
+create table "dts_import_log" (
+  "id" integer primary key autoincrement, "id_dts_import" int, "data_ora" datetime, "errori" text, "durata" int, "record_importati" int
+);
+
+-- import delle scansioni (Import_Scansioni): allegati da scansionare e registro
+create table "LG_Allegati" (
+  "id_allegato" integer primary key autoincrement, "id_documento" int, "id_struttura" int, "id_riservatezza" int, "id_tipo_allegato" int,
+  "id_raccoglitore" int, "codice" varchar(50), "numero_pagine" int, "scansionata" boolean, "numero_scansioni" int,
+  "data_ultimo_caricamento" datetime, "valido" boolean, "data_creazione" datetime, "n_documenti" int, "n_note" int
+);
+
+create table "log_import_scansioni" ("id" integer primary key autoincrement, "data_ora" datetime, "messaggio" text);

@@ -361,8 +361,11 @@ namespace TelneVia
         public MDBFilters Filters { get { return m_Filters ?? (m_Filters = new MDBFilters(this)); } }
         public MDBConstants Constants { get { return m_Constants ?? (m_Constants = new MDBConstants(this)); } }
         public MDBNoteCatalog NoteCatalog { get { return m_NoteCatalog ?? (m_NoteCatalog = new MDBNoteCatalog(this)); } }
-        public MDBReports Reports { get { return m_Reports ?? (m_Reports = new MDBReports(this)); } }
-        public MDBReportVersions ReportVersions { get { return m_ReportVersions ?? (m_ReportVersions = new MDBReportVersions(this)); } }
+        // ordinamento degli oggetti scelto dall'interfaccia (es. elenco classi)
+        public EObjectSort Sorting { get; set; }
+        // una collezione svuotata (Clear) viene riletta dal database al primo accesso
+        public MDBReports Reports { get { return m_Reports != null && m_Reports.Count > 0 ? m_Reports : (m_Reports = new MDBReports(this)); } }
+        public MDBReportVersions ReportVersions { get { return m_ReportVersions != null && m_ReportVersions.Count > 0 ? m_ReportVersions : (m_ReportVersions = new MDBReportVersions(this)); } }
 
         /// <summary>Rilegge i servizi</summary>
         public IEnumerable<MDBService> RefreshServices()

@@ -243,7 +243,45 @@ namespace TelneVia
 			}
 		}
 
-		private void SaveHistory(MDB_Reports a_Report, string a_sVersionName)
+		/// <summary>
+		/// Scrive nello storico lo stato salvato del report, con l'operazione indicata (UPDATE, DELETE, RESTORE...).
+		/// </summary>
+		public void SaveToHistory(string a_sVersionName, string a_sLCUser, string a_sOperation)
+		{
+			MDB_Reports l_obj = new MDB_Reports(m_Application);
+			l_obj.Load_FromDB(ID);
+			LC_user = a_sLCUser;
+			SaveHistory(l_obj, a_sVersionName, a_sOperation);
+		}
+
+		/// <summary>
+		/// Riporta il report alla versione indicata dello storico; se richiesto salva prima nello storico lo stato attuale.
+		/// </summary>
+		public void RestoreVersion(MDBReportVersion a_Version, bool a_bSaveHistory, string a_sVersionName, string a_sLCUser)
+		{
+			if (a_bSaveHistory)
+				SaveToHistory(a_sVersionName, a_sLCUser, "UPDATE");
+			Report = a_Version.Report;
+			Name = a_Version.Name;
+			Description = a_Version.Description;
+			Simple = a_Version.Simple;
+			IsOnQuery = a_Version.IsOnQuery;
+			Class = a_Version.Class;
+			Table = a_Version.Table;
+			m_sColumns = a_Version.ColumnsString;
+			m_Columns = null;
+			m_dcLink = null;
+			Layout = a_Version.Layout;
+			PrintOrientation = a_Version.PrintOrientation;
+			Enabled = a_Version.Enabled;
+			Standard = a_Version.Standard;
+			Codice = a_Version.Codice;
+			Note = a_Version.Note;
+			LC_user = a_sLCUser;
+			Update(false, null);
+		}
+
+		private void SaveHistory(MDB_Reports a_Report, string a_sVersionName, string a_sOperation = null)
 		{
 			new MDB_ReportVersions(m_Application)
 			{
@@ -252,7 +290,7 @@ namespace TelneVia
 				LinkName = a_Report.LinkName, LinkColumns = a_Report.LinkColumns, Report = a_Report.Report, Filter = a_Report.Filter,
 				TableName = a_Report.TableName, Simple = a_Report.Simple, Enabled = a_Report.Enabled, Standard = a_Report.Standard,
 				is_on_query = a_Report.is_on_query, Codice = a_Report.Codice, note = a_Report.note, VersionName = a_sVersionName,
-				Tipo_operazione = m_bCreated ? "INSERT" : "UPDATE", utente_LC = LC_user,
+				Tipo_operazione = a_sOperation ?? (m_bCreated ? "INSERT" : "UPDATE"), utente_LC = LC_user,
 				utente_PC = Environment.UserName, nome_PC = Environment.MachineName, DataOra = DateTime.Now
 			}.Save_ToDB();
 		}

@@ -48,6 +48,9 @@ namespace TelneVia
 		{
 			m_evtafenTable.Fill(new DbProviderModels.GetData_Par 
 			{Filter = m_sFilter, Sort = m_sOrdering, Fields = m_sColumnsToSelect.Split(',')});
+			// Fill sostituisce la DataTable della tabella: righe lette da quella nuova
+			m_Table = m_evtafenTable.CoreTable;
+			m_Rows = new EVTAFENTableRows(m_Application, this, m_Table);
 			m_Rows.Load();
 		}
 		

@@ -222,7 +222,7 @@ namespace TelneVia
 			{
 				Row = a_Application.DbProvider.GetTableData( select ).Rows[0];
 
-				m_ID = ( int ) Row["ID"];
+				m_ID = System.Convert.ToInt32( Row["ID"] ); // SQLite: Int64
 				m_ID_Model = ( int ) Row["ID_MODEL"];
 				m_nome = Row["NOME"].ToString();
 				m_classCode = Row["CLASSCODE"].ToString();
@@ -272,7 +272,7 @@ namespace TelneVia
 				string sSelect = String.Format( "select max({0}) from {1}",
 					a_Application.DbProvider.ValidateName( "ID" ),
 					a_Application.DbProvider.ValidateName( "MDB_EMAIL_BODY_TEMPLATES" ) );
-				newEmail.m_ID = ( int ) a_Application.DbProvider.ExecuteScalar( sSelect );
+				newEmail.m_ID = System.Convert.ToInt32( a_Application.DbProvider.ExecuteScalar( sSelect ) );
 				newEmail.m_ID_Model = a_id_model;
 				newEmail.m_nome = a_sNome;
 				newEmail.m_classCode = a_classCode;
@@ -567,7 +567,7 @@ namespace TelneVia
 			{
 				Row = a_Application.DbProvider.GetTableData( select ).Rows[0];
 
-				m_ID = ( int ) Row["ID"];
+				m_ID = System.Convert.ToInt32( Row["ID"] ); // SQLite: Int64
 				m_nome = Row["NOME"].ToString();
 				m_classCode = Row["CLASSCODE"].ToString();
 				m_mittente = Row["MITTENTE"].ToString();
@@ -615,7 +615,7 @@ namespace TelneVia
 				string sSelect = String.Format( "select max({0}) from {1}",
 					a_Application.DbProvider.ValidateName( "ID" ),
 					a_Application.DbProvider.ValidateName( "MDB_EMAIL_TEMPLATES" ) );
-				newEmail.m_ID = ( int ) a_Application.DbProvider.ExecuteScalar( sSelect );
+				newEmail.m_ID = System.Convert.ToInt32( a_Application.DbProvider.ExecuteScalar( sSelect ) );
 				newEmail.m_nome = a_sNome;
 				newEmail.m_classCode = a_classCode;
 				newEmail.m_mittente = a_mittente;

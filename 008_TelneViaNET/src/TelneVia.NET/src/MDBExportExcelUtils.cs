@@ -657,7 +657,7 @@ namespace TelneVia
         /// </summary>
         private static string ReplaceHexadecimalSymbols(string txt)
         {
-            string t = "[^\x09\x0A\x0D]";
+            string t = "[^\x09\x0A\x0D\x20-\uFFFD]"; // caratteri ammessi in XML
             return System.Text.RegularExpressions.Regex.Replace(txt, t, "", System.Text.RegularExpressions.RegexOptions.Compiled);
         }
         

@@ -142,7 +142,7 @@ namespace TelneVia
         /// <inheritdoc/>
         public override string GetSkipTakeClause(int p_skip, int p_take)
         {
-            throw new NotImplementedException("Funzione 'DbSQLiteProvider.GetSkipTakeClause' non implementata");
+            return string.Format("limit {0} offset {1}", p_take, p_skip);
         }
 
         /// <inheritdoc/>
@@ -154,7 +154,8 @@ namespace TelneVia
         /// <inheritdoc/>
         public override string GetGeomToWKT(string p_geomColumn, string p_alias = null)
         {
-            throw new NotImplementedException("Funzione 'DbSQLiteProvider.GetGeomToWKT' non implementata");
+            // SQLite (senza SpatiaLite): la geometria e' salvata come testo WKT
+            return ValidateName(p_geomColumn) + (string.IsNullOrEmpty(p_alias) ? "" : " as " + ValidateName(p_alias));
         }
 
         /// <inheritdoc/>
@@ -281,6 +282,8 @@ namespace TelneVia
                 l_Query += string.Format(" where {0}", p_par.Filter);
             if (!string.IsNullOrEmpty(p_par.Sort))
                 l_Query += string.Format(" order by {0}", p_par.Sort);
+            if (p_par.Take > 0)
+                l_Query += " " + GetSkipTakeClause(p_par.Skip, p_par.Take);
             return l_Query;
         }
 
@@ -323,7 +326,7 @@ namespace TelneVia
 
             foreach (var l_data in l_dataList)
             {
-                Regex regex = new Regex(@"\s\((.*?)\)");
+                Regex regex = new Regex(@"\s*\((.*?)\)"); // "varchar(10)" come "varchar (10)"
                 string type = regex.Replace(l_data.type, String.Empty);
                 var match = regex.Match(l_data.type);
                 string size = null;
@@ -336,8 +339,8 @@ namespace TelneVia
                     ColumnName = l_data.name,
                     ColumnDefault = l_data.dflt_value,
                     DataType = type,
-                    IsNullable = l_data.notnull,
-                    IsIdentity = autoIncremet != null,
+                    IsNullable = !l_data.notnull,
+                    IsIdentity = autoIncremet != null && l_data.pk, // solo la chiave "integer primary key autoincrement"
                     Size = MDBUtilities.ToInt(size)
                 };
                 l_ret.Add(l_Ret);
@@ -383,15 +386,19 @@ namespace TelneVia
         }
 
         /// <inheritdoc/>
-        public override Task<string> GetTableSridAsync(string p_Nome_Tabella, string p_Schema = null)
+        public override async Task<string> GetTableSridAsync(string p_Nome_Tabella, string p_Schema = null)
         {
-            throw new NotImplementedException();
+            // SRID dai metadati SpatiaLite (geometry_columns) se presenti, altrimenti nessuno (vale quello dell'applicazione)
+            if (!await TableExistAsync("geometry_columns", false))
+                return null;
+            return MDBUtilities.ToString(await ExecuteScalarAsync($"select srid from geometry_columns where lower(f_table_name) = lower({ValidateValue(p_Nome_Tabella)})"));
         }
 
         /// <inheritdoc/>
         public override string GetSkipTakeInfinite()
         {
-            throw new NotImplementedException("Funzione 'DbAccessProvider.GetSkipTakeInfinite' non implementata");
+            // in SQLite "offset" richiede "limit": -1 = nessun limite
+            return "limit -1";
         }
 
         internal override async Task<bool> CheckIfObjectIsViewAsync(string p_Nome_Tabella, string p_Nome_Schema, bool p_sync)
