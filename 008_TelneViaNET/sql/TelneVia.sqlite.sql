@@ -128,6 +128,29 @@ create table "$$Reports" (
   "Codice" varchar(150), "note" text
 );
 
+-- storico (versioni) dei report
+create table "$$Reports_Storico" (
+  "ID" integer primary key autoincrement, "Id_Report" int not null, "Name" varchar(255), "Description" varchar(255),
+  "ClassCode" varchar(5), "Layout" int, "PrintOrientation" int, "Columns" text, "LinkName" varchar(255), "LinkColumns" text,
+  "Report" text, "DefaultWeb" boolean, "Filter" text, "ParentID" int, "Errore" text, "ID_MODULO" varchar(20),
+  "ERROR_OPEN" boolean, "Tipo_operazione" varchar(50), "utente_LC" varchar(50), "utente_PC" varchar(50), "nome_PC" varchar(50),
+  "DataOra" datetime, "TableName" varchar(50), "Simple" boolean not null default 0, "VersionName" varchar(255),
+  "Enabled" boolean not null default 1, "Standard" boolean not null default 0, "is_on_query" boolean not null default 0,
+  "Codice" varchar(150), "note" text
+);
+
+-- query dei report su query (master e dettagli)
+create table "$$reports_queries" (
+  "id" integer primary key autoincrement, "id_report" int not null, "id_linked_query" int, "name" varchar(255),
+  "from_field" varchar(255), "to_field" varchar(255), "query" text
+);
+
+-- parametri dei report (id_report nullo: parametro globale)
+create table "$$reports_parameters" (
+  "id" integer primary key autoincrement, "id_report" int, "name" varchar(255), "description" varchar(255),
+  "datatype" varchar(50), "defaultvalue" text
+);
+
 -- regole (trigger) lette a ogni inserimento/modifica/cancellazione di un record di classe
 create table "trigger_regole" (
   "id" integer primary key autoincrement, "id_tipo_regola" int not null, "nome" varchar(250), "descrizione" text,
@@ -404,3 +427,24 @@ create table "LG_Allegati" (
 );
 
 create table "log_import_scansioni" ("id" integer primary key autoincrement, "data_ora" datetime, "messaggio" text);
+
+-- sincronizzazione tra database (dbsync): sorgenti dati, transazioni con le loro operazioni, sessioni e registro
+create table "dbsync_datasource" (
+  "id" integer primary key autoincrement, "nome" varchar(50), "connectionstring" varchar(250), "linked_server" varchar(250),
+  "id_datasource_type" int not null default 1, "connectionstring_direct" varchar(250)
+);
+
+create table "dbsync_transazioni" ("id" integer primary key autoincrement, "nome" varchar(50));
+
+create table "dbsync_operazioni" (
+  "id" integer primary key autoincrement, "id_transazione" int not null, "nome" varchar(50), "ordine" int not null default 0,
+  "id_tipo_operazione" int not null default 1, "id_datasource_a" int not null, "id_datasource_b" int not null,
+  "tabella_a" varchar(250), "tabella_b" varchar(250), "campi" text, "filtro" text
+);
+
+create table "dbsync_sessioni" ("id" integer primary key autoincrement, "utente" varchar(50), "inizio" datetime, "fine" datetime, "id_stato" int not null default 1);
+
+create table "dbsync_log" (
+  "id" integer primary key autoincrement, "id_sessione" int, "data" datetime, "id_operazione" int not null default 0,
+  "id_stato" int not null default 0, "testo" text, "numero_record" int
+);

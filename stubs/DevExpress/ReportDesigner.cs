@@ -92,6 +92,7 @@ namespace DevExpress.XtraReports.UserDesigner
         private readonly TextBox m_preview = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Font = new Font(FontFamily.GenericMonospace, 9), Name = "preview" };
         private readonly Button m_save = new Button { Text = "Salva", Name = "btnSave", Width = 110 };
         private readonly Button m_saveAs = new Button { Text = "Salva con nome", Name = "btnSaveAs", Width = 110 };
+        private readonly Button m_close = new Button { Text = "Chiudi", Name = "btnClose", Width = 110 };
 
         public XRDesignForm()
         {
@@ -100,7 +101,8 @@ namespace DevExpress.XtraReports.UserDesigner
             StartPosition = FormStartPosition.CenterScreen;
             ActiveDesignPanel = new XRDesignPanel { Dock = DockStyle.Fill };
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 34 };
-            buttons.Controls.AddRange(new Control[] { m_save, m_saveAs });
+            buttons.Controls.AddRange(new Control[] { m_save, m_saveAs, m_close });
+            m_close.Click += (s, e) => Close();
             ActiveDesignPanel.Controls.Add(m_preview);
             ActiveDesignPanel.Controls.Add(m_tree);
             Controls.Add(ActiveDesignPanel);
@@ -179,6 +181,9 @@ namespace DevExpress.XtraReports.UI
             Text = "Anteprima - " + report.Name;
             Size = new Size(900, 600);
             StartPosition = FormStartPosition.CenterScreen;
+            var close = new Button { Text = "Chiudi", Name = "btnClose", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+            Controls.Add(close);
+            CancelButton = close;
             Controls.Add(new TextBox
             {
                 Name = "preview", Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false,

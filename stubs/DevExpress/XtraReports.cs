@@ -255,7 +255,8 @@ namespace DevExpress.XtraReports.UI
             root.SetAttributeValue("PaperKind", PaperKind);
             root.SetAttributeValue("ReportUnit", ReportUnit);
             root.SetAttributeValue("Margins", string.Join(",", Margins.Left, Margins.Right, Margins.Top, Margins.Bottom));
-            new XDocument(root).Save(stream);
+            using (var writer = System.Xml.XmlWriter.Create(stream, new System.Xml.XmlWriterSettings { Encoding = new System.Text.UTF8Encoding(false), Indent = true, CloseOutput = false }))
+                new XDocument(root).Save(writer);
         }
 
         public void SaveLayoutToXml(string fileName)

@@ -857,7 +857,7 @@ namespace MelviNix
                 }
                 else
                 {
-                    EVTAFENCollection<EVTAFENColumn> EVTAFENColumn = a_reportVersion.Columns;
+                    MDBCollection<MDBColumn> EVTAFENColumn = a_reportVersion.Columns;
                     Dictionary<EVTAFENLink, List<EVTAFENColumn>> dictionaryLink = a_reportVersion.dcLink;
                     if (a_reportVersion.Simple)
                     {

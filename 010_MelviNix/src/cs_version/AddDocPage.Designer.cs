@@ -1,6 +1,5 @@
 namespace MelviNix
 {
-    [System.Runtime.InteropServices.ComVisible(false)]
     partial class AddDocPage
     {
         private System.ComponentModel.IContainer components = null;

@@ -9,6 +9,8 @@ namespace MelviNix.Test.NET
 {
   static class Program
   {
+    static readonly Utils Utils = new Utils(new LicenseCheckerCommon.Common());
+
     private struct edDatabase
     {
       public string description;

@@ -7,7 +7,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using MessageBox = System.Windows.MessageBox;
+using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace MelviNix
 {

@@ -235,7 +235,7 @@ public class MDBReportManagement : SOLVIRIOReportManagement
   public void CreateReport(GetReportApiModel reportModel)
   {
     _Context.Initialize(_App);
-    _Report = new Report(_App, _Context, _Localizer, _lcUtils);
+    _Report = new Report(_App, _Context, _Localizer, _lcUtils, null);
     _Report.RunReport(reportModel);
   }
 

@@ -161,7 +161,8 @@ namespace TelneVia
         /// <inheritdoc/>
         public override string GeomFromWKT(string p_wkt, string p_srid = null)
         {
-            throw new NotImplementedException("Funzione 'DbSQLiteProvider.GeomFromWKT' non implementata");
+            // SQLite (senza SpatiaLite): la geometria si salva come testo WKT, il letterale resta com'e'
+            return p_wkt;
         }
 
         /// <inheritdoc/>

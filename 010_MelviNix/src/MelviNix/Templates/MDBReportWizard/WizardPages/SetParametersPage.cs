@@ -17,7 +17,6 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Menu;
 using DevExpress.Utils.Menu;
-using DevExpress.XtraEditors.DXErrorProvider;
 
 using System.Xml.Linq;
 
@@ -403,6 +402,14 @@ namespace MelviNix {
 
                 dt.Rows.Add(dr);
             }
+        }
+
+        private void RiName_Validating(object sender, CancelEventArgs e) {
+            // il nome del parametro non può essere vuoto né ripetuto
+            string name = ((Control)sender).Text.Trim();
+            DataRow current = m_GridView.GetDataRow(m_GridView.FocusedRowHandle);
+            e.Cancel = name.Length == 0 || (m_Grid.DataSource as DataTable).Rows.Cast<DataRow>()
+                .Any(r => r != current && string.Equals(r["name"].ToString(), name, StringComparison.OrdinalIgnoreCase));
         }
 
         public void DisableGlobalRowsInNormalEditor(object sender, CancelEventArgs args) {

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Windows.Forms;
+using DevExpress.XtraReports.UI;
+using LicenseCheckerClientNET;
+using LicenseServerStandIn;
+using MelviNix;
+using TelneVia;
+using TelneVia.DbProviderModels.Report;
+using TelneVia.DBClasses.reports.Enum;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    // Jobs 27-31: 010 MelviNix with 009 ConsoleApp and 014 MelviNix.Test, on a SQLite file with a table and one stored report
+    public class MelviNixTests : IDisposable
+    {
+        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "melvinix_" + Guid.NewGuid().ToString("N"));
+        private readonly string m_Conn;
+        private readonly int m_ReportId;
+
+        public MelviNixTests()
+        {
+            Directory.CreateDirectory(m_Dir);
+            m_Conn = "Data Source=" + Path.Combine(m_Dir, "r.db");
+            string root = Path.GetDirectoryName(typeof(MelviNixTests).Assembly.Location);
+            while (!File.Exists(Path.Combine(root, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql"))) root = Path.GetDirectoryName(root);
+            using (var app = new MDBApplication(m_Conn))
+            {
+                app.DbProvider.ExecuteCommand(File.ReadAllText(Path.Combine(root, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql")));
+                app.DbProvider.ExecuteCommand("create table persone (id integer primary key autoincrement, nome varchar(50), eta int);" +
+                    "insert into persone(nome, eta) values ('Anna', 31), ('Bruno', 45);");
+                XRLabel Label(string text, string member, string format, int x)
+                {
+                    var l = new XRLabel { Text = text ?? string.Empty, Bounds = new Rectangle(x, 0, 200, 20) };
+                    if (member != null) l.DataBindings.Add("Text", null, member, format);
+                    return l;
+                }
+                var layout = new XtraReport();
+                layout.Bands.Add(new ReportHeaderBand());
+                layout.Bands.Add(new DetailBand());
+                layout.Bands.GetBandByType(typeof(ReportHeaderBand)).Controls.Add(Label("Elenco persone", null, null, 0));
+                layout.Bands.GetBandByType(typeof(DetailBand)).Controls.Add(Label(null, "_Master.mnome", "", 0));
+                layout.Bands.GetBandByType(typeof(DetailBand)).Controls.Add(Label(null, "_Master.meta", "{0} anni", 200));
+                var ms = new MemoryStream();
+                layout.SaveLayoutToXml(ms);
+                EVTAFENTable table = app.GetTable("persone");
+                var columns = new MDBCollection<MDBColumn>();
+                foreach (MDBColumn c in table.GetColumns()) columns.Add(c);
+                m_ReportId = MDBReport.CreateSimpleReport(app, table, columns, null, "Persone", "Elenco", System.Text.Encoding.UTF8.GetString(ms.ToArray()),
+                    0, 0, null, "test", false, null, true, false, null, null).ID;
+            }
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(m_Dir, true); } catch (IOException) { }
+        }
+
+        // Each new visible window is handed (once) to the handler, from the message loop, while the action runs.
+        private static void Drive(Action start, Action<Form> onForm)
+        {
+            var seen = new HashSet<Form>();
+            var timer = new Timer { Interval = 150 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && seen.Add(f)).ToList())
+                    f.BeginInvoke(new Action(() => onForm(f)));
+            };
+            timer.Start();
+            try { start(); } finally { timer.Stop(); }
+        }
+
+        private static string Capture(Action action)
+        {
+            TextWriter old = Console.Out;
+            var sw = new StringWriter();
+            Console.SetOut(sw);
+            try { action(); } finally { Console.SetOut(old); }
+            return sw.ToString();
+        }
+
+        private static void RunMain(string assembly, string type, params object[] args) =>
+            Assembly.Load(assembly).GetType(type).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+
+        [Fact]
+        public void Job27_ConsoleApp_runs_a_stored_report_and_writes_the_exports()
+        {
+            string stem = Path.Combine(m_Dir, "out");
+            string printed = Capture(() => RunMain("ConsoleApp", "MelviNixConsole.VS110.Program", (object)new[] { m_ReportId.ToString(), m_Conn, stem, "csv", "pdf" }));
+            Assert.Equal("0", printed.Trim());
+            Assert.Equal(new[] { "Elenco persone", "Anna,31 anni", "Bruno,45 anni" }, File.ReadAllLines(stem + ".csv"));
+            Assert.StartsWith("%PDF", File.ReadAllText(stem + ".pdf"));
+            Assert.Contains("Invalid number of arguments", Capture(() => RunMain("ConsoleApp", "MelviNixConsole.VS110.Program", (object)new[] { "1", m_Conn })));
+            Assert.Equal("-2", Capture(() => RunMain("ConsoleApp", "MelviNixConsole.VS110.Program", (object)new[] { m_ReportId.ToString(), m_Conn, stem, "doc" })).Trim());
+        }
+
+        [Fact]
+        public void Job28_Launcher_ends_at_the_refused_licence_login()
+        {
+            string prefix = "http://127.0.0.1:8793/LicenseChecker/";
+            string old = Environment.GetEnvironmentVariable("LICENSECHECKER_URL");
+            Environment.SetEnvironmentVariable("LICENSECHECKER_URL", prefix);
+            try
+            {
+                using (new RefusingLicenseServer(prefix))
+                    RunMain("MelviNix.Test", "MelviNix.Test.NET.Program");
+                var utils = (Utils)Assembly.Load("MelviNix.Test").GetType("MelviNix.Test.NET.Program").GetField("Utils", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                Assert.False(utils.IsLoginOk());
+                Assert.Contains("403", utils.LastError);
+                Assert.Empty(Application.OpenForms.Cast<Form>());
+            }
+            finally { Environment.SetEnvironmentVariable("LICENSECHECKER_URL", old); }
+        }
+
+        [Fact]
+        public void Job29_ManageReports_lists_the_reports_and_previews_one()
+        {
+            var rm = new MDBReportManagement { Language = "I", ConnectionString = m_Conn };
+            int count = -1;
+            string preview = null;
+            Drive(() => rm.ManageReports("", "", "", false), f =>
+            {
+                if (f is ReportsView view)
+                {
+                    Application.DoEvents();
+                    count = view.Count;
+                    var grd = (DataGridView)view.Controls["grdReports"];
+                    grd.CurrentCell = grd.Rows[0].Cells[1];
+                    grd.ContextMenuStrip.Items["miRun"].PerformClick();
+                    view.Close();
+                }
+                else if (f.Controls["preview"] is TextBox tb)
+                {
+                    preview = tb.Text;
+                    f.Close();
+                }
+            });
+            Assert.Equal(1, count);
+            Assert.Contains("Bruno", preview);
+            Assert.Contains("31 anni", preview);
+        }
+
+        [Fact]
+        public void Job30_History_runs_and_restores_a_version_and_exports_the_change_log()
+        {
+            using (var app = new MDBApplication(m_Conn))
+            {
+                MDBReport report = app.Reports.GetItemByID(m_ReportId);
+                report.Update(true, "prima versione");
+                report.Name = "Persone rinominato";
+                report.Update(false, null);
+
+                var loc = new Localizer(new ResourceManager("MelviNix.L10n.msg", typeof(Report).Assembly));
+                var utils = new Utils(new LicenseCheckerCommon.Common());
+                var ctx = new Context();
+                ctx.Initialize(app);
+                var history = new ReportsHistoryView(app, ctx, loc, utils, -1, new Report(app, ctx, loc, utils, null), 10);
+                string preview = null;
+                Drive(() => history.ShowDialog(), f =>
+                {
+                    if (f == history)
+                    {
+                        Application.DoEvents();
+                        var view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(ReportsHistoryView).GetField("grdinfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                        view.FocusedRowHandle = 0;
+                        typeof(ReportsHistoryView).GetMethod("Run", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, null);
+                        typeof(ReportsHistoryView).GetMethod("RestoreVersion", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, null);
+                        f.Close();
+                    }
+                    else if (f.Controls["preview"] is TextBox tb) { preview = tb.Text; f.Close(); }
+                    else if (f.GetType().Name.Contains("MessageBox")) f.DialogResult = DialogResult.Yes;
+                    else if (f is RestoreReportVersion) f.DialogResult = DialogResult.OK;
+                });
+                Assert.Contains("Anna", preview);
+                Assert.True(history.RefreshReportsView);
+                DataTable rows = app.DbProvider.GetTableData("select r.Name, s.Tipo_operazione from \"$$Reports\" r join \"$$Reports_Storico\" s on s.Id_Report = r.ID order by s.ID");
+                Assert.Equal(new[] { "UPDATE", "RESTORE" }, rows.Rows.Cast<DataRow>().Select(r => r[1].ToString()));
+                Assert.Equal("Persone", rows.Rows[0][0]);
+
+                var changeLog = Activator.CreateInstance(typeof(Report).Assembly.GetType("MelviNix.ReportChangeLog"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new object[] { app, loc, m_ReportId, "Persone", m_Dir }, null);
+                Drive(() => changeLog.GetType().GetMethod("ExportAsXml").Invoke(changeLog, null), f => f.Close());
+                string xml = File.ReadAllText(Directory.GetFiles(m_Dir, "*_rp_Persone.xml").Single());
+                Assert.Contains("databaseChangeLog", xml);
+                Assert.Contains("tableName=\"$$Reports\"", xml);
+            }
+        }
+
+        [Fact]
+        public void Job31_Api_runs_a_report_and_exports_it_to_every_format()
+        {
+            var rm = new MDBReportManagement { Language = "I", ConnectionString = m_Conn };
+            rm.CreateReport(new GetReportApiModel { ReportId = m_ReportId });
+            foreach (string ext in new[] { "csv", "docx", "rtf", "xlsx", "pdf" })
+            {
+                string file = Path.Combine(m_Dir, "persone." + ext);
+                Assert.Equal("persone." + ext, rm.ExportReport(new ReportExportApiModel { ReportId = m_ReportId, FilePath = file }));
+                Assert.True(new FileInfo(file).Length > 0);
+            }
+            Assert.Contains("Bruno\\tab 45 anni", File.ReadAllText(Path.Combine(m_Dir, "persone.rtf")));
+            // csv without file path: the header sections are hidden, only the data rows remain
+            byte[] csv = rm.ExportReportGetBytes(new ReportExportApiModel { ReportId = m_ReportId, ExportType = ReportExportFormat.csv });
+            Assert.Equal("Anna,31 anni\r\nBruno,45 anni\r\n".Replace("\r\n", Environment.NewLine), System.Text.Encoding.UTF8.GetString(csv).TrimStart('\uFEFF'));
+        }
+    }
+}
