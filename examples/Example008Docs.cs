@@ -166,6 +166,71 @@ static class Example008Docs
         Console.WriteLine("alarms of AN001: " + string.Join(", ", new MDBAlarms(app, "AN001").Cast<MDBAlarm>().Select(a => a.ID + " " + a.Name + " -" + a.Anticipation + "d")));
         alarms.Delete(alarm.ID);
         Console.WriteLine("alarms left: " + new MDBAlarms(app).Count);
+        Job23More(app, group);
+    }
+
+    // Job 23, continued: grid/group layouts, customs, custom procedures, multiselect, networks, services
+    static void Job23More(MDBApplication app, int group)
+    {
+        MDBClass cls = app.GetClass("AN001");
+        int grid = MDBGridLayout.CreateClassDefaultGridLayout(cls);
+        MDBGridLayout.CreateGridLayout(app, cls, false);
+        Sql(app, "update \"$$GridLayouts\" set ColumnGroupsOrder = '[Dati]', ColumnWidth = '[nome]:120' where Id = " + grid);
+        cls.GridLayouts = null;
+        MDBGridLayout layout = cls.GridLayouts.FindByID(grid);
+        layout.SetSharedUsers(new System.Collections.Generic.List<MDBUser> { app.CurrentUser });
+        Console.WriteLine("grid layouts of AN001: " + string.Join(", ", cls.GridLayouts.Select(g => g.ID + " '" + g.Name + "' user " + g.UserID + (g.Default ? " default" : "")))
+            + "; widths: " + string.Join(",", layout.ColumnsWidth.Select(w => w.MDBColumn.Name + "=" + w.ColumnWidth)) + "; shared with: " + string.Join(", ", layout.GetSharedUsers().Select(u => u.Name))
+            + "; user's default: " + app.CurrentUser.GetGridDefaultLayoutAsync("AN001").GetAwaiter().GetResult()?.Id);
+        var groupLayouts = layout.ColumnsGroupsOrder.First().GroupLayouts;
+        groupLayouts.AddLayout("AN001", "Dati", app.CurrentUser.ID, group, "<div>{nome}</div>", 1);
+        groupLayouts.UpdateLayout(app.CurrentUser.ID, group, "<b>{nome}</b>");
+        Console.WriteLine("group layout: " + app.DbProvider.ExecuteScalar("select Layout from \"$$GroupLayouts\""));
+        try { layout.Delete(); }   // two T-SQL statements with no separator between them
+        catch (Exception ex) { Console.WriteLine("grid layout delete stops: " + ex.Message.Split('\n').Last().Trim()); }
+
+        var custom = new MDBCustom(app, "Mappa", "map.png", "mappa del cliente", 300, 400, CustomType.Class, new EVTAFENClasses { cls });
+        custom.SaveNewCustom();
+        Sql(app, "insert into \"$$CUSTOM_OPTIONS\" (ID_Custom, Name, Description) values (" + custom.ID + ", 'zoom', 'livello di zoom')");
+        Sql(app, "insert into \"$$CUSTOM_OPTIONS_VALUES\" (ID_Custom, ID_Option, ClassCode, Value) values (" + custom.ID + ", 1, 'AN001', '12')");
+        custom.Width = 500;
+        Console.WriteLine("customs of AN001: " + string.Join(", ", new MDBCustoms(app, cls).Select(c => c.ID + " " + c.Name + " " + c.Width + "x" + c.Height + " on " + string.Join(",", c.Classes.Cast<MDBClass>().Select(k => k.Code))))
+            + "; options: " + string.Join(", ", MDBCustomOptions.GetCustomOptions(app, custom.ID, "AN001").Select(o => o.Name + "=" + o.Value)));
+        custom.DeleteCustom();
+        Console.WriteLine("customs left: " + new MDBCustoms(app).Count + ", " + app.DbProvider.ExecuteScalar("select count(*) from \"$$CUSTOM_CLASSES\""));
+
+        Console.WriteLine("custom procedures before: " + app.CustomProcedures.Count);   // loaded first, as CreateProcedure adds to the loaded list
+        MDBCustomProcedure proc = MDBCustomProcedure.CreateProcedure("Stampa.Etichette", "stampa etichette", new System.Collections.ArrayList { "AN001", "AN002" }, null, app);
+        Sql(app, "insert into \"$$S_ActionSecurity\" (GroupID, ActionName, Allowed) values (" + group + ", 'Stampa.Etichette', 1)");
+        proc.Description = "stampa le etichette";
+        Console.WriteLine("custom procedures of AN001: " + string.Join(", ", cls.CustomProcedures.Select(c => c.ProgID + " '" + c.Description + "' allowed " + c.Allowed))
+            + "; in the table: " + new MDBCustomProcedures(app).Count);
+        proc.Delete();
+
+        Sql(app, "create table clienti_comuni (id integer primary key autoincrement, clienti_id int, comuni_id int)");
+        Sql(app, "insert into \"$$MultiSelect\" (Name, FromTable, ToTable, DescriptionFrom, DescriptionTo, TableName) values ('clienti-comuni', 'clienti', 'comuni', 'Clienti', 'Comuni', 'clienti_comuni')");
+        MDBMultiSelect multi = new MDBMultiSelects(app, cls).First();
+        multi.DescriptionTo = "Comuni serviti";
+        Sql(app, multi.InsertFrom("1", new System.Collections.Specialized.OrderedDictionary { { "id", 1 } }));
+        Console.WriteLine("multiselect " + multi.Name + ": " + multi.FromClass.Code + " -> " + multi.ToClass.Code + " '" + new MDBMultiSelects(app).First().DescriptionTo + "'; relations: "
+            + app.DbProvider.ExecuteScalar("select count(*) from clienti_comuni"));
+        try { multi.GetLinkDataSourceTo("1"); }   // ISNULL(a, b) of SQL Server
+        catch (Exception ex) { Console.WriteLine("multiselect data source stops: " + ex.Message.Split('\n').Last().Trim()); }
+
+        Sql(app, "insert into \"$$NM_TYPE\" (ID, DESC) values ('01', 'Acquedotto'), ('02', 'Fognatura'); insert into \"$$NM_SUBTYPE\" (ID, DESC) values ('01', 'Adduzione')");
+        Console.WriteLine("networks before: " + app.NetworkKit.Networks.Count + ", class infos " + app.NetworkKit.NetworkInfos.Count);
+        MDBNetwork net = MDBNetwork.CreateNetwork(app, "Rete idrica", "rete di prova", 0.05, app.NetworkKit.NetworkTypes.GetItemById("01"), ENetworkElevationType.Database, ENetworkLengthType.Geometry);
+        net.CreateClassNetworkInfo(cls, ENetworkType.Pipe).ElevationFromField = "quota";
+        net.Status = true;
+        var kit = new MDBNetworkKit(app);
+        Console.WriteLine("networks: " + string.Join(", ", kit.Networks.Select(n => n.ID + " " + n.Name + " (" + n.NetworkType.Description + ", tol " + n.Tolerance + ", " + n.LendthType + ", checked " + n.Status + ") classes "
+            + string.Join(",", n.NetworkInfos.Select(i => i.Class.Code + " " + i.NetworkType + " from " + i.ElevationFromField)))) + "; subtypes: " + string.Join(", ", kit.NetworkSubTypes.Select(t => t.Description)));
+
+        MDBService.CreateService(app, "RT", "Reti");
+        MDBService.CreateService(app, "SV", "Servizi");
+        Console.WriteLine("services: " + string.Join(", ", app.RefreshServices().Select(v => v.Position + " " + v.Code + " " + v.Description + " (" + v.Classes.Count + " classes)")));
+        try { app.Services["SV"].MovePrevious(); }   // select top 1 of SQL Server
+        catch (Exception ex) { Console.WriteLine("service move stops: " + ex.Message); }
     }
 
     // Job 26: the licence server's own lookups (customer, product by version or release, licence, module) on rows made here

@@ -43,7 +43,9 @@ create table "$$Filter" (
 );
 
 create table "$$MultiSelect" (
-  "ID" integer primary key autoincrement, "NomeTabella" varchar(100), "NomeCampo" varchar(64), "FromKey" varchar(255), "ToKey" varchar(255)
+  "ID" integer primary key autoincrement, "NomeTabella" varchar(100), "NomeCampo" varchar(64), "FromKey" varchar(255), "ToKey" varchar(255),
+  "Name" varchar(255), "FromTable" varchar(100), "ToTable" varchar(100), "DescriptionFrom" varchar(255), "DescriptionTo" varchar(255),
+  "TableName" varchar(100), "Layer" varchar(255)
 );
 
 create table "$$CATEGORIAELEMENTO" ("CODE" varchar(10) primary key, "DESC" varchar(255), "OrderNumber" int);
@@ -349,6 +351,56 @@ create table "$$ClassLayouts" (
 create table "$$Alarms" (
   "ID" integer primary key autoincrement, "ClassCode" varchar(5), "Name" varchar(100), "FieldName" varchar(64), "Filter" text,
   "Anticipation" int, "Interval" int, "IntervalType" varchar(10), "Note" text
+);
+
+-- layout delle griglie (MDBGridLayout, EVTAFENGridLayouts) e loro condivisioni, layout dei gruppi di colonne (MDBGroupLayout)
+create table "$$GridLayouts" (
+  "Id" integer primary key autoincrement, "Name" varchar(250), "UserID" int, "GroupID" int, "CodificaElemento" varchar(255),
+  "ColumnOrder" text, "ColumnInvisible" text, "ColumnSort" text, "ColumnGroup" text, "ColumnSummary" text, "ColumnWidth" text,
+  "Filter" text, "Default" boolean, "LastChange" datetime, "PageSize" int, "ShowSearchPanel" boolean, "ShowGroupPanel" boolean,
+  "ColumnGroupsOrder" text, "ColumnGroupsInvisible" text, "ExpandState" text, "GridName" varchar(250), "state" text,
+  "component" text, "id_filter" int
+);
+
+create table "$$GridLayoutsCondivisi" ("ID" integer primary key autoincrement, "ID_Layout" int not null, "UserID" int not null);
+
+create table "$$GroupLayouts" (
+  "ID" integer primary key autoincrement, "ClassCode" varchar(5), "GroupName" varchar(100), "UserID" int, "GroupID" int, "Layout" text, "Def" int
+);
+
+-- custom (MDBCustom) con classi, campi, opzioni e valori; procedure custom (MDBCustomProcedure) e loro permessi
+create table "$$CUSTOM" (
+  "ID" integer primary key autoincrement, "Name" varchar(100), "Image" varchar(255), "Description" varchar(255),
+  "ID_CustomType" int not null, "Width" int not null default 0, "Height" int not null default 0, "Component" varchar(255)
+);
+
+create table "$$CUSTOM_CLASSES" ("ID_Custom" int not null, "ClassCode" varchar(5) not null);
+
+create table "$$CUSTOM_COLUMNS" ("ID_Custom" int not null, "ClassCode" varchar(5) not null, "FieldName" varchar(64) not null);
+
+create table "$$CUSTOM_OPTIONS" ("ID" integer primary key autoincrement, "ID_Custom" int not null, "Name" varchar(100), "Description" varchar(255));
+
+create table "$$CUSTOM_OPTIONS_VALUES" ("ID_Custom" int not null, "ID_Option" int not null, "ClassCode" varchar(5) not null, "Value" text);
+
+create table "$$S_Custom" ("ID_Custom" int not null);
+
+create table "$$CustomProc" ("ProgID" varchar(100) primary key, "Desc" varchar(255), "CodificaElemento" text, "Fields" text);
+
+create table "$$S_ActionSecurity" ("GroupID" int not null, "ActionName" varchar(100) not null, "Allowed" int not null default 0);
+
+-- reti (MDBNetworkKit): reti, tipi e sottotipi di rete, classi della rete
+create table "$$Network" (
+  "ID" integer primary key autoincrement, "Name" varchar(100), "Description" varchar(255), "DataCheck" datetime,
+  "Tolerance" double, "Status" boolean not null default 0, "TYPE" varchar(2), "ELEVATION_TYPE" int not null default 0, "LENGTH_TYPE" int
+);
+
+create table "$$NM_TYPE" ("ID" varchar(2) primary key, "DESC" varchar(255));
+
+create table "$$NM_SUBTYPE" ("ID" varchar(2) primary key, "DESC" varchar(255));
+
+create table "$$NetworkClasses" (
+  "NetworkID" int not null, "CodificaElemento" varchar(5) not null, "Type" varchar(1), "Status" boolean not null default 0,
+  "ElevFrom" varchar(64), "ElevTo" varchar(64), "EraclitoClass" int not null default 0, primary key ("NetworkID", "CodificaElemento")
 );
 
 -- modelli di e-mail (MDBEmailTemplate, MDBEmailBodyTemplate)

@@ -43,7 +43,7 @@ namespace TelneVia
                     m_Application.DbProvider.ValidateName("ID"),
                     (m_Application.DbProvider.ValidateValue(m_nID)));
 
-                m_Application.DbProvider.UpdateField("$$MultiSelects",
+                m_Application.DbProvider.UpdateField("$$MultiSelect",
                     a_sField, a_Value, Filter);
             }
             catch (MDBException e)

@@ -134,6 +134,25 @@ namespace BackEnd.Tests
             Assert.Throws<EVTAFENException>(() => new EVTAFENClassLayout("AN001", 1, 1, "form", "", 0, m_App));   // the key check sees the stored row
             var alarms = new MDBAlarms(m_App);
             Assert.Equal("AN001", alarms.NewAlarm("AN001").ClassCode);
+
+            // grid/group layouts, customs, custom procedures, multiselect, networks, services
+            MDBClass cls = m_App.GetClass("AN001");
+            Assert.Equal("predefinito", cls.GridLayouts.FindByID(MDBGridLayout.CreateClassDefaultGridLayout(cls)).Name);
+            new MDBGroupLayout("AN001", "Dati", 1, 1, "<div/>", 1, m_App).UpdateLayout("<b/>");
+            Assert.Equal("<b/>", m_App.DbProvider.ExecuteScalar("select Layout from \"$$GroupLayouts\""));
+            new MDBCustom(m_App, "Mappa", "", "", 300, 400, CustomType.Class, new EVTAFENClasses { cls }).SaveNewCustom();
+            Assert.Equal("Mappa", Assert.Single(new MDBCustoms(m_App, cls)).Name);
+            MDBCustomProcedure.CreateProcedure("Stampa", "stampa", new System.Collections.ArrayList { "AN001" }, null, m_App);
+            Sql("insert into \"$$S_ActionSecurity\" (GroupID, ActionName, Allowed) values (1, 'Stampa', 1); insert into \"$$MultiSelect\" (Name, FromTable, ToTable) values ('a', 'clienti', 'x')");
+            Assert.True(Assert.Single(new MDBCustomProcedures(m_App)).Allowed);
+            Assert.Single(new MDBMultiSelects(m_App, cls)).Name = "b";
+            Assert.Equal("b", Assert.Single(new MDBMultiSelects(m_App)).Name);
+            Sql("insert into \"$$NM_TYPE\" (ID, DESC) values ('01', 'Acquedotto')");
+            MDBNetwork.CreateNetwork(m_App, "Rete", "", 0.5, m_App.NetworkKit.NetworkTypes.GetItemById("01"), ENetworkElevationType.Database, ENetworkLengthType.Geometry);
+            Assert.Equal(0.5, Assert.Single(new MDBNetworks(m_App)).Tolerance);
+            MDBService.CreateService(m_App, "RT", "Reti");
+            MDBService.CreateService(m_App, "SV", "Servizi");
+            Assert.Equal(2, m_App.RefreshServices().First(s => s.Code == "SV").Position);
         }
 
         [Fact]

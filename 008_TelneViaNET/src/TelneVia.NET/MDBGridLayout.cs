@@ -757,7 +757,7 @@ namespace TelneVia
                 _Map.Add("ExpandState", "");
                 a_Application.DbProvider.ExecuteInsert("$$GridLayouts", _Map);
                 _sQuery = string.Format("select max({0}) from {1}", a_Application.DbProvider.ValidateName("Id"), a_Application.DbProvider.ValidateName("$$GridLayouts"));
-                _iId = (int)a_Application.DbProvider.ExecuteScalar(_sQuery);
+                _iId = Convert.ToInt32(a_Application.DbProvider.ExecuteScalar(_sQuery));
                 a_Application.DbProvider.CommitTransaction();
             }
             catch (MDBException MDBError)
@@ -800,7 +800,7 @@ namespace TelneVia
                 _Map.Add("ExpandState", "");
                 a_Class.Application.DbProvider.ExecuteInsert("$$GridLayouts", _Map);
                 _sQuery = string.Format("select max({0}) from {1}", a_Class.Application.DbProvider.ValidateName("Id"), a_Class.Application.DbProvider.ValidateName("$$GridLayouts"));
-                _iId = (int)a_Class.Application.DbProvider.ExecuteScalar(_sQuery);
+                _iId = Convert.ToInt32(a_Class.Application.DbProvider.ExecuteScalar(_sQuery));
                 _sQuery = string.Format("SELECT * FROM {0} WHERE ID = {1}", a_Class.Application.DbProvider.ValidateName("$$GridLayouts"), _iId);
                 _GridLayout = new MDBGridLayout(a_Class.Application, null, a_Class.Application.DbProvider.GetTableData(_sQuery).Rows[0]);
                 a_Class.GridLayouts.Add(_GridLayout);

@@ -257,7 +257,7 @@ namespace TelneVia
                         }
                         else
                         {
-                            m_nAllowed = (int)oRes;
+                            m_nAllowed = Convert.ToInt32(oRes);
                         }
                     }
                 }

@@ -143,7 +143,7 @@ namespace TelneVia
                         , a_Application.DbProvider.ValidateName("OrderNumber")
                         , a_Application.DbProvider.ValidateName("$$CATEGORIAELEMENTO"));
                     object l_oTemp = a_Application.DbProvider.ExecuteScalar(l_sQuery);
-                    l_nNum = ((l_oTemp == DBNull.Value) ? 0 : (int)l_oTemp);
+                    l_nNum = ((l_oTemp == DBNull.Value) ? 0 : Convert.ToInt32(l_oTemp));
 
                     // "incremento" dell'ultimo numero di ordinamento...
                     l_map.Add("OrderNumber", ++l_nNum);

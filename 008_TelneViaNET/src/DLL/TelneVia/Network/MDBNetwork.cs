@@ -78,7 +78,7 @@ namespace TelneVia
         Network  = new MDBNetwork( a_Application );
 
         SQLComm = string.Format( "select max({0}) from {1}", a_Application.DbProvider.ValidateName( "ID" ), a_Application.DbProvider.ValidateName( "$$Network" ) );
-        Network.m_nID = (int)Provider.ExecuteScalar( SQLComm );
+        Network.m_nID = Convert.ToInt32( Provider.ExecuteScalar( SQLComm ) );
 
         // Applico le modifiche in memoria alla classe appena creata...
         Network.m_sName        = a_sName;
