@@ -37,7 +37,8 @@ static class Example007
             data.AddLayer(layer);
             Console.WriteLine("Connect " + k[0] + ": " + com.Connect(layer));
         }
-        Console.WriteLine("Layers of Map1: " + string.Join(", ", Enumerable.Range(0, com.GetCurrentLayers("Map1").GetLength()).Select(i => com.GetCurrentLayers("Map1").GetLayer(i).sLabel)));
+        FeatureData current = com.GetCurrentLayers("Map1");
+        Console.WriteLine("Layers of Map1: " + string.Join(", ", Enumerable.Range(0, current.GetLength()).Select(i => current.GetLayer(i).sLabel)));
         Console.WriteLine("InsertFeature: " + com.InsertFeature("LOTTI", "L2", new object[,] { { "ID", "L2" }, { "GEOM", "POLYGON ((100 100, 140 100, 140 130, 100 130, 100 100))" }, { "NOME", "nuovo" }, { null, null } }));
         Console.WriteLine("L2 area " + com.GetArea("LOTTI", "L2") + ", perimeter " + com.GetPerimeter("LOTTI", "L2") + ", WKT " + com.GetWKT("LOTTI", "L2"));
         Console.WriteLine("S1 length " + com.GetLength("STRADE", "S1") + ", width " + com.GetWidth("STRADE", "S1") + ", height " + com.GetHeight("STRADE", "S1"));

@@ -20,15 +20,15 @@ static class Example008
         if (job == null || job == "13") using (var app = Open(db)) Job13(app);
     }
 
-    static MDBApplication Open(string db, bool logon = true)
+    internal static MDBApplication Open(string db, bool logon = true)
     {
         var app = new MDBApplication("Data Source=" + db) { ApplicationName = "Fluo" };
         if (logon) app.LogonAsync("administrator").GetAwaiter().GetResult();
         return app;
     }
 
-    // database from the schema script, one administrator in the Administrators group
-    static void Setup(MDBApplication app)
+    // database from the schema script, one administrator in the Administrators group (both ID 1)
+    internal static void Setup(MDBApplication app)
     {
         app.DbProvider.ExecuteCommand(File.ReadAllText(Path.Combine("008_TelneViaNET", "sql", "TelneVia.sqlite.sql")));
         MDBUserGroup admins = app.Security.CreateUserGroup("Administrators");

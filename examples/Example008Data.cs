@@ -19,20 +19,13 @@ static class Example008Data
         string db = args.Length > 0 ? args[0] : "telnevia-data.db";
         string port = args.Length > 1 ? args[1] : "2525";
         string job = args.Length > 2 ? args[2] : null;
-        if (!File.Exists(db)) using (var app = new MDBApplication("Data Source=" + db)) Setup(app, port);
-        if (job == null || job == "14") using (var app = Open(db)) Job14(app);
-        if (job == null || job == "15") using (var app = Open(db)) Job15(app);
-        if (job == null || job == "16") using (var app = Open(db)) Job16(app, Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "17") using (var app = Open(db)) Job17(app, Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "18") using (var app = Open(db)) Job18(app, Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "19") using (var app = Open(db)) Job19(app, Path.ChangeExtension(Path.GetFullPath(db), ".copy.db"));
-    }
-
-    static MDBApplication Open(string db)
-    {
-        var app = new MDBApplication("Data Source=" + db) { ApplicationName = "Fluo" };
-        app.LogonAsync("administrator").GetAwaiter().GetResult();
-        return app;
+        if (!File.Exists(db)) using (var app = Example008.Open(db, false)) Setup(app, port);
+        if (job == null || job == "14") using (var app = Example008.Open(db)) Job14(app);
+        if (job == null || job == "15") using (var app = Example008.Open(db)) Job15(app);
+        if (job == null || job == "16") using (var app = Example008.Open(db)) Job16(app, Path.GetDirectoryName(Path.GetFullPath(db)));
+        if (job == null || job == "17") using (var app = Example008.Open(db)) Job17(app, Path.GetDirectoryName(Path.GetFullPath(db)));
+        if (job == null || job == "18") using (var app = Example008.Open(db)) Job18(app, Path.GetDirectoryName(Path.GetFullPath(db)));
+        if (job == null || job == "19") using (var app = Example008.Open(db)) Job19(app, Path.ChangeExtension(Path.GetFullPath(db), ".copy.db"));
     }
 
     static void Sql(MDBApplication app, string sql) { app.DbProvider.ExecuteCommand(sql); }
@@ -42,19 +35,16 @@ static class Example008Data
         return string.Join("; ", app.DbProvider.GetTableData(sql).Rows.Cast<DataRow>().Select(r => string.Join(" | ", r.ItemArray)));
     }
 
-    // schema script, administrator, e-mail settings, class CL001 on table clienti
+    // database of Example008 (schema script, administrator), e-mail settings, class CL001 on table clienti
     static void Setup(MDBApplication app, string port)
     {
-        Sql(app, File.ReadAllText(Path.Combine("008_TelneViaNET", "sql", "TelneVia.sqlite.sql")));
-        Sql(app, "insert into \"$$S_Groups\" (ID, Name) values (1, 'Administrators');"
-            + "insert into \"$$S_Users\" (ID, Name, Password, EMail) values (1, 'administrator', 'Admin.2024', 'admin@example.org');"
-            + "insert into \"$$S_Authority\" values (1, 1);"
+        Example008.Setup(app);
+        Sql(app, "update \"$$S_Users\" set EMail = 'admin@example.org' where ID = 1;"
             + "insert into \"$$CONFIG\" (nome, valore) values ('EMailHost', '127.0.0.1'), ('EMailHost_Port', '" + port + "'),"
             + " ('EMailHost_UseSSL', 'false'), ('EMailFrom', 'telnevia@example.org');"
             + "create table clienti (id integer primary key autoincrement, nome varchar(50) not null, email varchar(150), scadenza datetime, geom text);");
         AddClass(app, "CL001", "clienti", "id", "('id', 'Codice', 'INT', null, null), ('nome', 'Nome', 'CHAR', 50, null), ('email', 'E-mail', 'CHAR', 150, null),"
             + " ('scadenza', 'Scadenza', 'DATE', null, null), ('geom', 'Posizione', 'GEOM', null, null)");
-        Console.WriteLine("database created: " + app.DbProvider.GetAllTables().Count + " tables");
     }
 
     // a class on a table: $$Lista, $$ListaCampi (NomeCampo, LabelCampo, TipoCampo, LunghezzaCampo, ValoreDefault), all rights to Administrators

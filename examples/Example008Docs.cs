@@ -22,20 +22,13 @@ static class Example008Docs
         string db = args.Length > 0 ? args[0] : "telnevia.db";
         string job = args.Length > 1 ? args[1] : null;
         if (!File.Exists(db)) { Example008.Run(new[] { db, "11" }); Example008.Run(new[] { db, "10" }); }   // class AN001 on "clienti", row 1
-        if (job == null || job == "21") using (var app = Open(db)) Job21(app);
-        if (job == null || job == "22") using (var app = Open(db)) Job22(app);
-        if (job == null || job == "23") using (var app = Open(db)) Job23(app);
-        if (job == null || job == "26") using (var app = Open(db)) Job26(app);
+        if (job == null || job == "21") using (var app = Example008.Open(db)) Job21(app);
+        if (job == null || job == "22") using (var app = Example008.Open(db)) Job22(app);
+        if (job == null || job == "23") using (var app = Example008.Open(db)) Job23(app);
+        if (job == null || job == "26") using (var app = Example008.Open(db)) Job26(app);
         if (job == "25") Job25(int.Parse(args[2]), args[3], args[4], Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "24") using (var app = Open(db)) Job24(app);
-        if (job == null || job == "20") using (var app = Open(db)) Job20(app, Path.Combine(Path.GetDirectoryName(Path.GetFullPath(db)), "docs"));
-    }
-
-    static MDBApplication Open(string db)
-    {
-        var app = new MDBApplication("Data Source=" + db) { ApplicationName = "Fluo" };
-        app.LogonAsync("administrator").GetAwaiter().GetResult();
-        return app;
+        if (job == null || job == "24") using (var app = Example008.Open(db)) Job24(app);
+        if (job == null || job == "20") using (var app = Example008.Open(db)) Job20(app, Path.Combine(Path.GetDirectoryName(Path.GetFullPath(db)), "docs"));
     }
 
     static void Sql(MDBApplication app, string sql) => app.DbProvider.ExecuteCommand(sql);

@@ -115,9 +115,8 @@ namespace Autodesk.AutoCAD.Customization
     public class WSRibbonTabSourceReference
     {
         public string TabId { get; set; }
-        public WSRibbonRoot Parent { get; private set; }
         public static WSRibbonTabSourceReference Create(RibbonTabSource tab) => new WSRibbonTabSourceReference { TabId = tab.ElementID };
-        public void SetParent(WSRibbonRoot parent) { Parent = parent; }
+        public void SetParent(WSRibbonRoot parent) { }
     }
 
     public class WorkspaceRibbonTabCollection : List<WSRibbonTabSourceReference> { }

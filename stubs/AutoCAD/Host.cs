@@ -66,7 +66,7 @@ namespace Autodesk.AutoCAD
 
     namespace EditorInput
     {
-        public class Editor
+        public partial class Editor
         {
             private readonly TextWriter m_Output;
             internal Editor(TextWriter output) { m_Output = output; }
@@ -76,7 +76,7 @@ namespace Autodesk.AutoCAD
 
     namespace DatabaseServices
     {
-        public class Database { }
+        public partial class Database { }
 
         public enum FindFileHint { Default }
 

@@ -24,15 +24,10 @@ namespace DevExpress.XtraPrinting
         public bool ExportEditingFieldsToAcroForms { get; set; }
     }
 
-    /// <summary>The preview's commands and their visibility.</summary>
+    /// <summary>The preview's commands: the stand-in's preview window has none to show or hide.</summary>
     public class PrintingSystem
     {
-        private readonly Dictionary<PrintingSystemCommand, CommandVisibility> m_visibility = new Dictionary<PrintingSystemCommand, CommandVisibility>();
-
-        public void SetCommandVisibility(PrintingSystemCommand command, CommandVisibility visibility) => m_visibility[command] = visibility;
-
-        public CommandVisibility GetCommandVisibility(PrintingSystemCommand command) =>
-            m_visibility.TryGetValue(command, out CommandVisibility v) ? v : CommandVisibility.All;
+        public void SetCommandVisibility(PrintingSystemCommand command, CommandVisibility visibility) { }
     }
 }
 

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraReports.UI.Native;
 
@@ -176,7 +175,7 @@ namespace DevExpress.XtraReports.UI
     /// <summary>The preview window: the rendered report as text, page footer at the end.</summary>
     internal class ReportPreviewForm : Form
     {
-        public ReportPreviewForm(XtraReport report, PrintingSystem printingSystem)
+        public ReportPreviewForm(XtraReport report)
         {
             Text = "Anteprima - " + report.Name;
             Size = new Size(900, 600);
@@ -192,6 +191,6 @@ namespace DevExpress.XtraReports.UI
         }
 
         internal static string AsText(RenderedReport r) =>
-            string.Join(Environment.NewLine, r.Lines.Concat(r.PageFooter).Select(l => string.Join("  ", l.Texts(1, 1).Select(t => t.PadRight(18)))).ToArray());
+            string.Join(Environment.NewLine, ReportExporter.AllLines(r).Select(l => string.Join("  ", l.Select(t => t.PadRight(18)))).ToArray());
     }
 }

@@ -20,7 +20,7 @@ namespace DevExpress.XtraReports.UI
 {
     internal static class ReportExporter
     {
-        private static IEnumerable<string[]> AllLines(RenderedReport r) =>
+        internal static IEnumerable<string[]> AllLines(RenderedReport r) =>
             r.Lines.Concat(r.PageFooter).Select(l => l.Texts(1, 1));
 
         private static StreamWriter Writer(Stream s) => new StreamWriter(s, new UTF8Encoding(true), 4096, true);

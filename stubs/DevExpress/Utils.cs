@@ -54,7 +54,6 @@ namespace DevExpress.Utils.Menu
 
     public class DXSubMenuItem : DXMenuItem
     {
-        public DXSubMenuItem() { }
         public DXSubMenuItem(string caption) { Caption = caption; }
 
         public List<DXMenuItem> Items { get; } = new List<DXMenuItem>();

@@ -46,18 +46,13 @@ namespace DevExpress.XtraEditors.Controls
         public bool Visible { get; set; } = true;
     }
 
-    public class ButtonPressedEventArgs : EventArgs
-    {
-        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
-        public EditorButton Button { get; }
-    }
+    public class ButtonPressedEventArgs : EventArgs { }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
 
     public class LookUpColumnInfo
     {
-        public LookUpColumnInfo(string fieldName) { FieldName = fieldName; }
-        public string FieldName { get; }
+        public LookUpColumnInfo(string fieldName) { }
     }
 }
 

@@ -163,7 +163,6 @@ namespace DevExpress.XtraGrid.Views.Base
     public class RowObjectCustomDrawEventArgs : EventArgs
     {
         public object Info { get; set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void RowObjectCustomDrawEventHandler(object sender, RowObjectCustomDrawEventArgs e);
@@ -384,7 +383,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 FocusedRowHandle = e.RowIndex;
                 Rectangle cell = Grid.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
                 var editor = new ButtonEdit { Location = Grid.PointToScreen(cell.Location), Size = cell.Size };
-                buttonEdit.RaiseButtonClick(editor, new ButtonPressedEventArgs(buttonEdit.Buttons.FirstOrDefault()));
+                buttonEdit.RaiseButtonClick(editor, new ButtonPressedEventArgs());
             };
             Grid.CellValidating += (s, e) =>
             {
@@ -426,15 +425,13 @@ namespace DevExpress.XtraGrid.Menu
     /// <summary>The grid's context menu: the items are shown as a ContextMenuStrip.</summary>
     public class GridViewMenu : DXPopupMenu
     {
-        public GridViewMenu(DevExpress.XtraGrid.Views.Grid.GridView view) : base(string.Empty) { View = view; }
-        public DevExpress.XtraGrid.Views.Grid.GridView View { get; }
+        public GridViewMenu(DevExpress.XtraGrid.Views.Grid.GridView view) : base(string.Empty) { }
     }
 
     public class GridViewColumnMenu : GridViewMenu
     {
         public GridViewColumnMenu(DevExpress.XtraGrid.Views.Grid.GridView view) : base(view) { }
-        public GridColumn Column { get; private set; }
-        public void Init(GridColumn column) => Column = column;
+        public void Init(GridColumn column) { }
         public void Show(Point screenPoint) => Show(null, screenPoint);
     }
 }

@@ -18,7 +18,7 @@ using DevExpress.XtraPrinting;
 
 namespace DevExpress.Drawing.Printing
 {
-    public enum DXPaperKind { Letter = 1, A3 = 8, A4 = 9 }
+    public enum DXPaperKind { Letter = 1, A4 = 9 }
 }
 
 namespace DevExpress.XtraReports
@@ -36,8 +36,7 @@ namespace DevExpress.XtraReports.Security
 
     public class ScriptPermissionManager
     {
-        public ScriptPermissionManager(ExecutionMode mode) { Mode = mode; }
-        public ExecutionMode Mode { get; }
+        public ScriptPermissionManager(ExecutionMode mode) { }
         public static ScriptPermissionManager GlobalInstance { get; set; }
     }
 }
@@ -98,7 +97,7 @@ namespace DevExpress.XtraReports.UI
 {
     using DevExpress.XtraReports.UI.Native;
 
-    public enum ReportUnit { HundredthsOfAnInch, TenthsOfAMillimeter, Pixels }
+    public enum ReportUnit { HundredthsOfAnInch, TenthsOfAMillimeter }
 
     public class XRBinding
     {
@@ -111,7 +110,7 @@ namespace DevExpress.XtraReports.UI
         }
 
         public string PropertyName { get; }
-        public object DataSource { get; set; }
+        public object DataSource { get; }
         public string DataMember { get; }
         public string FormatString { get; }
     }
@@ -122,7 +121,6 @@ namespace DevExpress.XtraReports.UI
         public int Count => m_items.Count;
         public XRBinding this[int index] => m_items[index];
         public XRBinding this[string propertyName] => m_items.FirstOrDefault(b => b.PropertyName == propertyName);
-        public void Add(XRBinding binding) => m_items.Add(binding);
         public void Add(string propertyName, object dataSource, string dataMember) => Add(propertyName, dataSource, dataMember, string.Empty);
         public void Add(string propertyName, object dataSource, string dataMember, string formatString) =>
             m_items.Add(new XRBinding(propertyName, dataSource, dataMember, formatString));
@@ -132,21 +130,15 @@ namespace DevExpress.XtraReports.UI
 
     public class XRControlCollection : IEnumerable<XRControl>
     {
-        private readonly XRControl m_owner;
         private readonly List<XRControl> m_items = new List<XRControl>();
-        internal XRControlCollection(XRControl owner) { m_owner = owner; }
         public int Count => m_items.Count;
-        public XRControl this[int index] => m_items[index];
-        public void Add(XRControl control) { control.Parent = m_owner; m_items.Add(control); }
-        public void Remove(XRControl control) => m_items.Remove(control);
+        public void Add(XRControl control) => m_items.Add(control);
         public IEnumerator<XRControl> GetEnumerator() => m_items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class XRControl
     {
-        public XRControl() { Controls = new XRControlCollection(this); }
-
         public string Name { get; set; } = string.Empty;
         public virtual string Text { get; set; } = string.Empty;
         public Font Font { get; set; }
@@ -157,8 +149,7 @@ namespace DevExpress.XtraReports.UI
         public bool CanGrow { get; set; } = true;
         public bool CanShrink { get; set; }
         public bool Visible { get; set; } = true;
-        public XRControl Parent { get; internal set; }
-        public XRControlCollection Controls { get; }
+        public XRControlCollection Controls { get; } = new XRControlCollection();
         public XRBindingCollection DataBindings { get; } = new XRBindingCollection();
         public string ControlType => GetType().Name;
     }
@@ -195,7 +186,6 @@ namespace DevExpress.XtraReports.UI
     {
         private readonly XtraReportBase m_owner;
         internal BandCollection(XtraReportBase owner) { m_owner = owner; }
-        public int Count => this.Count();
         public void Add(Band band) => m_owner.Controls.Add(band);
         public Band GetBandByType(Type bandType) => this.FirstOrDefault(b => b.GetType() == bandType);
         public IEnumerator<Band> GetEnumerator() => m_owner.Controls.OfType<Band>().GetEnumerator();
@@ -235,13 +225,8 @@ namespace DevExpress.XtraReports.UI
         {
             get
             {
-                double mm = PaperKind == DXPaperKind.A4 ? 210 : PaperKind == DXPaperKind.A3 ? 297 : 215.9;
-                switch (ReportUnit)
-                {
-                    case ReportUnit.TenthsOfAMillimeter: return (int)Math.Round(mm * 10);
-                    case ReportUnit.Pixels: return (int)Math.Round(mm / 25.4 * 96);
-                    default: return (int)Math.Round(mm / 25.4 * 100);
-                }
+                double mm = PaperKind == DXPaperKind.A4 ? 210 : 215.9;
+                return ReportUnit == ReportUnit.TenthsOfAMillimeter ? (int)Math.Round(mm * 10) : (int)Math.Round(mm / 25.4 * 100);
             }
         }
 
@@ -257,12 +242,6 @@ namespace DevExpress.XtraReports.UI
             root.SetAttributeValue("Margins", string.Join(",", Margins.Left, Margins.Right, Margins.Top, Margins.Bottom));
             using (var writer = System.Xml.XmlWriter.Create(stream, new System.Xml.XmlWriterSettings { Encoding = new System.Text.UTF8Encoding(false), Indent = true, CloseOutput = false }))
                 new XDocument(root).Save(writer);
-        }
-
-        public void SaveLayoutToXml(string fileName)
-        {
-            using (FileStream fs = File.Create(fileName))
-                SaveLayoutToXml(fs);
         }
 
         public static XtraReport FromStream(Stream stream, bool loadState)
@@ -503,7 +482,7 @@ namespace DevExpress.XtraReports.UI
 
         public void ShowPreviewDialog(DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel)
         {
-            using (var form = new ReportPreviewForm(Report, PrintingSystem))
+            using (var form = new ReportPreviewForm(Report))
                 form.ShowDialog();
         }
 

@@ -4,6 +4,7 @@
 using System;
 using System.Net;
 using System.Text;
+using System.Threading;
 
 namespace LicenseServerStandIn
 {
@@ -37,8 +38,8 @@ namespace LicenseServerStandIn
         {
             using (new RefusingLicenseServer(args.Length > 0 ? args[0] : DefaultPrefix))
             {
-                Console.WriteLine("Licence server stand-in: refusing every request. Enter to stop.");
-                Console.ReadLine();
+                Console.WriteLine("Licence server stand-in: refusing every request. Ctrl+C to stop.");
+                Thread.Sleep(Timeout.Infinite);
             }
         }
     }

@@ -68,7 +68,7 @@ namespace OSGeo.FDO.Xml
 
 namespace OSGeo.FDO.Geometry
 {
-    public enum GeometricType { GeometricType_Point = 1, GeometricType_Curve = 2, GeometricType_Surface = 4, GeometricType_Solid = 8 }
+    public enum GeometricType { GeometricType_Point = 1, GeometricType_Curve = 2, GeometricType_Surface = 4 }
 
     public interface IEnvelope { }
     public interface IGeometry { }
@@ -87,7 +87,7 @@ namespace OSGeo.FDO.Geometry
 
 namespace OSGeo.FDO.Schema
 {
-    public enum DataType { DataType_Boolean, DataType_Byte, DataType_DateTime, DataType_Decimal, DataType_Double, DataType_Int16, DataType_Int32, DataType_Int64, DataType_Single, DataType_String }
+    public enum DataType { DataType_String }
 
     public abstract class PropertyDefinition
     {
@@ -156,7 +156,7 @@ namespace OSGeo.FDO.Schema
 
 namespace OSGeo.FDO.Connections
 {
-    public enum ConnectionState { ConnectionState_Busy, ConnectionState_Closed, ConnectionState_Open, ConnectionState_Pending }
+    public enum ConnectionState { ConnectionState_Closed, ConnectionState_Open }
 
     public class ConnectionPropertyDictionary
     {
@@ -208,7 +208,7 @@ namespace OSGeo.FDO.Connections.Capabilities
 namespace OSGeo.FDO.Commands.Select
 {
     // Present so that the namespace the code names in a using line exists.
-    public enum OrderingOption { OrderingOption_Ascending, OrderingOption_Descending }
+    public enum OrderingOption { OrderingOption_Ascending }
 }
 
 namespace OSGeo.FDO.Expression
@@ -226,7 +226,7 @@ namespace OSGeo.FDO.Filter
 namespace OSGeo.FDO.Spatial
 {
     // Present so that the namespace the code names in a using line exists.
-    public enum SpatialGeometryValidity { SpatialGeometryValidity_None, SpatialGeometryValidity_Valid, SpatialGeometryValidity_Invalid }
+    public enum SpatialGeometryValidity { SpatialGeometryValidity_None }
 }
 
 namespace OSGeo.FDO.ClientServices

@@ -197,14 +197,12 @@ namespace Autodesk.Gis.Map.Platform
         public void SetGroup(MgLayerGroup group) { Group = group; }
         public void SetVisible(bool visible) { Visible = visible; }
         public void SetSelectable(bool selectable) { Selectable = selectable; }
-        public int Order { get; private set; }
-        public void SetOrder(int order) { Order = order; }
+        public void SetOrder(int order) { }
         public string GetFeatureGeometryName() { return m_GeometryName; }
         public MgClassDefinition GetClassDefinition() { return Features.GetClassDefinition(new MgResourceIdentifier(FeatureSourceId), null, m_ClassName); }
         public MgFeatureReader SelectFeatures(MgFeatureQueryOptions options) { return Features.SelectFeatures(new MgResourceIdentifier(FeatureSourceId), m_ClassName, options); }
-        public int RefreshCount { get; private set; }
-        public void ForceRefresh() { RefreshCount++; }
-        public void ForceRefresh(MgBatchPropertyCollection features) { RefreshCount++; }
+        public void ForceRefresh() { }
+        public void ForceRefresh(MgBatchPropertyCollection features) { }
 
         // The envelope of the layer's geometries.
         public MgEnvelope GetExtents()
@@ -280,8 +278,7 @@ namespace Autodesk.Gis.Map.Platform
         public void SetCoordinateSystemId(string code) { m_CoordinateSystemId = code; }
         public bool GetSynchronousLoading() { return m_Synchronous; }
         public void SetSynchronousLoading(bool synchronous) { m_Synchronous = synchronous; }
-        public MgEnvelope ViewExtent { get; private set; }
-        public void ZoomToExtent(MgEnvelope extent) { ViewExtent = extent; }
+        public void ZoomToExtent(MgEnvelope extent) { }
 
         public MgEnvelope GetMapExtent()
         {
@@ -412,7 +409,6 @@ namespace Autodesk.Gis.Map.Platform.Interop
 
     public static class AcMapDisplayManagementService
     {
-        public static bool GroupsViewDrawOrder { get; private set; } = true;
-        public static void DisableGroupsViewDrawOrder() { GroupsViewDrawOrder = false; }
+        public static void DisableGroupsViewDrawOrder() { }
     }
 }

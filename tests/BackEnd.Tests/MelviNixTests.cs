@@ -29,11 +29,8 @@ namespace BackEnd.Tests
         {
             Directory.CreateDirectory(m_Dir);
             m_Conn = "Data Source=" + Path.Combine(m_Dir, "r.db");
-            string root = Path.GetDirectoryName(typeof(MelviNixTests).Assembly.Location);
-            while (!File.Exists(Path.Combine(root, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql"))) root = Path.GetDirectoryName(root);
-            using (var app = new MDBApplication(m_Conn))
+            using (var app = TelneViaDb.Create(Path.Combine(m_Dir, "r.db")))
             {
-                app.DbProvider.ExecuteCommand(File.ReadAllText(Path.Combine(root, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql")));
                 app.DbProvider.ExecuteCommand("create table persone (id integer primary key autoincrement, nome varchar(50), eta int);" +
                     "insert into persone(nome, eta) values ('Anna', 31), ('Bruno', 45);");
                 XRLabel Label(string text, string member, string format, int x)

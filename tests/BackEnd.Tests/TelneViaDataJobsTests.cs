@@ -64,14 +64,10 @@ namespace BackEnd.Tests
             catch (Exception) { }   // listener stopped
         }
 
-        static string Script([System.Runtime.CompilerServices.CallerFilePath] string a_File = "")
-            => Path.Combine(Path.GetDirectoryName(a_File), "..", "..", "008_TelneViaNET", "sql", "TelneVia.sqlite.sql");
-
         // database from the script: administrator (group 1), e-mail settings to the sink, class CL001 on "clienti" with all rights
         MDBApplication NewDb()
         {
-            var app = new MDBApplication("Data Source=" + Path.Combine(m_Dir, Guid.NewGuid() + ".db")) { ApplicationName = "Fluo" };
-            Sql(app, File.ReadAllText(Script()));
+            var app = TelneViaDb.Create(Path.Combine(m_Dir, Guid.NewGuid() + ".db"));
             Sql(app, "insert into \"$$S_Groups\" (ID, Name) values (1, 'Administrators'); insert into \"$$S_Users\" (ID, Name, EMail) values (1, 'administrator', 'admin@example.org');"
                 + "insert into \"$$S_Authority\" values (1, 1); insert into \"$$CONFIG\" (nome, valore) values ('EMailHost', '127.0.0.1'), ('EMailHost_Port', '" + Port + "'),"
                 + " ('EMailHost_UseSSL', 'false'), ('EMailFrom', 'tv@example.org');"
@@ -79,16 +75,10 @@ namespace BackEnd.Tests
                 + "insert into \"$$Lista\" (CodificaElemento, NomeTabella, Descrizione, NomeCampoID, Tipo) values ('CL001', 'clienti', 'Clienti', 'id', 'DAT');"
                 + "insert into \"$$ListaCampi\" (NomeTabella, NomeCampo, TipoCampo, LunghezzaCampo, OrdineCampo) values ('clienti', 'id', 'INT', null, 0),"
                 + " ('clienti', 'nome', 'CHAR', 50, 1), ('clienti', 'email', 'CHAR', 150, 2), ('clienti', 'geom', 'GEOM', null, 3);"
-                + Rights);
+                + TelneViaDb.GrantAll);
             app.LogonAsync("administrator").GetAwaiter().GetResult();
             return app;
         }
-
-        // all rights to group 1 on the tables and fields of $$ListaCampi
-        const string Rights = "insert into \"$$S_Tables\" (Name) select distinct NomeTabella from \"$$ListaCampi\" where NomeTabella not in (select Name from \"$$S_Tables\");"
-            + "insert or ignore into \"$$S_RowSecurity\" select 1, ID, '', 1, 1 from \"$$S_Tables\"; insert into \"$$S_Columns\" (TableID, Name) select t.ID, l.NomeCampo"
-            + " from \"$$ListaCampi\" l join \"$$S_Tables\" t on t.Name = l.NomeTabella where not exists (select 1 from \"$$S_Columns\" c where c.TableID = t.ID and c.Name = l.NomeCampo);"
-            + "insert or ignore into \"$$S_ColumnSecurity\" select 1, ID, 1, 1 from \"$$S_Columns\"";
 
         static void Sql(MDBApplication app, string sql) => app.DbProvider.ExecuteCommand(sql);
         static string[] Col(MDBApplication app, string sql) => app.DbProvider.GetData<string>(sql).ToArray();
@@ -249,7 +239,7 @@ namespace BackEnd.Tests
                     + "insert into \"$$DOCCAT_DOCUMENT_CATEGORIES\" (ID, NAME) values (1, 'Allegati'); insert into LG_Allegati (id_allegato, numero_scansioni) values (10, 0);"
                     + "insert into IM_ImpostazioniGenerali (nome, valore) values ('Path_Origine', '" + scans + "'), ('ID_Categoria_Allegati', '1'), ('ID_Tipo_Allegati', '1'), ('ID_Alias_Allegati', '1');"
                     + "insert into \"$$Lista\" (CodificaElemento, NomeTabella, NomeCampoID, Tipo) values ('LG001', 'LG_Allegati', 'id_allegato', 'DAT');"
-                    + "insert into \"$$ListaCampi\" (NomeTabella, NomeCampo, TipoCampo, ValoreDefault) values ('LG_Allegati', 'id_allegato', 'INT', null), ('LG_Allegati', 'n_documenti', 'INT', '<NDOC>');" + Rights);
+                    + "insert into \"$$ListaCampi\" (NomeTabella, NomeCampo, TipoCampo, ValoreDefault) values ('LG_Allegati', 'id_allegato', 'INT', null), ('LG_Allegati', 'n_documenti', 'INT', '<NDOC>');" + TelneViaDb.GrantAll);
                 app.RefreshAllClasses();
                 foreach (string f in new[] { "1_10.pdf", "1_99.pdf", "scan.pdf" }) File.WriteAllText(Path.Combine(scans, f), f);
                 var res = new TelneVia.DBClasses.carceri.Import_Scansioni(app).Avvia_Importazione();

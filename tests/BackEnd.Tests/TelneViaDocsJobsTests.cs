@@ -24,14 +24,7 @@ namespace BackEnd.Tests
         public TelneViaDocsJobsTests()
         {
             Directory.CreateDirectory(m_Dir);
-            string root = Path.Combine(SourceDir(), "..", "..");   // the checkout this file was built from
-            m_App = new MDBApplication("Data Source=" + Path.Combine(m_Dir, "t.db")) { ApplicationName = "Fluo" };
-            Sql(File.ReadAllText(Path.Combine(root, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql")));
-            var admins = m_App.Security.CreateUserGroup("Administrators");
-            var admin = new EVTAFEN_User(m_App) { Name = "administrator", Password = "Admin.2024", Enabled = true };
-            admin.Save_ToDB();
-            admins.AttachUser(new MDBUser(m_App, admin.ID));
-            m_App.LogonAsync("administrator").GetAwaiter().GetResult();
+            m_App = TelneViaDb.CreateWithAdministrator(Path.Combine(m_Dir, "t.db"));
         }
 
         public void Dispose()
@@ -39,8 +32,6 @@ namespace BackEnd.Tests
             m_App.Dispose();
             Directory.Delete(m_Dir, true);
         }
-
-        static string SourceDir([System.Runtime.CompilerServices.CallerFilePath] string a_File = "") => Path.GetDirectoryName(a_File);
 
         void Sql(string sql) => m_App.DbProvider.ExecuteCommand(sql);
 
@@ -52,7 +43,7 @@ namespace BackEnd.Tests
             File.WriteAllText(xml, "<Import><Service CODE=\"AN\" DESC=\"Anagrafiche\"><Classes><Class CodificaElemento=\"AN001\" NomeTabella=\"clienti\" NomeCampoID=\"id\" Tipo=\"DAT\">"
                 + "<Group Nome=\"Dati\"><Column NomeCampo=\"id\" TipoCampo=\"INT\" /><Column NomeCampo=\"nome\" OrdineCampo=\"1\" TipoCampo=\"CHAR\" LunghezzaCampo=\"50\" /></Group></Class></Classes></Service></Import>");
             MDBClassUtils.ImportClassesXml(m_App, xml);
-            Sql("insert into \"$$S_ColumnSecurity\" select g.ID, c.ID, 1, 1 from \"$$S_Groups\" g, \"$$S_Columns\" c; insert or ignore into \"$$S_RowSecurity\" select g.ID, t.ID, '', 1, 1 from \"$$S_Groups\" g, \"$$S_Tables\" t");
+            Sql(TelneViaDb.GrantAll);
             return m_App.RefreshAllClasses().Cast<MDBClass>().First(c => c.Code == "AN001");
         }
 

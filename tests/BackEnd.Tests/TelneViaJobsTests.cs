@@ -9,16 +9,25 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    // Jobs 9-13 of 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
-    public class TelneViaJobsTests
+    // Set-up shared by the 008 TelneVia tests (TelneViaJobsTests, TelneViaDataJobsTests, TelneViaDocsJobsTests)
+    static class TelneViaDb
     {
-        // new database from the script, with an administrator in the Administrators group; logged on
-        static MDBApplication NewDb()
+        // 008_TelneViaNET/sql/TelneVia.sqlite.sql of the checkout this file was built from
+        static string Script([System.Runtime.CompilerServices.CallerFilePath] string a_File = "")
+            => Path.Combine(Path.GetDirectoryName(a_File), "..", "..", "008_TelneViaNET", "sql", "TelneVia.sqlite.sql");
+
+        // new database file from the script
+        public static MDBApplication Create(string a_File)
         {
-            string dir = Path.GetDirectoryName(typeof(TelneViaJobsTests).Assembly.Location);
-            while (!File.Exists(Path.Combine(dir, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql"))) dir = Path.GetDirectoryName(dir);
-            var app = new MDBApplication("Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db")) { ApplicationName = "Fluo" };
-            app.DbProvider.ExecuteCommand(File.ReadAllText(Path.Combine(dir, "008_TelneViaNET", "sql", "TelneVia.sqlite.sql")));
+            var app = new MDBApplication("Data Source=" + a_File) { ApplicationName = "Fluo" };
+            app.DbProvider.ExecuteCommand(File.ReadAllText(Script()));
+            return app;
+        }
+
+        // ... with an administrator in the Administrators group (both ID 1); logged on
+        public static MDBApplication CreateWithAdministrator(string a_File)
+        {
+            MDBApplication app = Create(a_File);
             var admins = app.Security.CreateUserGroup("Administrators");
             var admin = new EVTAFEN_User(app) { Name = "administrator", Password = "Admin.2024", Enabled = true };
             admin.Save_ToDB();
@@ -26,6 +35,18 @@ namespace BackEnd.Tests
             app.LogonAsync("administrator").GetAwaiter().GetResult();
             return app;
         }
+
+        // all rights to group 1 on the tables and fields of $$ListaCampi (neither a class import nor rows written in $$Lista give any)
+        public const string GrantAll = "insert into \"$$S_Tables\" (Name) select distinct NomeTabella from \"$$ListaCampi\" where NomeTabella not in (select Name from \"$$S_Tables\");"
+            + "insert or ignore into \"$$S_RowSecurity\" select 1, ID, '', 1, 1 from \"$$S_Tables\"; insert into \"$$S_Columns\" (TableID, Name) select t.ID, l.NomeCampo"
+            + " from \"$$ListaCampi\" l join \"$$S_Tables\" t on t.Name = l.NomeTabella where not exists (select 1 from \"$$S_Columns\" c where c.TableID = t.ID and c.Name = l.NomeCampo);"
+            + "insert or ignore into \"$$S_ColumnSecurity\" select 1, ID, 1, 1 from \"$$S_Columns\"";
+    }
+
+    // Jobs 9-13 of 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
+    public class TelneViaJobsTests
+    {
+        static MDBApplication NewDb() => TelneViaDb.CreateWithAdministrator(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
 
         static string[] Col(MDBApplication app, string sql) => app.DbProvider.GetData<string>(sql).ToArray();
 
@@ -50,8 +71,7 @@ namespace BackEnd.Tests
                 + "<Class CodificaElemento='AN009' NomeTabella='clienti' Descrizione='Doppia' NomeCampoID='id' Tipo='DAT' /></Classes></Service></I>");
             var refused = MDBClassUtils.ImportClassesXml(app, xml);
             Assert.Equal(new[] { "AN009" }, refused.Keys.ToArray());
-            app.DbProvider.ExecuteCommand("insert into \"$$S_ColumnSecurity\" select g.ID, c.ID, 1, 1 from \"$$S_Groups\" g, \"$$S_Columns\" c;"
-                + "insert or ignore into \"$$S_RowSecurity\" select g.ID, t.ID, '', 1, 1 from \"$$S_Groups\" g, \"$$S_Tables\" t");
+            app.DbProvider.ExecuteCommand(TelneViaDb.GrantAll);
             app.RemoveTable(app.GetTable("clienti"));   // cached with the columns it was created from: read it again
             app.RefreshAllClasses();
             return app.GetClass("AN001");

@@ -27,7 +27,6 @@ namespace TelneVia
         protected DbTransaction m_Transaction;
         protected EDbProvider m_eProvider = EDbProvider.Unknown;
         protected MDBApplication m_Application;
-        protected string m_sConnectionString;
         #endregion
 
         private int m_nTransactionLevel;
@@ -36,7 +35,6 @@ namespace TelneVia
         protected DbBaseProvider(MDBApplication a_Application, string a_sConnectionString)
         {
             m_Application = a_Application;
-            m_sConnectionString = a_sConnectionString;
         }
 
         #region proprieta'
@@ -51,9 +49,6 @@ namespace TelneVia
 
         /// <summary>Connessione ADO.NET del provider</summary>
         public DbConnection Connection { get { return m_Connection; } }
-
-        /// <summary>Stringa di connessione</summary>
-        public string ConnectionString { get { return m_sConnectionString; } }
 
         /// <summary>Nome del database</summary>
         public virtual string DataBase
@@ -547,12 +542,6 @@ namespace TelneVia
             return GetTableData(GetQuery(p_par));
         }
 
-        /// <summary>Legge i campi indicati della tabella con il filtro</summary>
-        public DataTable GetTableData(string a_sTable, string a_sFilter, string a_sSelectFields)
-        {
-            return GetTableData(new GetData_Par { TableName = a_sTable, Filter = a_sFilter, Fields = string.IsNullOrEmpty(a_sSelectFields) ? null : a_sSelectFields.Split(',').Select(f => f.Trim()).ToArray() });
-        }
-
         public async Task<DataTable> GetTableDataAsync(string a_sQuery)
         {
             bool l_opened = await EnsureOpenAsync();
@@ -754,11 +743,6 @@ namespace TelneVia
             ExecuteCommand(InsertSql(null, p_TableName, p_Values));
         }
 
-        public void ExecuteInsert(ExecuteInsert_Par p_par)
-        {
-            ExecuteCommand(InsertSql(p_par.Schema, p_par.TableName, p_par.Values));
-        }
-
         public async Task ExecuteInsertAsync(string p_TableName, MDBMap p_Values)
         {
             await ExecuteCommandAsync(InsertSql(null, p_TableName, p_Values));
@@ -812,11 +796,6 @@ namespace TelneVia
         public int ExecuteInsert_GetIdentity(string p_TableName, MDBMap p_Values)
         {
             return ExecuteInsert_GetIdentity(new ExecuteInsert_GetIdentity_Par { TableName = p_TableName, Values = p_Values });
-        }
-
-        public int ExecuteInsert_GetIdentity(string p_TableName, MDBMap p_Values, string p_ID_FieldName)
-        {
-            return ExecuteInsert_GetIdentity(new ExecuteInsert_GetIdentity_Par { TableName = p_TableName, Values = p_Values, ID_FieldName = p_ID_FieldName });
         }
 
         /// <summary>Aggiorna un campo dei record che soddisfano il filtro</summary>
@@ -897,11 +876,6 @@ namespace TelneVia
         public bool TableExist(string p_TableName)
         {
             return TableExistAsync(p_TableName, true).GetAwaiter().GetResult();
-        }
-
-        public Task<bool> TableExistAsync(string p_TableName)
-        {
-            return TableExistAsync(p_TableName, false);
         }
 
         /// <summary>Verifica l'esistenza di una colonna (i provider possono specializzarla)</summary>

@@ -125,14 +125,6 @@ namespace TelneVia
                 throw new MDBEndUserException(string.Format("User '{0}' not found.", a_sUserName));
             m_CurrentUser = l_user;
         }
-
-        public void Logon(string a_sUserName)
-        {
-            MDBUser l_user = new MDBUser(this);
-            if (!l_user.Logon(a_sUserName))
-                throw new MDBEndUserException(string.Format("User '{0}' not found.", a_sUserName));
-            m_CurrentUser = l_user;
-        }
         #endregion
 
         #region tabelle e classi

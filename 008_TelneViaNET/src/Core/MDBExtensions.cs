@@ -69,9 +69,6 @@ namespace TelneVia
             return char.ToUpper(l_s[0]) + l_s.Substring(1).ToLower();
         }
 
-        public static int ToInt(this string a_Value) { return MDBUtilities.ToInt(a_Value); }
-        public static string ToStringNotNull(this string a_Value) { return a_Value ?? string.Empty; }
-
         /// <summary>Valore della chiave, null se assente</summary>
         public static string GetValueIfExist(this Dictionary<string, string> a_Dict, string a_sKey)
         {

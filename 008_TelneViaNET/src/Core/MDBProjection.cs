@@ -16,6 +16,8 @@ namespace TelneVia
         private static readonly CoordinateSystemFactory s_Factory = new CoordinateSystemFactory();
         private static readonly CoordinateTransformationFactory s_TransFactory = new CoordinateTransformationFactory();
         private static readonly Dictionary<string, CoordinateSystem> s_Cache = new Dictionary<string, CoordinateSystem>();
+        // trasformazioni gia' costruite per coppia di sistemi (le esportazioni trasformano un punto alla volta)
+        private static readonly Dictionary<Tuple<CoordinateSystem, CoordinateSystem>, ICoordinateTransformation> s_Transformations = new Dictionary<Tuple<CoordinateSystem, CoordinateSystem>, ICoordinateTransformation>();
 
         /// <summary>Sistema di coordinate dallo SRID (definito in PROJ4_Defs)</summary>
         public static CoordinateSystem FromSrid(string a_sSrid)
@@ -45,7 +47,13 @@ namespace TelneVia
 
         public static double[] Transform(CoordinateSystem a_Source, CoordinateSystem a_Target, double a_X, double a_Y)
         {
-            ICoordinateTransformation l_tr = s_TransFactory.CreateFromCoordinateSystems(a_Source, a_Target);
+            ICoordinateTransformation l_tr;
+            var l_key = Tuple.Create(a_Source, a_Target);
+            lock (s_Transformations)
+            {
+                if (!s_Transformations.TryGetValue(l_key, out l_tr))
+                    s_Transformations[l_key] = l_tr = s_TransFactory.CreateFromCoordinateSystems(a_Source, a_Target);
+            }
             (double x, double y) = l_tr.MathTransform.Transform(a_X, a_Y);
             return new[] { x, y };
         }

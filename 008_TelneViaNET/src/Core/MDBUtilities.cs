@@ -74,11 +74,6 @@ namespace TelneVia
             return ToDoubleNull(a_Value) ?? 0;
         }
 
-        public static double ToDouble(string a_Value)
-        {
-            return ToDoubleNull(a_Value) ?? 0;
-        }
-
         public static double? ToDoubleNull(object a_Value)
         {
             return TryDouble(a_Value, out double l_d) ? l_d : (double?)null;

@@ -5,7 +5,7 @@ namespace TelneVia.Export
 		id = 0,
 		lookup = 1,
 		all = 2,
-        remove = 3,
-        realvalue = id,
+		remove = 3,
+		realvalue = id,
 	}
 }

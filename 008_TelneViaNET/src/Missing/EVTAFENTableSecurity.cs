@@ -19,8 +19,7 @@ namespace TelneVia
 		{
 			m_Application = a_Application;
 			m_Table = a_Table;
-			ID = MDBUtilities.ToInt(m_Application.DbProvider.ExecuteScalar(string.Format("select {0} from {1} where {2}={3}",
-				m_Application.Vn("ID"), m_Application.Vn("$$S_Tables"), m_Application.Vn("Name"), m_Application.Vv(a_Table.Name))));
+			ID = MDBClassUtils.GetTableSecurityId(m_Application, a_Table.Name);
 		}
 
 		/// <summary>

@@ -18,6 +18,7 @@ namespace TelneVia
 		private MDBCollection<MDBColumn> m_Columns;
 		private Dictionary<MDBLink, List<MDBColumn>> m_dcLink;
 		private MDBReportDocuments m_Documents;
+		private bool m_bCreated;
 
 		#region Costruttori
 		public MDBReport(MDBApplication a_Application, DataRow a_Row)
@@ -294,8 +295,6 @@ namespace TelneVia
 				utente_PC = Environment.UserName, nome_PC = Environment.MachineName, DataOra = DateTime.Now
 			}.Save_ToDB();
 		}
-
-		private bool m_bCreated;
 
 		private static MDBReport Create(MDBApplication a_Application, MDBClass a_Class, MDBTable a_Table, MDBCollection<MDBColumn> a_Columns,
 			Dictionary<MDBLink, List<MDBColumn>> a_dcLink, string a_sName, string a_sDescription, string a_sReport, int a_nLayout,

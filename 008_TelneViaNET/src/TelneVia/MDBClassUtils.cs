@@ -311,7 +311,7 @@ namespace TelneVia {
         }
 
         /// <summary>Restituisce l'ID di una tabella nel dizionario dei dati ("$$S_Tables").</summary>
-        private static int GetTableSecurityId(MDBApplication p_app, string p_tableName) {
+        internal static int GetTableSecurityId(MDBApplication p_app, string p_tableName) {
             string l_query = $"SELECT {p_app.db.ValidateName("ID")} FROM {p_app.db.ValidateName("$$S_Tables")} WHERE {p_app.db.ValidateName("Name")} = {p_app.db.ValidateValue(p_tableName)}";
             return p_app.db.ExecuteScalar(l_query).ToInt();
         }

@@ -283,14 +283,14 @@ namespace MelviNix
             if (iID == -1) return;
             Perform(() =>
             {
-                Report report = NewReport();
-                report.ID = iID;
-                report.ReadReportRecord();
                 if (_App.Reports.GetItemByID(iID).IsOnQuery)
                 {
                     MessageBox.Show(new MDBReportQueries(_App, iID)._Master.Query, _Localizer["Visualizza_query"]);
                     return;
                 }
+                Report report = NewReport();
+                report.ID = iID;
+                report.ReadReportRecord();
                 new ReportQueryViewer(_App, report, _Context, _Localizer).ShowDialog(this);
             });
         }

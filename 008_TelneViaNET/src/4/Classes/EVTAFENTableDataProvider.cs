@@ -51,7 +51,6 @@ namespace TelneVia
 			// Fill sostituisce la DataTable della tabella: righe lette da quella nuova
 			m_Table = m_evtafenTable.CoreTable;
 			m_Rows = new EVTAFENTableRows(m_Application, this, m_Table);
-			m_Rows.Load();
 		}
 		
 		/// <summary>

@@ -10,7 +10,7 @@ namespace TelneVia
     public class EVTAFENHistoryValues
     {
         EVTAFEN_DBClass m_evtafenClass { get; set; }
-        EVTAFENApplication m_mdbApplication { get; set; }
+        EVTAFENApplication m_evtafenApplication { get; set; }
 
         private EVTAFENHistoryValues()
         {
@@ -18,19 +18,19 @@ namespace TelneVia
 
         public EVTAFENHistoryValues(EVTAFENApplication _evtafenApplication, EVTAFEN_DBClass _evtafenClass)
         {
-            m_mdbApplication = new EVTAFENApplication(_evtafenApplication.ConnectionString);
-            m_mdbApplication.ApplicationName = _evtafenApplication.ApplicationName;
-            m_mdbApplication.SkipHistoryOfValues = _evtafenApplication.SkipHistoryOfValues;
-            m_mdbApplication.CurrentUser = _evtafenApplication.CurrentUser;
+            m_evtafenApplication = new EVTAFENApplication(_evtafenApplication.ConnectionString);
+            m_evtafenApplication.ApplicationName = _evtafenApplication.ApplicationName;
+            m_evtafenApplication.SkipHistoryOfValues = _evtafenApplication.SkipHistoryOfValues;
+            m_evtafenApplication.CurrentUser = _evtafenApplication.CurrentUser;
             m_evtafenClass = _evtafenClass;
         }
 
         public EVTAFENHistoryValues(EVTAFENApplication _evtafenApplication)
         {
-            m_mdbApplication = new EVTAFENApplication(_evtafenApplication.ConnectionString);
-            m_mdbApplication.ApplicationName = _evtafenApplication.ApplicationName;
-            m_mdbApplication.SkipHistoryOfValues = _evtafenApplication.SkipHistoryOfValues;
-            m_mdbApplication.CurrentUser = _evtafenApplication.CurrentUser;
+            m_evtafenApplication = new EVTAFENApplication(_evtafenApplication.ConnectionString);
+            m_evtafenApplication.ApplicationName = _evtafenApplication.ApplicationName;
+            m_evtafenApplication.SkipHistoryOfValues = _evtafenApplication.SkipHistoryOfValues;
+            m_evtafenApplication.CurrentUser = _evtafenApplication.CurrentUser;
         }
 
         private string GetKeyValue(HistoryOfValueApiModel req)
@@ -74,10 +74,10 @@ namespace TelneVia
 
         private async Task LogHistoryOfValuesAsync(bool sync, List<HistoryOfValueApiModel> req)
         {
-            if (m_mdbApplication.CurrentUser == null)
+            if (m_evtafenApplication.CurrentUser == null)
                 return;
 
-            if (m_mdbApplication.SkipHistoryOfValues)
+            if (m_evtafenApplication.SkipHistoryOfValues)
                 return;
 
             if (req.Count < 1)
@@ -89,9 +89,9 @@ namespace TelneVia
                 if (req.First().TableName.HasValue())
                 {
                     if (sync)
-                        evtafen_class = m_mdbApplication.GetClass(req.First().TableName);
+                        evtafen_class = m_evtafenApplication.GetClass(req.First().TableName);
                     else
-                        evtafen_class = await m_mdbApplication.GetClassAsync(req.First().TableName);
+                        evtafen_class = await m_evtafenApplication.GetClassAsync(req.First().TableName);
                 }
 
                 foreach (HistoryOfValueApiModel c in req)
@@ -107,10 +107,10 @@ namespace TelneVia
                         c.operation = "DELETED";
                     }
 
-                    EVTAFENHistoryOfValues hov_master = new EVTAFENHistoryOfValues(m_mdbApplication);
+                    EVTAFENHistoryOfValues hov_master = new EVTAFENHistoryOfValues(m_evtafenApplication);
                     hov_master.Date = System.DateTime.Now;
-                    hov_master.UserID = string.Format("{0}.{1} | {2}", m_mdbApplication.CurrentUser.FirstName, m_mdbApplication.CurrentUser.LastName, m_mdbApplication.CurrentUser.Name);
-                    hov_master.Software = m_mdbApplication.ApplicationName;
+                    hov_master.UserID = string.Format("{0}.{1} | {2}", m_evtafenApplication.CurrentUser.FirstName, m_evtafenApplication.CurrentUser.LastName, m_evtafenApplication.CurrentUser.Name);
+                    hov_master.Software = m_evtafenApplication.ApplicationName;
                     hov_master.Action = c.operation;
                     hov_master.Key = GetKeyValue(c);
                     hov_master.key_group = GetKeyGroupValue(c);
@@ -119,7 +119,7 @@ namespace TelneVia
                     hov_master.Note = c.note;
                     hov_master.SysUserID = System.Environment.UserName;
 
-                    var hov_details = new MDB_DBClassList<EVTAFENHistoryOfValuesDetail>(m_mdbApplication);
+                    var hov_details = new MDB_DBClassList<EVTAFENHistoryOfValuesDetail>(m_evtafenApplication);
 
                     foreach (EVTAFENMapSingle value in c.values)
                     {
@@ -190,7 +190,7 @@ namespace TelneVia
 
         private async Task<List<dynamic>> LogHistoryBySqlAsync(bool sync, LogHistoryBySqlModel model)
         {
-            if (m_mdbApplication.SkipHistoryOfValues)
+            if (m_evtafenApplication.SkipHistoryOfValues)
             {
                 if (model.query_execute.HasValue())
                 {
@@ -329,17 +329,17 @@ namespace TelneVia
 
                 if (changes.Count >= 1)
                 {
-                    var hov_master = new EVTAFENHistoryOfValues(m_mdbApplication);
+                    var hov_master = new EVTAFENHistoryOfValues(m_evtafenApplication);
                     hov_master.TableName = model.table_name;
                     hov_master.Date = data_current;
                     hov_master.UserID = model.operatore;
                     hov_master.SysUserID = System.Environment.UserName;
-                    hov_master.Software = m_mdbApplication.ApplicationName;
+                    hov_master.Software = m_evtafenApplication.ApplicationName;
                     hov_master.Key = post != null && post[model.id_field] != null ? post[model.id_field].ToString() : prev[model.id_field].ToString();
                     hov_master.Note = model.note;
                     hov_master.Action = action;
 
-                    var hov_details = new MDB_DBClassList<EVTAFENHistoryOfValuesDetail>(m_mdbApplication);
+                    var hov_details = new MDB_DBClassList<EVTAFENHistoryOfValuesDetail>(m_evtafenApplication);
 
                     foreach (ModifiedValues p in changes)
                     {

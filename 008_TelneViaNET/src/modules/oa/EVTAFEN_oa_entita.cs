@@ -9,7 +9,7 @@ namespace TelneVia.oa
 	{
 		#region [ VARIABILI ]
 
-		EVTAFENApplication m_mdbApplication;
+		EVTAFENApplication m_evtafenApplication;
 		EVTAFEN_oa_tipo_entita m_tipo_entita;
 		List<EVTAFEN_oa_modelli> m_Modelli;
 		List<EVTAFEN_oa_eccezioni> m_Eccezioni;		
@@ -22,14 +22,14 @@ namespace TelneVia.oa
 
 		public EVTAFEN_oa_entita(EVTAFENApplication p_Application)
 		{
-			m_mdbApplication = p_Application;
-			m_mdbApplication.DbProvider.SkipSecurity = true;			
+			m_evtafenApplication = p_Application;
+			m_evtafenApplication.DbProvider.SkipSecurity = true;			
 		}
 
 		public EVTAFEN_oa_entita(EVTAFENApplication p_Application, int p_id_tipo_entita, string p_chiave_entita)
 		{
-			m_mdbApplication = p_Application;
-			this.m_mdbApplication.DbProvider.SkipSecurity = true;
+			m_evtafenApplication = p_Application;
+			this.m_evtafenApplication.DbProvider.SkipSecurity = true;
 			id_tipo_entita = p_id_tipo_entita;
 			chiave_entita = p_chiave_entita;
 		}
@@ -48,7 +48,7 @@ namespace TelneVia.oa
 			{
 				if (m_tipo_entita == null)
 				{
-					m_tipo_entita = new EVTAFEN_oa_tipo_entita(m_mdbApplication, id_tipo_entita);
+					m_tipo_entita = new EVTAFEN_oa_tipo_entita(m_evtafenApplication, id_tipo_entita);
 				}
 				return m_tipo_entita;
 			}
@@ -62,11 +62,11 @@ namespace TelneVia.oa
 				{
 					m_Modelli = new List<EVTAFEN_oa_modelli>();
 
-					DataTable _dt = m_mdbApplication.DbProvider.GetTableData(string.Format("select * from oa_modelli where id_tipo_entita={0} and chiave_entita={1}",
-						m_mdbApplication.DbProvider.ValidateValue(id_tipo_entita),
-						m_mdbApplication.DbProvider.ValidateValue(chiave_entita)));
+					DataTable _dt = m_evtafenApplication.DbProvider.GetTableData(string.Format("select * from oa_modelli where id_tipo_entita={0} and chiave_entita={1}",
+						m_evtafenApplication.DbProvider.ValidateValue(id_tipo_entita),
+						m_evtafenApplication.DbProvider.ValidateValue(chiave_entita)));
 
-					EVTAFEN_oa_modelli _modello = new EVTAFEN_oa_modelli(m_mdbApplication);
+					EVTAFEN_oa_modelli _modello = new EVTAFEN_oa_modelli(m_evtafenApplication);
 					_modello.id_tipo_entita = id_tipo_entita;
 					_modello.chiave_entita = chiave_entita;
 					_modello.descrizione = "Predefinito";
@@ -77,7 +77,7 @@ namespace TelneVia.oa
 
 					foreach (DataRow dr in _dt.Rows)
 					{
-						EVTAFEN_oa_modelli _modello_res= new EVTAFEN_oa_modelli(m_mdbApplication);
+						EVTAFEN_oa_modelli _modello_res= new EVTAFEN_oa_modelli(m_evtafenApplication);
 						_modello_res.Load_FromDB(dr);
 						m_Modelli.Add(_modello_res);
 					}
@@ -95,10 +95,10 @@ namespace TelneVia.oa
 				{
 					m_Eccezioni = new List<EVTAFEN_oa_eccezioni>();
 
-					DataTable _dt = m_mdbApplication.DbProvider.GetTableData(string.Format("select * from oa_eccezioni where id_tipo_entita={0} and chiave_entita={1}", m_mdbApplication.DbProvider.ValidateValue(id_tipo_entita), m_mdbApplication.DbProvider.ValidateValue(chiave_entita)));
+					DataTable _dt = m_evtafenApplication.DbProvider.GetTableData(string.Format("select * from oa_eccezioni where id_tipo_entita={0} and chiave_entita={1}", m_evtafenApplication.DbProvider.ValidateValue(id_tipo_entita), m_evtafenApplication.DbProvider.ValidateValue(chiave_entita)));
 					foreach (DataRow dr in _dt.Rows)
 					{
-						EVTAFEN_oa_eccezioni _Eccezione = new EVTAFEN_oa_eccezioni(m_mdbApplication);
+						EVTAFEN_oa_eccezioni _Eccezione = new EVTAFEN_oa_eccezioni(m_evtafenApplication);
 						_Eccezione.Load_FromDB(dr);
 						m_Eccezioni.Add(_Eccezione);
 					}
@@ -114,7 +114,7 @@ namespace TelneVia.oa
 
 		public string Get_Select_Comune()
         {
-			return Tipo_Entita.select_comune.Replace(string.Format("#{0}#", Tipo_Entita.nome_campo_chiave), m_mdbApplication.DbProvider.ValidateValue(chiave_entita));
+			return Tipo_Entita.select_comune.Replace(string.Format("#{0}#", Tipo_Entita.nome_campo_chiave), m_evtafenApplication.DbProvider.ValidateValue(chiave_entita));
 		}
 
 		public List<EVTAFEN_oa_giorni_festivi> GetFestivita(DateTime p_DataInizio, DateTime p_DataFine)
@@ -129,7 +129,7 @@ namespace TelneVia.oa
 			DataTable dt_comune = new DataTable();
 			if (Tipo_Entita.select_comune.HasValue())
 			{
-				dt_comune = m_mdbApplication.DbProvider.GetTableData(Get_Select_Comune());
+				dt_comune = m_evtafenApplication.DbProvider.GetTableData(Get_Select_Comune());
 			}
 			if (dt_comune.Rows.Count == 0)
 				return festivita;
@@ -140,13 +140,13 @@ namespace TelneVia.oa
 											join [$tipo_festivita] on [$tipo_festivita].id_tipo_festivita = giorni_festivi.id_tipo_festivita 
 											left join oa_esclusione_giorni_festivi on oa_esclusione_giorni_festivi.id_festivita = giorni_festivi.id 
 											where giorni_festivi.id_tipo_festivita <> 1 and data >= {0} and data <= {1} and (id_comune={2} or id_comune is null)",
-											m_mdbApplication.DbProvider.ValidateValue(p_DataInizio),
-											m_mdbApplication.DbProvider.ValidateValue(p_DataFine),
-											m_mdbApplication.DbProvider.ValidateValue(dt_comune.Rows[0][0]));
-			DataTable dt = m_mdbApplication.DbProvider.GetTableData(sql);
+											m_evtafenApplication.DbProvider.ValidateValue(p_DataInizio),
+											m_evtafenApplication.DbProvider.ValidateValue(p_DataFine),
+											m_evtafenApplication.DbProvider.ValidateValue(dt_comune.Rows[0][0]));
+			DataTable dt = m_evtafenApplication.DbProvider.GetTableData(sql);
 			foreach (DataRow dr in dt.Rows)
 			{
-				festivita.Add(new EVTAFEN_oa_giorni_festivi(m_mdbApplication, dr));
+				festivita.Add(new EVTAFEN_oa_giorni_festivi(m_evtafenApplication, dr));
 			}
 
 			return festivita;
@@ -157,15 +157,15 @@ namespace TelneVia.oa
 			List<EVTAFEN_oa_eccezioni> Eccezioni = new List<EVTAFEN_oa_eccezioni>();
 
 			string sql = String.Format(@"select * from oa_eccezioni where id_tipo_entita={0} and chiave_entita={1} and data >= {2} and data <= {3}",
-											 m_mdbApplication.DbProvider.ValidateValue(id_tipo_entita),
-											 m_mdbApplication.DbProvider.ValidateValue(chiave_entita),
-											 m_mdbApplication.DbProvider.ValidateValue(p_DataInizio),
-											 m_mdbApplication.DbProvider.ValidateValue(p_DataFine));
+											 m_evtafenApplication.DbProvider.ValidateValue(id_tipo_entita),
+											 m_evtafenApplication.DbProvider.ValidateValue(chiave_entita),
+											 m_evtafenApplication.DbProvider.ValidateValue(p_DataInizio),
+											 m_evtafenApplication.DbProvider.ValidateValue(p_DataFine));
 
-			DataTable dt = m_mdbApplication.DbProvider.GetTableData(sql);
+			DataTable dt = m_evtafenApplication.DbProvider.GetTableData(sql);
 			foreach (DataRow dr in dt.Rows)
 			{
-				Eccezioni.Add(new EVTAFEN_oa_eccezioni(m_mdbApplication, dr));
+				Eccezioni.Add(new EVTAFEN_oa_eccezioni(m_evtafenApplication, dr));
 			}
 
 			return Eccezioni;

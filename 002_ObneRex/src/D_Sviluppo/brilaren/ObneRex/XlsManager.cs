@@ -10,7 +10,6 @@ using C = DocumentFormat.OpenXml.Drawing.Charts;
 using A = DocumentFormat.OpenXml.Drawing;
 using DW = DocumentFormat.OpenXml.Drawing.Spreadsheet;
 
-
 using System.Data;
 
 namespace ObneRex

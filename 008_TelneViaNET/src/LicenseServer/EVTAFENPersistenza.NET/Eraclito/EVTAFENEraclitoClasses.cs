@@ -28,9 +28,9 @@ namespace TelneVia
             catch (Exception ex) { throw new EVTAFENException("[EVTAFENEraclitoClasses]: records loading error", ex); }
         }
 
-        public EVTAFENEraclitoClass GetItemById(int a_nMDBClassID)
+        public EVTAFENEraclitoClass GetItemById(int a_nEVTAFENClassID)
         {
-            return base[a_nMDBClassID.ToString()];
+            return base[a_nEVTAFENClassID.ToString()];
         }
 
         protected override string GetIndexingProperty(EVTAFENEraclitoClass a_Class)

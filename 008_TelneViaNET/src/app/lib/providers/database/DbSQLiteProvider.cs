@@ -511,7 +511,7 @@ namespace TelneVia
         public override object GetIdentityValue(MDBTable a_Table)
         {
             // ultimo rowid inserito sulla connessione
-            return ExecuteScalar("select last_insert_rowid()");
+            return ExecuteScalar(LastIdentitySql(a_Table.Name));
         }
 
         /// <inheritdoc/>
