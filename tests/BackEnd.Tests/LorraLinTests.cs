@@ -90,6 +90,24 @@ namespace BackEnd.Tests
             Assert.Equal(10d, m_Com.GetArea("AR", "A2"));
             Assert.Equal(14d, m_Com.GetPerimeter("AR", "A2"));
             Assert.Equal(5d, m_Com.GetLength("LN", "LN"));
+            // layer state calls find their map layer (issue 14): name, selectable, visibility, saved state
+            var pt = m_Com.GetLayerFromLabel("M", "L_PT");
+            var mapLayers = FDO_Com.FDO_Com.MapService.GetMaps().GetItem("M").GetLayers();
+            Assert.Equal(2, m_Com.GetLayerVisible(pt));
+            Assert.Equal(new[] { 0, 0 }, new[] { m_Com.SetLayerName(pt, "Punti"), m_Com.SetLayerSelectable(pt, false) });
+            pt.sLabel = "x";
+            pt.bSelectable = true;
+            Assert.Equal("Punti", m_Com.GetLayerName(pt));
+            Assert.False(m_Com.GetLayerSelectable(pt));
+            Assert.Equal(0, m_Com.SetLayerVisible(pt, false));
+            Assert.Equal(new[] { 0, 2 }, new[] { m_Com.GetLayerVisible(pt), mapLayers.Count });
+            Assert.Equal(0, m_Com.SetLayerVisible(pt, true));
+            Assert.Equal(new[] { 2, 3 }, new[] { m_Com.GetLayerVisible(pt), mapLayers.Count });
+            Assert.Equal(0, m_Com.SaveLayerState(pt));
+            Assert.Equal(2, pt.iVisible);
+            var ln = m_Com.GetLayerFromLabel("M", "L_LN");
+            ln.SetViewOrder(1);
+            Assert.False(m_Com.CheckStyleChanged(ln));
             Assert.Equal(0, m_Com.ExportToMapGuide(Path.Combine(m_Dir, "site"), "admin", "pw", "P", "FFFFFFFF", "ETRS89.UTM-32N"));
             string mapDef = Read("site", "Library", "P", "Maps", "M.MapDefinition");
             Assert.Contains("<ResourceId>Library://P/Layers/G1/M/LN_1.LayerDefinition</ResourceId>", mapDef);

@@ -1784,7 +1784,7 @@ namespace FDO_Com
             for (int index = 0; index < mapLayers.Count; index++)
             {
                 mapLayer = mapLayers.GetItem(index) as AcMapLayer;
-                if (mapLayer.GetLayerDefinition() == layerId)
+                if (mapLayer.GetLayerDefinition().ToString() == layerId.ToString())
                 {
                     found = true;
                     break;
@@ -1836,7 +1836,7 @@ namespace FDO_Com
                 for (int index = 0; index < mapLayers.Count; index++)
                 {
                     mapLayer = mapLayers.GetItem(index);
-                    if (mapLayer.GetLayerDefinition() == layerId)
+                    if (mapLayer.GetLayerDefinition().ToString() == layerId.ToString())
                         return mapLayer.GetVisible() ? 2 : 1;
                 }
             }
@@ -1865,7 +1865,7 @@ namespace FDO_Com
                 for (int index = 0; index < mapLayers.Count; index++)
                 {
                     mapLayer = (AcMapLayer)mapLayers.GetItem(index);
-                    if (mapLayer.GetLayerDefinition() == layerId)
+                    if (mapLayer.GetLayerDefinition().ToString() == layerId.ToString())
                     {
                         mapLayer.SetName(layerName);
                         return 0;
@@ -1894,7 +1894,7 @@ namespace FDO_Com
                 MgLayerCollection mapLayers = maps.GetItem(layer.sMap).GetLayers();
                 for (int index = 0; index < mapLayers.Count; index++)
                 {
-                    if (mapLayers.GetItem(index).GetLayerDefinition() == layerId)
+                    if (mapLayers.GetItem(index).GetLayerDefinition().ToString() == layerId.ToString())
                     {
                         name = mapLayers.GetItem(index).Name;
                         break;
@@ -1925,7 +1925,7 @@ namespace FDO_Com
                 for (int index = 0; index < mapLayers.Count; index++)
                 {
                     mapLayer = (AcMapLayer)mapLayers.GetItem(index);
-                    if (mapLayer.GetLayerDefinition() == layerId)
+                    if (mapLayer.GetLayerDefinition().ToString() == layerId.ToString())
                     {
                         mapLayer.SetSelectable(selectable);
                         return 0;
@@ -1954,7 +1954,7 @@ namespace FDO_Com
                 MgLayerCollection mapLayers = maps.GetItem(layer.sMap).GetLayers();
                 for (int index = 0; index < mapLayers.Count; index++)
                 {
-                    if (mapLayers.GetItem(index).GetLayerDefinition() == layerId)
+                    if (mapLayers.GetItem(index).GetLayerDefinition().ToString() == layerId.ToString())
                     {
                         selectable = mapLayers.GetItem(index).Selectable;
                         break;
