@@ -63,7 +63,7 @@ namespace BackEnd.Tests
             }
         }
 
-        // Job 3: enterprise setup (/r) in a program folder holding the packages
+        // Job 3: enterprise setup (/r) in a program folder holding the packages; Esempi.zip's entry leaves its folder
         [Fact]
         public void EnterpriseSetup_UnpacksPackagesWritesIniAndLog()
         {
@@ -74,7 +74,7 @@ namespace BackEnd.Tests
                 File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
             foreach (string zip in new[] { "UserDataCache", "Esempi", "STI" })
                 using (var a = ZipFile.Open(Path.Combine(dir, zip + ".zip"), ZipArchiveMode.Create))
-                using (var w = new StreamWriter(a.CreateEntry("sub/" + zip + ".txt").Open()))
+                using (var w = new StreamWriter(a.CreateEntry((zip == "Esempi" ? "../" : "sub/") + zip + ".txt").Open()))
                     w.Write(zip);
             try
             {
@@ -87,6 +87,8 @@ namespace BackEnd.Tests
                 Assert.Contains("CADPAK=" + dir, File.ReadAllText(Path.Combine(dir, "CADPak_OEM.ini")));
                 string log = File.ReadAllText(Path.Combine(dir, "LCManager.log"));
                 Assert.Contains("Estrazione file: fase 3 avvenuta con successo", log);
+                Assert.Contains("Estrazione file: errore nella fase 2", log);
+                Assert.False(File.Exists(Path.Combine(dir, "Esempi.txt")));
                 Assert.Contains("Registrazione dll: errore nella fase: 2", log);   // regsvr32 is Windows-only
                 Assert.Equal("1000", Model());
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using Microsoft.Win32;
 using ObneRex;
@@ -12,18 +13,20 @@ namespace BackEnd.Tests
     {
         static string Temp(string ext) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
 
-        // Job 6: create an .xlsx, write string/int/double cells, read them back, insert an image
+        // Job 6: create an .xlsx, write string/int/double cells, read them back, insert images (a JPEG without density at 96 dpi)
         [Fact]
         public void XlsManager_WritesReadsCellsAndImage()
         {
-            string file = Temp(".xlsx"), png = Temp(".png"), err = "";
+            string file = Temp(".xlsx"), png = Temp(".png"), jpg = Temp(".jpg"), err = "";
             using (var bmp = new Bitmap(20, 10)) bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            using (var bmp = new Bitmap(30, 15)) bmp.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
             var xls = new XlsManager();
             Assert.True(xls.create(file, true, ref err, "Dati"), err);
             Assert.True(xls.setCellValue("Dati", "A", 1, "testo"));
             Assert.True(xls.setCellValue("Dati", "B", 2, 42));
             Assert.True(xls.setCellValue("Dati", "C", 3, 2.5));
             Assert.True(xls.InsertImage("Dati", "D", 4, null, null, png));
+            Assert.True(xls.InsertImage("Dati", "D", 10, null, null, jpg));
             Assert.False(xls.InsertImage("Dati", "D", 4, null, null, "x.bmp"));
             xls.close();
             xls = new XlsManager();
@@ -34,7 +37,11 @@ namespace BackEnd.Tests
             Assert.Null(xls.getCellValue("Manca", "A", 1));
             xls.close();
             using (var doc = SpreadsheetDocument.Open(file, false))
-                Assert.Single(FirstDrawing(doc).ImageParts);
+            {
+                Assert.Equal(2, FirstDrawing(doc).ImageParts.Count());
+                Assert.Equal(new[] { "190500x95250", "285750x142875" }, FirstDrawing(doc).WorksheetDrawing
+                    .Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.Extent>().Select(e => e.Cx + "x" + e.Cy));
+            }
             Assert.False(new XlsManager().create(file, false, ref err, "Dati"));
         }
 

@@ -641,8 +641,8 @@ namespace ObneRex
             System.Drawing.Bitmap bm = new System.Drawing.Bitmap(sImagePath);
             var extents = new A.Extents();
             //SE WIDTH E HIGHT SONO SPECIFICATI
-            extents.Cx = width.HasValue ? width.GetValueOrDefault() : bm.Width * (long)((float)914400 / bm.HorizontalResolution);
-            extents.Cy = height.HasValue ? height.GetValueOrDefault() : bm.Height * (long)((float)914400 / bm.VerticalResolution);
+            extents.Cx = width.HasValue ? width.GetValueOrDefault() : bm.Width * (long)((float)914400 / (bm.HorizontalResolution > 0 ? bm.HorizontalResolution : 96));
+            extents.Cy = height.HasValue ? height.GetValueOrDefault() : bm.Height * (long)((float)914400 / (bm.VerticalResolution > 0 ? bm.VerticalResolution : 96));
             extents.Cx = (Int64Value)(long)(extents.Cx * resize / 100.00);
             extents.Cy = (Int64Value)(long)(extents.Cy * resize / 100.00);
             bm.Dispose();
