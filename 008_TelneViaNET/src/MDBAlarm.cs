@@ -91,8 +91,8 @@ namespace TelneVia
 			{
 				try
 				{
-					m_bIsExpired = ((int)new MDBCommand(Application).ExecuteScalar(string.Format("select count(*) as TOT from {0} where {1}", Class.Table.Name, l_sFilter))) > 0;
-					m_bIsExpiring = ((int)new MDBCommand(Application).ExecuteScalar(string.Format("select count(*) as TOT from {0} where {1}", Class.Table.Name, l_sExpiringFilter))) > 0;
+					m_bIsExpired = (Convert.ToInt32(new MDBCommand(Application).ExecuteScalar(string.Format("select count(*) as TOT from {0} where {1}", Class.Table.Name, l_sFilter)))) > 0;
+					m_bIsExpiring = (Convert.ToInt32(new MDBCommand(Application).ExecuteScalar(string.Format("select count(*) as TOT from {0} where {1}", Class.Table.Name, l_sExpiringFilter)))) > 0;
 				}
 				catch (Exception e)
 				{

@@ -53,7 +53,7 @@ namespace TelneVia
                     a_Application.DbProvider.ValidateName("ID"),
                     a_Application.DbProvider.ValidateName("$$DOCCAT_DOCUMENT_ALIASES"));
 
-                NewAlias.m_nID = (Int32) a_Application.DbProvider.ExecuteScalar(sCommand);
+                NewAlias.m_nID = Convert.ToInt32( a_Application.DbProvider.ExecuteScalar(sCommand));
                 NewAlias.m_sName = a_sName;
                 NewAlias.m_sPath = a_sPath;
 

@@ -55,7 +55,7 @@ namespace TelneVia
 		{
 			try
 			{
-				m_nID = a_Row["ID"] as int?;
+				m_nID = MDBUtilities.ToIntNull(a_Row["ID"]);
 				m_nID_Gruppo = (int)a_Row["ID_Gruppo"];
 				m_iIDNote = (int)a_Row["IDNote"];
 				m_iPermissionID = (int)a_Row["PERMISSION_ID"];

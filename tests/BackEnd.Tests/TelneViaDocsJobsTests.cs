@@ -50,7 +50,11 @@ namespace BackEnd.Tests
         [Fact]
         public void Job20_document_is_stored_under_its_alias_listed_copied_thumbnailed_and_deleted()
         {
-            Sql("insert into \"$$DOCCAT_DOCUMENT_ALIASES\" (NAME, PATH, TYPE) values ('DEFAULT', '" + m_Dir + "', 'MDBW'); insert into \"$$DOCCAT_DOCUMENT_TYPES\" (NAME) values ('immagine')");
+            Sql("insert into \"$$DOCCAT_DOCUMENT_ALIASES\" (NAME, PATH, TYPE) values ('DEFAULT', '" + m_Dir + "', 'MDBW')");
+            Assert.Equal(1, MDBDocumentType.CreateType(m_App, "immagine", "png").ID);
+            Assert.Equal(2, MDBDocumentAlias.CreateAlias(m_App, "ALTRO", m_Dir).ID);
+            MDBDocumentCategory.CreateCategory(m_App, "foto");
+            Assert.Equal(2, MDBDocumentCategory.CreateCategory(m_App, "mappe").ID);
             byte[] png;
             using (var bmp = new System.Drawing.Bitmap(1000, 500))
             using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png); png = ms.ToArray(); }
@@ -74,7 +78,10 @@ namespace BackEnd.Tests
             Clienti();
             new MDBNoteType(m_App) { NomeTabella = "clienti", Descrizione = "Telefonata" }.SaveToDb();
             new MDBNoteTypeAuthority(m_App) { ID_NOTE_TYPE = 1, ID_GROUP = 1, PERMISSION_ID = 2 }.SaveToDB();
-            Assert.Equal(2, m_App.NoteCatalog.FindNoteTypeAuthority(1, 1).PERMISSION_ID);
+            var right = m_App.NoteCatalog.FindNoteTypeAuthority(1, 1);
+            right.PERMISSION_ID = 3;
+            right.SaveToDB();   // updated in place
+            Assert.Equal("3", m_App.DbProvider.ExecuteScalar("select group_concat(PERMISSION_ID) from \"$$NOTES_TYPES_AUTHORITY\""));
             var note = new MDBNote(m_App, 0, "AN001", 1, 1, "Chiamato", "administrator", DateTime.Now);
             note.Insert("1");
             note.Testo = "Richiamare";
@@ -125,6 +132,8 @@ namespace BackEnd.Tests
             Assert.Throws<EVTAFENException>(() => new EVTAFENClassLayout("AN001", 1, 1, "form", "", 0, m_App));   // the key check sees the stored row
             var alarms = new MDBAlarms(m_App);
             Assert.Equal("AN001", alarms.NewAlarm("AN001").ClassCode);
+            Sql("insert into \"$$Alarms\" (ClassCode, Name, Filter) values ('AN001', 'Rossi', 'nome like ''Rossi%''')");
+            Assert.True(new MDBAlarms(m_App, "AN001").GetItemByID(2).IsExpired);   // the filtered alarm counts its rows
 
             // grid/group layouts, customs, custom procedures, multiselect, networks, services
             MDBClass cls = m_App.GetClass("AN001");

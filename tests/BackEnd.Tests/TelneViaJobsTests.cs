@@ -60,13 +60,14 @@ namespace BackEnd.Tests
             cols.Add(new MDBColumn("id", EColumnDataType.Int, 0, true, true, false, false));
             cols.Add(new MDBColumn("nome", EColumnDataType.Char, 50, false, false, false, false));
             cols.Add(new MDBColumn("id_comune", EColumnDataType.Int, 0, false, false, true, false));
+            cols.Add(new MDBColumn("numero", EColumnDataType.Int, 0, false, false, true, false));
             EVTAFENTable.CreateTable(app, "clienti", cols, false).CreateColumn(new MDBColumn("email", EColumnDataType.Char, 150, false, false, true, false));
             EVTAFENTable.CreateView(app, "v_clienti", "select c.nome, m.nome as comune from clienti c join comuni m on m.id = c.id_comune");
             string xml = Path.GetTempFileName();
             File.WriteAllText(xml, "<I><Service CODE='AN' DESC='A'><Classes><Class CodificaElemento='AN001' NomeTabella='clienti' Descrizione='Clienti' NomeCampoID='id' Tipo='DAT'>"
                 + "<Group Nome='Dati' Visibile='true'><Column NomeCampo='id' TipoCampo='INT' /><Column NomeCampo='nome' TipoCampo='CHAR' IsRequired='true' />"
                 + "<Column NomeCampo='id_comune' TipoCampo='INT' TipoVisualizzazioneCampo='COMBOBOX' OrigineValori='select id as CODICE, nome as DESCRIZIONE from comuni' />"
-                + "<Column NomeCampo='email' TipoCampo='CHAR' /></Group></Class>"
+                + "<Column NomeCampo='email' TipoCampo='CHAR' /><Column NomeCampo='numero' TipoCampo='INT' ValoreDefault='&lt;INC&gt;' /></Group></Class>"
                 + "<Class CodificaElemento='AN002' NomeTabella='comuni' Descrizione='Comuni' NomeCampoID='id' Tipo='DAT'><Group Nome='Dati'><Column NomeCampo='id' /><Column NomeCampo='nome' /></Group></Class>"
                 + "<Class CodificaElemento='AN009' NomeTabella='clienti' Descrizione='Doppia' NomeCampoID='id' Tipo='DAT' /></Classes></Service></I>");
             var refused = MDBClassUtils.ImportClassesXml(app, xml);
@@ -106,10 +107,16 @@ namespace BackEnd.Tests
             {
                 MDBClass cls = MakeClass(app);
                 Assert.Equal("ldap://127.0.0.1", app.DbProvider.ExecuteScalar("select Url from \"$$S_LDAP_Hosts\" where ID = 1 and UseSSL = 1"));
-                Assert.Equal("id,nome,id_comune,email", string.Join(",", app.DbProvider.GetDBTableColumns("clienti", null).Select(c => c.ColumnName)));
                 Assert.True(app.DbProvider.CheckIfObjectIsView("v_clienti", null));
                 Assert.Equal("clienti", cls.TableName);
-                Assert.Equal(4, cls.GetColumns().Count);
+                Assert.Equal(5, cls.GetColumns().Count);
+                var cols = new EVTAFENColumns(app);
+                cols.Add(new MDBColumn("id", EColumnDataType.Int, 0, true, true, false, false));
+                EVTAFENTable.CreateTable(app, "fornitori", cols, true);   // a class table: its rights are written
+                cls.Table.CreateColumn(new MDBColumn("tel", "Telefono", "", "", "", EColumnVisualizationType.Text, EColumnDataType.Char, new EVTAFENColumnGroup(app, "Dati"), 20, true, true, true));
+                Assert.Equal("id,nome,id_comune,numero,email,tel", string.Join(",", app.DbProvider.GetDBTableColumns("clienti", null).Select(c => c.ColumnName)));
+                Assert.Equal(new[] { "fornitori", "tel" }, Col(app, "select t.Name from \"$$S_Tables\" t join \"$$S_RowSecurity\" r on r.TableID = t.ID where t.Name = 'fornitori'"
+                    + " union all select Name from \"$$S_Columns\" where Name = 'tel'"));
             }
         }
 
@@ -120,12 +127,16 @@ namespace BackEnd.Tests
             {
                 MDBClass cls = MakeClass(app);
                 var dp = new MDBClassDataProvider(app, cls);
-                foreach (string n in new[] { "Rossi", "Verdi" })
+                foreach (string n in new[] { "Rossi", "Verdi", "Bianchi" })
                 {
                     MDBDataRow r = dp.NewRow();
                     r["nome"] = n; r["id_comune"] = 1;
                     r.Update();
                 }
+                Assert.Equal(new[] { "1", "2", "3" }, Col(app, "select cast(numero as text) from clienti order by id"));   // <INC>
+                Assert.Empty(cls.GetFilters());
+                cls.CreateFilter("f1", "", "", "", "1 = 1", "");
+                Assert.Equal(2, cls.CreateFilter("f2", "", "", "", "1 = 1", "").ID);
                 MDBDataRow bad = dp.NewRow();
                 var ex = Assert.Throws<EVTAFENException>(() => bad.Update());
                 Assert.Contains("required field [nome]", ex.Message);
@@ -142,7 +153,7 @@ namespace BackEnd.Tests
                 verdi.Delete();
                 EVTAFENTable t = app.GetTable("clienti");
                 t.Fill();
-                Assert.Equal("Rossi", t.DataSource.Rows.Cast<System.Data.DataRow>().Single()["nome"]);
+                Assert.Equal("Rossi,Bianchi", string.Join(",", t.DataSource.Rows.Cast<System.Data.DataRow>().Select(r => r["nome"])));
             }
         }
 
@@ -187,6 +198,8 @@ namespace BackEnd.Tests
                 Assert.True(new MDBPasswordUtility(app).CheckPassword("Abc123!x").IsValid);
                 Assert.Equal(3, new MDBPasswordUtility(app).CheckPassword("administrator1").ResultStrings.Count);
                 Assert.False(admin.CheckPasswordComplexity("short"));
+                app.Security.CreateLanguage("Italiano");
+                Assert.Equal("Italiano", Col(app, "select Name from \"$$S_Languages\"").Single());
 
                 Func<string, EnumLoginResponse> logon = p => new MDBUser(app, "mario").LogonAsync("mario", p).GetAwaiter().GetResult().loginResponse;
                 Assert.Equal(EnumLoginResponse.SUCCESS, logon("Pwd.Mario1"));

@@ -66,7 +66,7 @@ namespace TelneVia
 				{
 					sQuery = String.Format("select max({0}) from {1}", m_Application.DbProvider.ValidateName(m_ParentColumn.Name), m_Application.DbProvider.ValidateName(parentTable.Name));
 					object result = m_Application.DbProvider.ExecuteScalar(sQuery);
-					return result == DBNull.Value ? "1" : ((int) result + 1).ToString();
+					return result == DBNull.Value ? "1" : (Convert.ToInt32(result) + 1).ToString();
 				}
 
 				isCharacter = m_sValue.IndexOf("<INC>");

@@ -136,7 +136,7 @@ namespace TelneVia
                     , l_DBProv.ValidateName("$$S_Languages")
                     , l_DBProv.ValidateName("Name")
                     , l_DBProv.ValidateValue(a_sLanguageName));
-                int l_nPrimaryKey = (int)l_DBProv.ExecuteScalar(sSQL);
+                int l_nPrimaryKey = Convert.ToInt32(l_DBProv.ExecuteScalar(sSQL));
                 this.Languages.Add(new MDBLanguage(m_Application, l_nPrimaryKey, a_sLanguageName));
                 l_DBProv.CommitTransaction();
             }

@@ -308,7 +308,7 @@ namespace TelneVia
 					a_Application.DbProvider.ValidateName("Name"),
 					a_Application.DbProvider.ValidateValue(a_sTableName));
 
-				int l_IDTable = (int)l_DbProvider.ExecuteScalar(l_SQL);
+				int l_IDTable = Convert.ToInt32(l_DbProvider.ExecuteScalar(l_SQL));
 
 				foreach (EVTAFENUserGroup l_UserGroup in a_Application.Security.UserGroups)
 				{
@@ -361,6 +361,8 @@ namespace TelneVia
 					l_Table.m_ColumnGroups = new EVTAFENColumnGroups(a_Application);						
 					foreach (EVTAFENColumn l_Column in l_Table.GetColumns())
 					{
+						l_Column.Table = l_Table;
+						l_Column.Application = a_Application;
 						l_Column.CreateMetaProperties();
 						l_Column.CreateColumnSecurity();
 					}

@@ -339,7 +339,7 @@ namespace TelneVia
 			a_Application.DbProvider.ExecuteInsert ("$$Multilinks", tr);
 
 			string sSelect = string.Format ("select max({0}) from {1}", a_Application.DbProvider.ValidateName("ID"), a_Application.DbProvider.ValidateName ("$$Multilinks"));
-			int nID = (int) a_Application.DbProvider.ExecuteScalar (sSelect);
+			int nID = Convert.ToInt32 (a_Application.DbProvider.ExecuteScalar (sSelect));
 
 			MDBMultiLink m = new MDBMultiLink ();
 			

@@ -119,7 +119,7 @@ namespace TelneVia
                 a_Application.DbProvider.ExecuteInsert("$$DOCCAT_DOCUMENT_CATEGORIES", map);
                 MDBDocumentCategory newCategory = new MDBDocumentCategory(a_Application);
                 string s = String.Format("select max({0}) from {1}", a_Application.DbProvider.ValidateName("ID"), a_Application.DbProvider.ValidateName("$$DOCCAT_DOCUMENT_CATEGORIES"));
-                newCategory.m_nID = (Int32)a_Application.DbProvider.ExecuteScalar(s);
+                newCategory.m_nID = Convert.ToInt32(a_Application.DbProvider.ExecuteScalar(s));
                 newCategory.m_sName = a_sName;
                 a_Application.DocumentCatalog.Categories.Add(newCategory);
                 a_Application.DbProvider.CommitTransaction();

@@ -122,7 +122,7 @@ namespace TelneVia
 
                 int nFilterID = 1;
                 object oResult = a_Application.DbProvider.ExecuteScalar(sSql);
-                if (oResult != DBNull.Value) nFilterID = (int)oResult + 1;
+                if (oResult != DBNull.Value) nFilterID = Convert.ToInt32(oResult) + 1;
 
                 MDBMap map = new MDBMap();
                 map.Add("ID", nFilterID);

@@ -39,7 +39,7 @@ namespace TelneVia
                 a_Application.DbProvider.ExecuteInsert("$$DOCCAT_DOCUMENT_TYPES", map);
                 MDBDocumentType newType = new MDBDocumentType(a_Application);
                 string s = String.Format("select max({0}) from {1}", a_Application.DbProvider.ValidateName("ID"), a_Application.DbProvider.ValidateName("$$DOCCAT_DOCUMENT_TYPES"));
-                newType.m_nID = (Int32)a_Application.DbProvider.ExecuteScalar(s);
+                newType.m_nID = Convert.ToInt32(a_Application.DbProvider.ExecuteScalar(s));
                 newType.m_sName = a_sName;
                 newType.m_Extentions = a_sExtentions;
                 newType.MaxPreviewSize = 1;

@@ -1187,7 +1187,7 @@ namespace TelneVia
                         db.ValidateValue(Name),
                         db.ValidateName("TableID"),
                         Table.Security.ID.ToString());
-                int nColumnID = (int)db.ExecuteScalar(sCommand);
+                int nColumnID = Convert.ToInt32(db.ExecuteScalar(sCommand));
 
                 m_Security = new MDBColumnSecurityAttributes(m_Application, nColumnID, Name);
 
