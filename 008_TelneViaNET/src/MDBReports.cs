@@ -335,7 +335,6 @@ namespace TelneVia
 			switch (a_Parameters.datatype)
 			{
 			case "Long":
-			case "Int":
 				_DataType = EReportParameterType.Long;
 				break;
 
@@ -344,7 +343,6 @@ namespace TelneVia
 				break;
 
 			case "String":
-			case "Text":
 				_DataType = EReportParameterType.String;
 				break;
 

@@ -113,10 +113,14 @@ namespace BackEnd.Tests
                 var cols = new EVTAFENColumns(app);
                 cols.Add(new MDBColumn("id", EColumnDataType.Int, 0, true, true, false, false));
                 EVTAFENTable.CreateTable(app, "fornitori", cols, true);   // a class table: its rights are written
-                cls.Table.CreateColumn(new MDBColumn("tel", "Telefono", "", "", "", EColumnVisualizationType.Text, EColumnDataType.Char, new EVTAFENColumnGroup(app, "Dati"), 20, true, true, true));
+                cls.Table.CreateColumn(new MDBColumn("tel", "Telefono", "", "", "", EColumnVisualizationType.ComboBox, EColumnDataType.Char, new EVTAFENColumnGroup(app, "Dati"), 20, true, true, true));
                 Assert.Equal("id,nome,id_comune,numero,email,tel", string.Join(",", app.DbProvider.GetDBTableColumns("clienti", null).Select(c => c.ColumnName)));
                 Assert.Equal(new[] { "fornitori", "tel" }, Col(app, "select t.Name from \"$$S_Tables\" t join \"$$S_RowSecurity\" r on r.TableID = t.ID where t.Name = 'fornitori'"
                     + " union all select Name from \"$$S_Columns\" where Name = 'tel'"));
+                new MDBReportParameter(app, 0, "G_anno", "", EReportParameterType.String, "2024").Save();   // the enums' own names are stored
+                Assert.Equal("COMBOBOX String SQLite", Col(app, "select TipoVisualizzazioneCampo from \"$$ListaCampi\" where NomeCampo = 'tel'").Single() + " " + Col(app, "select datatype from \"$$reports_parameters\"").Single() + " " + app.TypeProvider);
+                app.RemoveTable(app.GetTable("clienti"));
+                Assert.Equal(EColumnVisualizationType.ComboBox, app.RefreshAllClasses().First(c => c.Code == "AN001").GetColumns()["tel"].VisualizationType);
             }
         }
 

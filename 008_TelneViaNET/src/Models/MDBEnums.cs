@@ -40,7 +40,6 @@ namespace TelneVia
 		Data = 4,
 		Other = 5,
 		Redline = 6,
-		MapData = Data,
 	}
 
 	public enum EColumnDataType
@@ -56,8 +55,6 @@ namespace TelneVia
 		Document = 7,
 		SqlGeometry = 8,
 		Boolean = 9,
-		String = Char,
-		Double = Float,
 		Image = 10,
 		edtLink = 11,
 	}
@@ -110,11 +107,6 @@ namespace TelneVia
 		ComboBox = 0,
 		Text = 1,
 		TagBox = 2,
-		LookUp = ComboBox,
-		LookupTable = ComboBox,
-		Lookup = ComboBox,
-		Default = Text,
-		MultiSelect = TagBox,
 	}
 
 	public enum EDbProvider
@@ -128,15 +120,6 @@ namespace TelneVia
 		Shape = 5,
 		SQLite = 6,
 		odbc_mssql = 7,
-		ACCESS = MSAccess,
-		MSSQL = MSSqlServer,
-		POSTGRE = PostgreSql,
-		SQLITE = SQLite,
-		PostgreSQL = PostgreSql,
-		SQLServer = MSSqlServer,
-		dtSQLServer = MSSqlServer,
-		dtPostGreSQL = PostgreSql,
-		dtSQLite = SQLite,
 	}
 
 	public enum EDbVersion
@@ -243,7 +226,6 @@ namespace TelneVia
 		Desc = 0,
 		Asc = 1,
 		Custom = 2,
-		eObjOrderAlphabetical = Asc,
 	}
 
 	public enum EParamType
@@ -273,8 +255,6 @@ namespace TelneVia
 		Double = 1,
 		String = 2,
 		DateTime = 3,
-		Int = Long,
-		Text = String,
 	}
 
 	public enum ESchedulerLegendType
@@ -368,7 +348,6 @@ namespace TelneVia
 		RadiobuttonList = 8,
 		Font = 9,
 		MenuNode = 0,
-		Normale = Elemento,
 	}
 
 	public enum ParseType

@@ -447,7 +447,7 @@ namespace TelneVia
 						
 							object	value	= a_Row[columnName.ToString()];
 
-							if( bOmitParentheses && col != null && col.VisualizationType == EColumnVisualizationType.LookUp )
+							if( bOmitParentheses && col != null && col.VisualizationType == EColumnVisualizationType.ComboBox )
 							{
 								MDBLookupRow row = col.Lookup.DataProviderViewLookUp.LoadRow(a_Row[col.Name]);
 								if( row != null )
@@ -574,7 +574,7 @@ namespace TelneVia
 					return;
 
 				a_eDataType = (EColumnDataType) m_ParentColumn.DataType;
-				if( m_ParentColumn.VisualizationType == EColumnVisualizationType.LookUp )
+				if( m_ParentColumn.VisualizationType == EColumnVisualizationType.ComboBox )
 				{
 					MDBLookupDataProvider dp = m_ParentColumn.Lookup.DataProvider;
 					a_Value = dp.GetValue(a_Value);

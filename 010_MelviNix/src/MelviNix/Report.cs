@@ -1021,7 +1021,7 @@ namespace MelviNix
      // Detailed printing based on DataType
      string printStyle = "";
 
-     if (column._DataType == EColumnDataType.Double)
+     if (column._DataType == EColumnDataType.Float)
      {
       int decimaldigit = column._Length;
       if (decimaldigit == 0)
@@ -1112,7 +1112,7 @@ namespace MelviNix
         // Detailed printing based on DataType
         string printStyle = "";
 
-        if (column._DataType == EColumnDataType.Double)
+        if (column._DataType == EColumnDataType.Float)
         {
          int decimaldigit = column._Length;
          if (decimaldigit == 0)
@@ -1550,8 +1550,8 @@ namespace MelviNix
       rmColumn._DSName = string.Format("m{0}", rmColumn._Name);
       rmColumn._IsUsed = false;
       rmColumn._IsLink = false;
-      rmColumn._IsLookup = mdbColumn.VisualizationType == EColumnVisualizationType.Lookup;
-      rmColumn._IsMultiSelect = mdbColumn.VisualizationType == EColumnVisualizationType.MultiSelect;
+      rmColumn._IsLookup = mdbColumn.VisualizationType == EColumnVisualizationType.ComboBox;
+      rmColumn._IsMultiSelect = mdbColumn.VisualizationType == EColumnVisualizationType.TagBox;
 
       if (_Context._Simple)
       {
@@ -1645,13 +1645,13 @@ namespace MelviNix
 
    string keyFilter;
 
-   if (_App.TypeProvider == EDbProvider.POSTGRE)
+   if (_App.TypeProvider == EDbProvider.PostgreSql)
    {
     sViewName = sViewName.Replace("\"", "");
     sQueryForScript = string.Format("SELECT pg_get_viewdef(to_regclass('{0}'))", _App.DbProvider.ValidateName(sViewName));
     keyFilter = "'iesreplace'::text = 'iesreplace'::text";
    }
-   else if (_App.TypeProvider == EDbProvider.MSSQL)
+   else if (_App.TypeProvider == EDbProvider.MSSqlServer)
    {
     sQueryForScript = string.Format("SELECT OBJECT_DEFINITION(OBJECT_ID(N'{0}'))", _App.DbProvider.ValidateName(sViewName));
     keyFilter = "'iesreplace' = 'iesreplace'";
@@ -1697,7 +1697,7 @@ namespace MelviNix
     return false;
    }
 
-   if (_App.DbProvider.DbProvider == EDbProvider.MSSQL)
+   if (_App.DbProvider.DbProvider == EDbProvider.MSSqlServer)
    {
     // Rimuovo il "create view xyz as" dalla query
     Regex reRemovePartial = new Regex(@"^create\s+view\s+.+?\s+as\s+", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -1770,7 +1770,7 @@ namespace MelviNix
 
    // Controllo che l'elenco degli oggetti sia compatibile con viste
    bool bIsView = false;
-   if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.MSSQL || _App.TypeProvider == EDbProvider.SQLITE)
+   if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.MSSqlServer || _App.TypeProvider == EDbProvider.SQLite)
    {
     bIsView = _App.DbProvider.CheckIfObjectIsView(tblName, tblTable.DbSchema);
    }
@@ -1857,7 +1857,7 @@ namespace MelviNix
 
      // Controllo se la tabella collegata è una vista
      bool bIsView2 = false;
-     if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.MSSQL || _App.TypeProvider == EDbProvider.SQLITE)
+     if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.MSSqlServer || _App.TypeProvider == EDbProvider.SQLite)
      {
       bIsView2 = _App.DbProvider.CheckIfObjectIsView(ToTable.Name, tblTable.DbSchema);
      }
@@ -1923,7 +1923,7 @@ namespace MelviNix
 
    if (bFetchData)
    {
-    if (_DataSet.Tables[0].Rows.Count < 1 && _App.TypeProvider == EDbProvider.SQLITE)
+    if (_DataSet.Tables[0].Rows.Count < 1 && _App.TypeProvider == EDbProvider.SQLite)
     {
      // è necessario altrimenti la creazione di una riga col campo a null lancia un'eccezione del tipo
      // Tentativo di archiviazione di un valore null in una colonna per la '' colonna. La colonna accetta solo valori che non superino i 2147483647 valori.
@@ -1959,7 +1959,7 @@ namespace MelviNix
    if (iLimit >= 0)
    {
     string limit;
-    if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+    if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
     {
      limit = string.Format("limit {0} ", iLimit);
     }
@@ -1984,7 +1984,7 @@ namespace MelviNix
    // gestione numero massimo di righe da visualizzare.
    if (iLimit < 0)
    {
-    if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+    if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
     {
      sLimitRows = "limit 10 ";
     }
@@ -2026,15 +2026,15 @@ namespace MelviNix
    string sColumns = string.Format("'{0}!'", tblName);
    foreach (MDBColumn column in keys)
    {
-    if (_App.TypeProvider == EDbProvider.ACCESS)
+    if (_App.TypeProvider == EDbProvider.MSAccess)
     {
      sColumns = string.Concat(sColumns, string.Format("+ CStr(m.{0})", column.Name));
     }
-    else if (_App.TypeProvider == EDbProvider.MSSQL)
+    else if (_App.TypeProvider == EDbProvider.MSSqlServer)
     {
      sColumns = string.Concat(sColumns, string.Format("+ CAST(m.{0} as nvarchar(max))", column.Name));
     }
-    else if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+    else if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
     {
      sColumns = string.Concat(sColumns, string.Format(" || CAST(m.\"{0}\" as text)", column.Name));
     }
@@ -2045,7 +2045,7 @@ namespace MelviNix
 
   string GetTableNameQuery(string tblName)
   {
-   if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+   if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
    {
     return string.Format("\"{0}\" as m \n", tblName);
    }
@@ -2094,17 +2094,17 @@ namespace MelviNix
      sColumns = sColumns + string.Format("m.{0} as {1},\n", _App.DbProvider.ValidateName(clmn._Name), _App.DbProvider.ValidateName("m" + clmn._Name + "_cod"));
      // NOOB: aggiungo join necessaria per il lookup, in questi casi va bene la translate
      string sLookupQuery = clmn._Lookup;
-     if (clmn._DataType != EColumnDataType.Int || _App.DbProvider.DbProvider != EDbProvider.MSSQL)
+     if (clmn._DataType != EColumnDataType.Int || _App.DbProvider.DbProvider != EDbProvider.MSSqlServer)
      {
-      sJoins = sJoins + string.Format("{4}left join ({0}) l{1} on m.{2} = l{1}.{3}{5}", sLookupQuery, i, _App.DbProvider.ValidateName(clmn._Name), _App.DbProvider.ValidateName("CODICE"), sJoins.Length > 0 ? "\n" : "", _App.DbProvider.DbProvider == EDbProvider.ACCESS ? ")" : "");
+      sJoins = sJoins + string.Format("{4}left join ({0}) l{1} on m.{2} = l{1}.{3}{5}", sLookupQuery, i, _App.DbProvider.ValidateName(clmn._Name), _App.DbProvider.ValidateName("CODICE"), sJoins.Length > 0 ? "\n" : "", _App.DbProvider.DbProvider == EDbProvider.MSAccess ? ")" : "");
      }
      sLookupQuery = sLookupQuery.Replace("as disabled_fields", "as ds");
-     if (_App.TypeProvider == EDbProvider.ACCESS)
+     if (_App.TypeProvider == EDbProvider.MSAccess)
      {
       sColumns = sColumns + string.Format("l{0}.descrizione as {1}", i, _App.DbProvider.ValidateName("m" + clmn._Name));
       nNestedSelect += 1;
      }
-     else if (_App.TypeProvider == EDbProvider.MSSQL)
+     else if (_App.TypeProvider == EDbProvider.MSSqlServer)
      {
       if (clmn._DataType == EColumnDataType.Int)
       {
@@ -2115,7 +2115,7 @@ namespace MelviNix
        sColumns = sColumns + string.Format("l{0}.descrizione as {1}", i, _App.DbProvider.ValidateName("m" + clmn._Name));
       }
      }
-     else if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+     else if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
      {
       sColumns = sColumns + string.Format("l{0}.descrizione as {1}", i, _App.DbProvider.ValidateName("m" + clmn._Name));
      }
@@ -2126,12 +2126,12 @@ namespace MelviNix
      // costruisco colonna select in caso di campi di selezione multipla
      string sLookupQuery = clmn._Lookup;
      sLookupQuery = sLookupQuery.Replace("as disabled_fields", "as ds");
-     if (_App.TypeProvider == EDbProvider.ACCESS)
+     if (_App.TypeProvider == EDbProvider.MSAccess)
      {
       // NOOB: su ACCESS non supportiamo le selezioni multiple
       sColumns = sColumns + string.Format("'Campi selezione multipla non supportati nei report su DB Access' as m{0} ", clmn._Name);
      }
-     else if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.MSSQL || _App.TypeProvider == EDbProvider.SQLITE)
+     else if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.MSSqlServer || _App.TypeProvider == EDbProvider.SQLite)
      {
       string tableName = bIsView ? mdbColumns[clmn._Name].TabellaOrigineVista : sTableName;
       string primaryKey = bIsView ? mdbColumns[clmn._Name].ChiaveOrigineVista : GetPrimaryKeyForMultiSelectQuery(keys);
@@ -2143,7 +2143,7 @@ namespace MelviNix
       sColumns = sColumns + string.Format("l{0}.descrizione as {1}", i, _App.DbProvider.ValidateName("m" + clmn._Name));
      }
     }
-    else if (_App.TypeProvider == EDbProvider.MSSQL && clmn._DataType == EColumnDataType.Double)
+    else if (_App.TypeProvider == EDbProvider.MSSqlServer && clmn._DataType == EColumnDataType.Float)
     {
      // MSSQL: trasformo il double in decimal con il numero di decimali corrente.
      int decimaldigit = clmn._Length;
@@ -2154,7 +2154,7 @@ namespace MelviNix
      sColumns = sColumns + string.Format("CAST(m.[{0}] as decimal(38,{1})) as [m{0}] ", clmn._Name, decimaldigit);
     }
     // patch per trattare le date ora al fuso inserito nelle colonne
-    else if (_App.TypeProvider == EDbProvider.POSTGRE && mdbColumns[clmn._Name].ColumnProperty.IsUTCDate == true)
+    else if (_App.TypeProvider == EDbProvider.PostgreSql && mdbColumns[clmn._Name].ColumnProperty.IsUTCDate == true)
     {
      sColumns = sColumns + string.Format("m.{0} at time zone 'utc' at time zone 'europe/rome' as {1}", _App.DbProvider.ValidateName(clmn._Name), _App.DbProvider.ValidateName("m" + clmn._Name));
     }
@@ -2191,7 +2191,7 @@ namespace MelviNix
   {
    string sColumns = string.Empty;
    string sLimit = string.Empty;
-   if ((_App.DbProvider.DbProvider == EDbProvider.MSSQL) || (_App.DbProvider.DbProvider == EDbProvider.ACCESS))
+   if ((_App.DbProvider.DbProvider == EDbProvider.MSSqlServer) || (_App.DbProvider.DbProvider == EDbProvider.MSAccess))
    {
     if (bIsReadOnly)
     {
@@ -2243,7 +2243,7 @@ namespace MelviNix
        }
       columnOrderingExpression = string.Format("m.{0} as {1}", _App.DbProvider.ValidateName(renamedColumnName), _App.DbProvider.ValidateName("m" + orderPair.Key));
      }
-     else if (_Context._Simple || (orderColumn.VisualizationType == EColumnVisualizationType.Default))
+     else if (_Context._Simple || (orderColumn.VisualizationType == EColumnVisualizationType.Text))
      {
       if (masterTableAllKeys.Contains(orderColumn))
       {
@@ -2251,7 +2251,7 @@ namespace MelviNix
       }
       columnOrderingExpression = string.Format("m.{0} as {1}", _App.DbProvider.ValidateName(orderPair.Key), _App.DbProvider.ValidateName("m" + orderPair.Key));
      }
-     else if (orderColumn.VisualizationType == EColumnVisualizationType.Lookup)
+     else if (orderColumn.VisualizationType == EColumnVisualizationType.ComboBox)
      {
       if (masterTableAllKeys.Contains(orderColumn))
       {
@@ -2297,19 +2297,19 @@ namespace MelviNix
      sColumns = sColumns + string.Format("t.{0} as {1},\n", _App.DbProvider.ValidateName(_Context._LinkColumns[i]._Name), _App.DbProvider.ValidateName("t" + _Context._LinkColumns[i]._Name + "_cod"));
      // NOOB: aggiungo join necessaria per il lookup, in questi casi va bene la translate
      string sLookupQuery = _Context._LinkColumns[i]._Lookup;
-     if (_Context._LinkColumns[i]._DataType != EColumnDataType.Int || _App.DbProvider.DbProvider != EDbProvider.MSSQL)
+     if (_Context._LinkColumns[i]._DataType != EColumnDataType.Int || _App.DbProvider.DbProvider != EDbProvider.MSSqlServer)
      {
-      sJoins = sJoins + string.Format("{4}left join ({0}) l{1} on t.{2} = l{1}.{3}{5}", sLookupQuery, i, _App.DbProvider.ValidateName(_Context._LinkColumns[i]._Name), _App.DbProvider.ValidateName("CODICE"), sJoins.Length > 0 ? "\n" : "", _App.DbProvider.DbProvider == EDbProvider.ACCESS ? ")" : "");
+      sJoins = sJoins + string.Format("{4}left join ({0}) l{1} on t.{2} = l{1}.{3}{5}", sLookupQuery, i, _App.DbProvider.ValidateName(_Context._LinkColumns[i]._Name), _App.DbProvider.ValidateName("CODICE"), sJoins.Length > 0 ? "\n" : "", _App.DbProvider.DbProvider == EDbProvider.MSAccess ? ")" : "");
      }
      // aggiunta per distinguere il doppio _cod
      sLookupQuery = sLookupQuery.Replace("[t", "[tt").Replace("_cod]", "_cod_cod]");
-     if (_App.TypeProvider == EDbProvider.ACCESS)
+     if (_App.TypeProvider == EDbProvider.MSAccess)
      {
 
       sColumns = sColumns + string.Format("l{0}.descrizione as {1}", i, _App.DbProvider.ValidateName("t" + _Context._LinkColumns[i]._Name));
       nNestedSelect += 1;
      }
-     else if (_App.TypeProvider == EDbProvider.MSSQL)
+     else if (_App.TypeProvider == EDbProvider.MSSqlServer)
      {
       if (_Context._LinkColumns[i]._DataType == EColumnDataType.Int)
       {
@@ -2320,7 +2320,7 @@ namespace MelviNix
        sColumns = sColumns + string.Format("l{0}.descrizione as {1}", i, _App.DbProvider.ValidateName("t" + _Context._LinkColumns[i]._Name));
       }
      }
-     else if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+     else if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
      {
       sColumns = sColumns + string.Format("l{0}.descrizione as {1}", i, _App.DbProvider.ValidateName("t" + _Context._LinkColumns[i]._Name));
      }
@@ -2331,12 +2331,12 @@ namespace MelviNix
      // costruisco colonna select in caso di campi di selezione multipla
      string sLookupQuery = _Context._LinkColumns[i]._Lookup;
      sLookupQuery = sLookupQuery.Replace("as disabled_fields", "as ds");
-     if (_App.TypeProvider == EDbProvider.ACCESS)
+     if (_App.TypeProvider == EDbProvider.MSAccess)
      {
       // NOOB: su ACCESS non supportiamo le selezioni multiple
       sColumns = sColumns + string.Format("'Campi selezione multipla non supportati nei report su DB Access' as t{0}", _Context._LinkColumns[i]._Name);
      }
-     else if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.MSSQL || _App.TypeProvider == EDbProvider.SQLITE)
+     else if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.MSSqlServer || _App.TypeProvider == EDbProvider.SQLite)
      {
       string tableName = bIsView ? mdbColumns[_Context._LinkColumns[i]._Name].TabellaOrigineVista : sToTableName;
       string primaryKey = bIsView ? mdbColumns[_Context._LinkColumns[i]._Name].ChiaveOrigineVista : GetPrimaryKeyForMultiSelectQuery(keyColumns, true);
@@ -2349,7 +2349,7 @@ namespace MelviNix
      }
     }
     // patch per trattare le date ora al fuso inserito nelle colonne
-    else if ( _App.TypeProvider == EDbProvider.POSTGRE && mdbColumns[_Context._LinkColumns[i]._Name].ColumnProperty.IsUTCDate == true)
+    else if ( _App.TypeProvider == EDbProvider.PostgreSql && mdbColumns[_Context._LinkColumns[i]._Name].ColumnProperty.IsUTCDate == true)
     {
      sColumns = sColumns + string.Format("t.{0} at time zone 'utc' at time zone 'europe/rome' as {1}", _App.DbProvider.ValidateName(_Context._LinkColumns[i]._Name), _App.DbProvider.ValidateName("t" + _Context._LinkColumns[i]._Name));
     }
@@ -2390,7 +2390,7 @@ namespace MelviNix
     }
     string sFromCol = string.Format("mm.{0}", _App.DbProvider.ValidateName("m" + fromKeys[i].Name + lookupSuffix));
     string sToCol = string.Format("t.{0}", _App.DbProvider.ValidateName(toKeys[i].Name));
-    if (fromKeys[i].DataType == EColumnDataType.Int && _App.TypeProvider == EDbProvider.MSSQL)
+    if (fromKeys[i].DataType == EColumnDataType.Int && _App.TypeProvider == EDbProvider.MSSqlServer)
     {
      sFromCol = string.Format("CONVERT(nvarchar(MAX), {0})", sFromCol);
      sToCol = string.Format("CONVERT(nvarchar(MAX), {0})", sToCol);
@@ -2406,7 +2406,7 @@ namespace MelviNix
 
   void ManageIxrarixReplaceForLinks(string tblName, ref string sTablesOrig, ref string sTables)
   {
-   if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+   if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
    {
     sTablesOrig = string.Format("\"{0}\" as t \n", tblName);
    }
@@ -2416,12 +2416,12 @@ namespace MelviNix
    }
    _App.DbProvider.ValidateName(sTablesOrig);
 
-   if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.MSSQL)
+   if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.MSSqlServer)
    {
     // Aggiungo il replace sul link anche nel caso di single
     string sQueryScript;
     string keyFilter;
-    if (_App.TypeProvider == EDbProvider.POSTGRE)
+    if (_App.TypeProvider == EDbProvider.PostgreSql)
     {
      sQueryScript = string.Format("SELECT pg_get_viewdef(to_regclass('{0}'))", _App.DbProvider.ValidateName(tblName));
      keyFilter = "'iesreplace'::text = 'iesreplace'::text";
@@ -2484,7 +2484,7 @@ namespace MelviNix
    if ((_Context._Filter != null) && (_Context._Filter.Length != 0))
    {
     string qTblName;
-    if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+    if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
     {
      qTblName = string.Format("\"{0}\"", tblName);
     }
@@ -2515,7 +2515,7 @@ namespace MelviNix
    // gestione numero massimo di righe da visualizzare.
    if (!bIsReadOnly && iLimit < 0)
    {
-    if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+    if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
     {
      sLimitRows = "limit 10 ";
     }
@@ -2525,14 +2525,14 @@ namespace MelviNix
     }
    }
 
-   if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+   if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
    {
     _MasterQuery = string.Format("select {0} \nfrom {1} {2} {3} {4} {5}", sColumns, sTables, (sJoins != "") ? sJoins + "\n" : "", sWhereMaster, sOrderClause, string.IsNullOrEmpty(sLimitRows) ? "" : "\n" + sLimitRows);
     _MasterQueryForLink = string.Format(" \nfrom {0} {1} {2} {3}", sTables, sWhere, string.IsNullOrEmpty(sLimitRows) ? "" : sOrderClause, string.IsNullOrEmpty(sLimitRows) ? "" : "\n" + sLimitRows);
    }
    else
    {
-    if (_App.DbProvider.DbProvider == EDbProvider.ACCESS)
+    if (_App.DbProvider.DbProvider == EDbProvider.MSAccess)
     {
      // patch per l'uso del filtro dinamico in access
      // il filtro è posto con i nomi colonna fissi
@@ -2620,14 +2620,14 @@ namespace MelviNix
    // Assemblaggio della query SQL
    _MasterQueryForLink = _MasterQueryForLink.TrimEnd('\n', '\t', ' ');
    string sDetailQueryLink;
-   if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+   if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
    {
     sDetailQueryLink = string.Format("select {0} \nfrom {1} {2} inner join \n ({3}) as mm \n on {4} {5} {6}", sColumns, sTables, sJoins, _MasterQueryForLink, constraint, (sWhereDetail != null) ? sWhereDetail : string.Empty, sLimitRows);
    }
    else
    {
     string cleanupTable = string.Empty;
-    if (_App.DbProvider.DbProvider == EDbProvider.ACCESS)
+    if (_App.DbProvider.DbProvider == EDbProvider.MSAccess)
     {
      for (int i = 0; i < iNJoinsForAccess; i++)
      {
@@ -2636,7 +2636,7 @@ namespace MelviNix
 
      _MasterQueryForLink = "(" + _MasterQueryForLink + ")";
     }
-    else if (_App.DbProvider.DbProvider == EDbProvider.MSSQL)
+    else if (_App.DbProvider.DbProvider == EDbProvider.MSSqlServer)
     {
      string masterQueryTable = _App.db.ValidateName($"#temp_master_{Guid.NewGuid().ToString("N")}");
      cleanupTable = string.Format("select * \ninto {0} \nfrom ({1}) as mm;\n", masterQueryTable, _MasterQueryForLink);
@@ -2739,12 +2739,12 @@ namespace MelviNix
    {
     string sDocPath;
     // NOOB: mssql non supporta || per concatenare stringhe
-    if (_App.TypeProvider == EDbProvider.MSSQL)
+    if (_App.TypeProvider == EDbProvider.MSSqlServer)
     {
      sDocPath = "convert(nvarchar(MAX),  ISNULL(dda.PATH, '') + dd.ORIGINAL_PATH) + convert(nvarchar(MAX),dd.ORIGINAL_NAME) as path, ";
      sDocPath += "convert(nvarchar(MAX), dd.STORED_NAME) as webName";
     }
-    else if (_App.TypeProvider == EDbProvider.POSTGRE || _App.TypeProvider == EDbProvider.SQLITE)
+    else if (_App.TypeProvider == EDbProvider.PostgreSql || _App.TypeProvider == EDbProvider.SQLite)
     {
      sDocPath = string.Format(" CASE WHEN dda.{0} IS NULL THEN '' ELSE dda.{0} END || dd.{1} || dd.{2} as path, ", _App.DbProvider.ValidateName("PATH"), _App.DbProvider.ValidateName("ORIGINAL_PATH"), _App.DbProvider.ValidateName("ORIGINAL_NAME"));
      sDocPath += string.Format("dd.{0} as webName", _App.DbProvider.ValidateName("STORED_NAME"));
@@ -2804,7 +2804,7 @@ namespace MelviNix
      if (_Context._Simple == false && mdbColumn.Lookup != null)
      {
       column._IsLookup = true;
-      column._IsMultiSelect = mdbColumn.VisualizationType == EColumnVisualizationType.MultiSelect;
+      column._IsMultiSelect = mdbColumn.VisualizationType == EColumnVisualizationType.TagBox;
       if (mdbColumn.Lookup.Query == null)
        if (mdbColumn.Lookup.IsParametric)
 
@@ -2861,7 +2861,7 @@ namespace MelviNix
       if (_Context._Simple == false && mdbColumn.Lookup != null)
       {
        column._IsLookup = true;
-       column._IsMultiSelect = mdbColumn.VisualizationType == EColumnVisualizationType.MultiSelect;
+       column._IsMultiSelect = mdbColumn.VisualizationType == EColumnVisualizationType.TagBox;
        column._Lookup = mdbColumn.Lookup.Query;
       }
       else
@@ -2959,8 +2959,8 @@ namespace MelviNix
           rmColumn._CustomLabel = (column.Description != null ? (column.Description.Length > 0 ? column.Description : column.Name) : column.Name);
       rmColumn._DSName = string.Format("m{0}", rmColumn._Name);
       rmColumn._IsUsed = true;
-      rmColumn._IsLookup = column.VisualizationType == EColumnVisualizationType.Lookup;
-      rmColumn._IsMultiSelect = column.VisualizationType == EColumnVisualizationType.MultiSelect;
+      rmColumn._IsLookup = column.VisualizationType == EColumnVisualizationType.ComboBox;
+      rmColumn._IsMultiSelect = column.VisualizationType == EColumnVisualizationType.TagBox;
 
       _Context._ClassColumns.Add(rmColumn);
      }
@@ -3006,8 +3006,8 @@ namespace MelviNix
       rmColumn._Label =
           rmColumn._CustomLabel = (column.Description != null ? (column.Description.Length > 0 ? column.Description : column.Name) : column.Name); // il Label in un campo vuoto equivale al nome del campo
       rmColumn._IsUsed = true;
-      rmColumn._IsLookup = column.VisualizationType == EColumnVisualizationType.Lookup;
-      rmColumn._IsMultiSelect = column.VisualizationType == EColumnVisualizationType.MultiSelect;
+      rmColumn._IsLookup = column.VisualizationType == EColumnVisualizationType.ComboBox;
+      rmColumn._IsMultiSelect = column.VisualizationType == EColumnVisualizationType.TagBox;
       if (_Context._Simple)
       {
        _Context._TableColumns.Add(rmColumn);
@@ -3285,8 +3285,8 @@ namespace MelviNix
      rmColumn._Label =
          rmColumn._CustomLabel = (!string.IsNullOrEmpty(column.Description) ? (column.Description) : column.Name);
      rmColumn._IsUsed = true;
-     rmColumn._IsLookup = column.VisualizationType == EColumnVisualizationType.Lookup;
-     rmColumn._IsMultiSelect = column.VisualizationType == EColumnVisualizationType.MultiSelect;
+     rmColumn._IsLookup = column.VisualizationType == EColumnVisualizationType.ComboBox;
+     rmColumn._IsMultiSelect = column.VisualizationType == EColumnVisualizationType.TagBox;
      if (_Context._Simple)
      {
       _Context._TableColumns.Add(rmColumn);
@@ -3477,25 +3477,25 @@ namespace MelviNix
 
    switch (_App.DbProvider.DbProvider)
    {
-    case EDbProvider.POSTGRE:
+    case EDbProvider.PostgreSql:
      using (var da = new NpgsqlDataAdapter(query, ((NpgsqlConnection)_App.DbProvider.Connection)))
      {
       da.Fill(dataTable);
      }
      break;
-    case EDbProvider.SQLITE:
+    case EDbProvider.SQLite:
      using (var da = new System.Data.SQLite.SQLiteDataAdapter(query, ((System.Data.SQLite.SQLiteConnection)_App.DbProvider.Connection)))
      {
       da.Fill(dataTable);
      }
      break;
-    case EDbProvider.ACCESS:
+    case EDbProvider.MSAccess:
      using (var da = new OleDbDataAdapter(query, ((OleDbConnection)_App.DbProvider.Connection)))
      {
       da.Fill(dataTable);
      }
      break;
-    case EDbProvider.MSSQL:
+    case EDbProvider.MSSqlServer:
      using (var da = new SqlDataAdapter(query, ((SqlConnection)_App.DbProvider.Connection)))
      {
       da.Fill(dataTable);

@@ -189,7 +189,7 @@ namespace TelneVia
             {
                 if (m_Column.DefaultType != EColumnDefaultValue.Inc)
                 {
-                    if (m_Column.DataType != EColumnDataType.String && m_Column.DataType != EColumnDataType.Memo && String.IsNullOrEmpty(a_RowValue.ToString()) && !m_Column.Required)
+                    if (m_Column.DataType != EColumnDataType.Char && m_Column.DataType != EColumnDataType.Memo && String.IsNullOrEmpty(a_RowValue.ToString()) && !m_Column.Required)
                     {
                         this.SetValue(DBNull.Value);
                         return;

@@ -329,7 +329,7 @@ namespace TelneVia
                 Link = item.Attribute("Link") == null ? String.Empty : item.Attribute("Link").Value,
                 Image = item.Attribute("Image") == null || item.Attribute("Image").Value.Equals(String.Empty) ? String.Empty : m_ImagesPath + item.Attribute("Image").Value,
                 Enabled = item.Attribute("Enabled") == null || Convert.ToBoolean(item.Attribute("Enabled").Value),
-                Type = item.Attribute("Type") != null ? (MenuElementType)Convert.ToInt16(item.Attribute("Type").Value) : MenuElementType.Normale,
+                Type = item.Attribute("Type") != null ? (MenuElementType)Convert.ToInt16(item.Attribute("Type").Value) : MenuElementType.Elemento,
                 DeviceType = item.Attribute("DeviceType") != null ? (MenuElementDeviceType)Convert.ToInt16(item.Attribute("DeviceType").Value) : MenuElementDeviceType.Desktop,
                 Options = item.Attribute("Options") != null && !item.Attribute("Options").Value.Equals(string.Empty) ? (MenuElementOption)Convert.ToInt16(item.Attribute("Options").Value) : (MenuElementOption?)null,
                 UserAuthorization = item.Attribute("UserAuthorization") == null ? "*" : item.Attribute("UserAuthorization").Value,

@@ -147,7 +147,7 @@ namespace TelneVia
 			foreach(MDBColumn tc in tcs)
 			{	
 				string str = null;
-				if(tc.VisualizationType == EColumnVisualizationType.LookupTable)
+				if(tc.VisualizationType == EColumnVisualizationType.ComboBox)
 				{
 					MDBLookupDataProvider tldp = tc.Lookup.DataProvider;
 					lutf.Add(tc.Name);

@@ -283,7 +283,7 @@ namespace MelviNix
         private XElement[] CreateAllViewChangeSets()
         {
             List<XElement> changeSets = new List<XElement>();
-            if (_App.TypeProvider != EDbProvider.dtSQLServer)
+            if (_App.TypeProvider != EDbProvider.MSSqlServer)
             {
                 foreach (var view in _Views.Reverse())
                 {
@@ -312,15 +312,15 @@ namespace MelviNix
         {
             XElement changeSet = CreateChangeSetElement();
             string query;
-            if (_App.TypeProvider == EDbProvider.dtPostGreSQL)
+            if (_App.TypeProvider == EDbProvider.PostgreSql)
             {
                 query = "SELECT pg_get_viewdef(to_regclass('" + _App.DbProvider.ValidateName(table.Name) + "'))";
             }
-            else if (_App.TypeProvider == EDbProvider.dtSQLServer)
+            else if (_App.TypeProvider == EDbProvider.MSSqlServer)
             {
                 query = "SELECT OBJECT_DEFINITION(OBJECT_ID(N'" + _App.DbProvider.ValidateName(table.Name) + "'))";
             }
-            else if (_App.TypeProvider == EDbProvider.dtSQLite)
+            else if (_App.TypeProvider == EDbProvider.SQLite)
             {
                 query = "SELECT sql FROM sqlite_master WHERE type = 'view' and name = " + _App.DbProvider.ValidateName(table.Name);
             }
@@ -331,14 +331,14 @@ namespace MelviNix
             try
             {
                 var viewDefinition = _App.DbProvider.GetDataSingle<string>(query);
-                if (_App.TypeProvider == EDbProvider.dtSQLServer)
+                if (_App.TypeProvider == EDbProvider.MSSqlServer)
                 {
                     var removeCreateRegex = new System.Text.RegularExpressions.Regex(@"^create\s+view\s+.+?\s+as\s+", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     viewDefinition = removeCreateRegex.Replace(viewDefinition.Trim(), string.Empty).Trim();
                 }
 
                 var createView = new XElement("createView", new XAttribute("viewName", table.Name));
-                if (_App.TypeProvider == EDbProvider.dtSQLServer)
+                if (_App.TypeProvider == EDbProvider.MSSqlServer)
                 {
                     createView.SetAttributeValue("replaceIfExists", "true");
                 }
@@ -496,7 +496,7 @@ namespace MelviNix
                 System.IO.File.WriteAllText(filename, doc.ToString().Replace(" xmlns=\"\"", ""));
 
                 string message = string.Format(_Localizer["fmt_successo_salvataggio_changelog"], filename);
-                if (_App.TypeProvider == EDbProvider.dtSQLServer && !_Report.IsOnQuery)
+                if (_App.TypeProvider == EDbProvider.MSSqlServer && !_Report.IsOnQuery)
                 {
                     message += "\n" + _Localizer["controlla_viste_xml"];
                 }

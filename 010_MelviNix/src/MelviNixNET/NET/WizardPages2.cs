@@ -120,7 +120,7 @@ namespace MelviNix
 				ClassItem? defCi = null;
 				List<ClassItem> classItem = new List<ClassItem>();
 
-				m_App.Sorting = TelneVia.EObjectSort.eObjOrderAlphabetical;
+				m_App.Sorting = TelneVia.EObjectSort.Asc;
 
 				List<MDBClass> classes = m_App.GetAllClasses().OrderBy(cls => cls.Description).ToList();
 				foreach (MDBClass item in classes)

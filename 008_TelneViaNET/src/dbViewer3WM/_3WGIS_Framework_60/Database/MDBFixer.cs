@@ -478,7 +478,7 @@ namespace TelneVia.Fixer
         {
             foreach (MDBClass Class in m_Application.GetAllClasses())
             {
-                if (Class.Type != EClassType.MapData)
+                if (Class.Type != EClassType.Data)
                     continue;
 
                 if (Class.GetColumns()["LowerLeftX"] != null || Class.GetColumns()["LowerLeftY"] != null ||

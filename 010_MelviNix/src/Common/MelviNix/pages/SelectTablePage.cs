@@ -111,11 +111,11 @@ namespace MelviNix
         {
             string query = $"SELECT {this.m_App.DbProvider.ValidateName("NomeTabella")} FROM {this.m_App.DbProvider.ValidateName("$$Lista")}";
             string queryForViews = null;
-            if (this.m_App.TypeProvider == TelneVia.EDbProvider.PostgreSQL)
+            if (this.m_App.TypeProvider == TelneVia.EDbProvider.PostgreSql)
             {
                 queryForViews = "SELECT table_name FROM INFORMATION_SCHEMA.views WHERE table_schema = 'public'";//fetch only views in public schema!!
             }
-            else if (this.m_App.TypeProvider == TelneVia.EDbProvider.SQLServer)
+            else if (this.m_App.TypeProvider == TelneVia.EDbProvider.MSSqlServer)
             {
                 queryForViews = "SELECT name FROM sys.views";
             }

@@ -251,20 +251,16 @@ namespace TelneVia
             switch (a_row["TipoVisualizzazioneCampo"].ToString().ToLowerInvariant())
             {
                 case "combobox":
-                case "lookup":
-                case "lookuptable":
                     m_eVisualizationType = EColumnVisualizationType.ComboBox;
                     m_Lookup = new MDBLookup(m_Application, this, a_row);
                     break;
                 case "tagbox":
-                case "multiselect":
                     m_eVisualizationType = EColumnVisualizationType.TagBox;
                     m_Lookup = new MDBLookup(m_Application, this, a_row);
                     m_tabellaOrigineVista = a_row["TabellaOrigineVista"].ToString();
                     m_chiaveOrigineVista = a_row["ChiaveOrigineVista"].ToString();
                     break;
                 case "text":
-                case "default":
                     m_eVisualizationType = EColumnVisualizationType.Text;
                     break;
             }

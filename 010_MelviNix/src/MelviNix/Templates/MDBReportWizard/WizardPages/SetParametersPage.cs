@@ -111,7 +111,7 @@ namespace MelviNix {
 
             try {
                 switch (eReportParameterType) {
-                    case EReportParameterType.Int:
+                    case EReportParameterType.Long:
                         if (skipTestInt.Contains(a_Value.ToString())) return true;
                         Convert.ToInt64(a_Value);
                         break;
@@ -218,9 +218,9 @@ namespace MelviNix {
             DataTable dt = new DataTable();
             dt.Columns.Add("enum", typeof(int));
             dt.Columns.Add("datatype", typeof(string));
-            dt.Rows.Add(EReportParameterType.Int, m_Localizer["Intero"]);
+            dt.Rows.Add(EReportParameterType.Long, m_Localizer["Intero"]);
             dt.Rows.Add(EReportParameterType.Double, m_Localizer["Decimale"]);
-            dt.Rows.Add(EReportParameterType.Text, m_Localizer["Testo"]);
+            dt.Rows.Add(EReportParameterType.String, m_Localizer["Testo"]);
             dt.Rows.Add(EReportParameterType.DateTime, m_Localizer["Data_e_ora"]);
 
             RepositoryItemLookUpEdit typesLookUpEdit = new RepositoryItemLookUpEdit();
