@@ -185,5 +185,19 @@ static class Example008
         }
         Console.WriteLine("mario, right password again: " + new MDBUser(app, "mario").LogonAsync("mario", "Pwd.Mario1").GetAwaiter().GetResult().loginResponse
             + " (" + app.DbProvider.ExecuteScalar("select locked_note from \"$$S_Users\" where Name = 'mario'") + ")");
+        // a task of the section "security": created, granted to the administrator's groups, listed, checked, deleted
+        app.DbProvider.ExecuteCommand("insert into \"$$s_tasktype\" (name, description) values ('azione', 'Azione')");
+        var task = new TelneVia.DbProviderModels.EVTAFENTaskModel { id_application_section = 1, name = "Esporta", description = "esporta i clienti", gestione_auth = true,
+            tasktypeid = Convert.ToInt32(app.DbProvider.ExecuteScalar("select max(id) from \"$$s_tasktype\"")) };
+        task.id = MDBTaskSecurityUtils.Create(app, task);
+        Console.Write("task " + task.id + " " + task.name + ": allowed " + MDBTaskSecurityUtils.Check_TaskAuthorization(app, "security", "Esporta"));
+        task.id_gruppi = admin.GetGroups().Select(g => g.ID).ToList();
+        MDBTaskSecurityUtils.UpdateSecurity(app, task);
+        var listed = ((System.Collections.Generic.IEnumerable<TelneVia.DbProviderModels.EVTAFENTaskModel>)MDBTaskSecurityUtils.GetDataAsync(app,
+            new TelneVia.DbProviderModels.DataParams { filter = "id = " + task.id }).GetAwaiter().GetResult().Data).Single();
+        Console.WriteLine("; listed " + listed.sezione + "/" + listed.tipo + "/" + listed.name + " for " + listed.gruppi + ": allowed " + MDBTaskSecurityUtils.Check_TaskAuthorization(app, "security", "Esporta")
+            + "; enabled in security: " + string.Join(",", MDBTaskSecurityUtils.GetEnabledTasks(app, "security")));
+        MDBTaskSecurityUtils.DeleteAsync(app, task.id).GetAwaiter().GetResult();
+        Console.WriteLine("tasks left: " + app.DbProvider.ExecuteScalar("select count(*) from \"$$s_tasks\"") + ", grants left: " + app.DbProvider.ExecuteScalar("select count(*) from \"$$s_tasksecurity\""));
     }
 }

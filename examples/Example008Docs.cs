@@ -289,6 +289,7 @@ static class Example008Docs
     static void Job24(MDBApplication app)
     {
         Sql(app, "insert into \"$$ListaCampi\" (NomeTabella, NomeCampo) values ('tabella_sparita', 'x')");
+        Sql(app, "insert into \"$$T_Controls5\" (ID) values (null); insert into \"$$S_ControlSecurity5\" values (1, 1, 1), (99, 1, 0)");   // group 99 does not exist
         var fixer = new MDBFixer(app);
         foreach (var check in typeof(MDBFixer).GetMethods().Where(m => m.Name.StartsWith("Check") && m.GetParameters().Length == 0))
         {
@@ -297,5 +298,12 @@ static class Example008Docs
         }
         fixer.FixUnusedColumns();
         Console.WriteLine("after FixUnusedColumns: " + fixer.CheckUnusedColumns());
+        fixer.FixGroupsSecurity();
+        Console.WriteLine("after FixGroupsSecurity: " + fixer.CheckGroupsSecurity() + ", " + fixer.CheckMissingControlsSecurity());
+        Sql(app, "alter table \"$$Alarms\" drop column \"Note\"; drop table \"$$GroupLayouts\"");
+        app.RemoveTable(app.GetTable("$$Alarms"));   // cached with the columns read by CheckTables
+        app.RemoveTable(app.GetTable("$$GroupLayouts"));
+        Console.WriteLine("$$Alarms.Note and $$GroupLayouts dropped: " + fixer.CheckTables() + "; FixTables: " + fixer.FixTables() + "; then " + fixer.CheckTables()
+            + "; $$GroupLayouts: " + app.DbProvider.ExecuteScalar("select group_concat(name, ',') from pragma_table_info('$$GroupLayouts')"));
     }
 }

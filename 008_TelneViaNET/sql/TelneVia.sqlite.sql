@@ -96,7 +96,17 @@ create table "$$table_application_access" ("id" integer primary key autoincremen
 -- configurazione
 create table "$$applications" ("id" integer primary key autoincrement, "name" varchar(50));
 
-create table "$$applications_sections" ("id" integer primary key autoincrement, "id_application" int not null, "name" varchar(50));
+create table "$$applications_sections" ("id" integer primary key autoincrement, "id_application" int not null, "name" varchar(50), "descrizione" varchar(255));
+
+-- operazioni (task) delle sezioni abilitate ai gruppi (MDBTaskSecurityUtils, MDBTask): tipi, task, gruppi abilitati (groupid 0 = super admin)
+create table "$$s_tasktype" ("id" integer primary key autoincrement, "name" varchar(50), "description" varchar(255));
+
+create table "$$s_tasks" (
+  "id" integer primary key autoincrement, "id_application_section" int not null, "name" varchar(255), "description" varchar(255),
+  "configurable" boolean not null default 0, "tasktypeid" int not null default 0, "gestione_auth" boolean not null default 0
+);
+
+create table "$$s_tasksecurity" ("id" integer primary key autoincrement, "taskid" int not null, "groupid" int not null);
 
 create table "$$CONFIG" (
   "id" integer primary key autoincrement, "nome" varchar(150), "valore" text, "applicationname" varchar(50),
@@ -387,6 +397,11 @@ create table "$$S_Custom" ("ID_Custom" int not null);
 create table "$$CustomProc" ("ProgID" varchar(100) primary key, "Desc" varchar(255), "CodificaElemento" text, "Fields" text);
 
 create table "$$S_ActionSecurity" ("GroupID" int not null, "ActionName" varchar(100) not null, "Allowed" int not null default 0);
+
+-- controlli dell'interfaccia e loro permessi per gruppo (MDBFixer: Check/FixGroupsSecurity, ControlsSecurity, MissingControlsSecurity)
+create table "$$T_Controls5" ("ID" integer primary key autoincrement);
+
+create table "$$S_ControlSecurity5" ("GroupID" int not null, "ControlID" int not null, "AllowToView" boolean not null default 0);
 
 -- reti (MDBNetworkKit): reti, tipi e sottotipi di rete, classi della rete
 create table "$$Network" (

@@ -147,13 +147,31 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job24_fixer_finds_and_removes_orphan_class_fields()
+        public void Job24_fixer_finds_and_mends_orphan_fields_control_rights_and_system_tables()
         {
             Sql("insert into \"$$ListaCampi\" (NomeTabella, NomeCampo) values ('sparita', 'x')");
             var fixer = new MDBFixer(m_App);
             Assert.Equal(ProblemReport.UnusedColumns, fixer.CheckUnusedColumns());
             fixer.FixUnusedColumns();
             Assert.Equal(ProblemReport.Success, fixer.CheckUnusedColumns());
+
+            // security of the interface controls: a row of a group and one of a control that are gone, found and removed
+            Sql("insert into \"$$T_Controls5\" (ID) values (1); insert into \"$$S_ControlSecurity5\" values (1, 1, 1), (9, 1, 0), (1, 7, 0)");
+            Func<ProblemReport[]> controls = () => new[] { fixer.CheckGroupsSecurity(), fixer.CheckControlsSecurity(), fixer.CheckMissingControlsSecurity() };
+            Assert.Equal(new[] { ProblemReport.UnusedGroupsSecurity, ProblemReport.UnusedControlsSecurity, ProblemReport.MissingControlsSecurity }, controls());
+            fixer.FixGroupsSecurity();
+            fixer.FixControlsSecurity();
+            Assert.Equal(new[] { ProblemReport.Success, ProblemReport.Success, ProblemReport.Success }, controls());
+
+            // system tables against MDBStructure.xml: a dropped column and a dropped table are found and made again
+            Assert.Equal(ProblemReport.Success, fixer.CheckTables());
+            Sql("alter table \"$$Alarms\" drop column \"Note\"; drop table \"$$GroupLayouts\"");
+            m_App.RemoveTable(m_App.GetTable("$$Alarms"));   // cached with the columns read by the check
+            m_App.RemoveTable(m_App.GetTable("$$GroupLayouts"));
+            Assert.Equal(ProblemReport.Tables, fixer.CheckTables());
+            Assert.True(fixer.FixTables());
+            Assert.Equal(ProblemReport.Success, fixer.CheckTables());
+            Assert.Equal("1 7", m_App.DbProvider.ExecuteScalar("select (select count(*) from pragma_table_info('$$Alarms') where name = 'Note') || ' ' || (select count(*) from pragma_table_info('$$GroupLayouts'))"));
         }
 
         [Fact]

@@ -174,7 +174,7 @@ namespace BackEnd.Tests
             using (var app = NewDb())
             {
                 MDBClass cls = MakeClass(app);
-                app.DbProvider.ExecuteCommand("insert into \"$$applications_sections\" values (1, 2, 'security');"
+                app.DbProvider.ExecuteCommand("insert into \"$$applications_sections\" values (1, 2, 'security', 'Sicurezza');"
                     + "insert into \"$$CONFIG\" (nome, valore, id_application_section) values ('PasswordErrorControl', '3', 1), ('PasswordStrength', '1111', 1);"
                     + "insert into \"$$S_Api_Paths\" (id, path, action) values (1, 'api/clienti/{id}', 'GET'); insert into \"$$S_Api_Authority\" (id_path, GroupID) values (1, 1)");
                 new EVTAFEN_User(app) { Name = "mario", Password = "Pwd.Mario1", Enabled = true }.Save_ToDB();
@@ -195,6 +195,17 @@ namespace BackEnd.Tests
                 Assert.Throws<MDBEndUserException>(() => { logon("wrong"); });       // third try locks, then the notice mail cannot go
                 Assert.Equal(EnumLoginResponse.USER_BLOCKED, logon("Pwd.Mario1"));
                 Assert.Equal("1", Col(app, "select cast(is_locked as text) from \"$$S_Users\" where Name = 'mario'").Single());
+
+                // a task of the section "security": created, granted to Administrators, listed, checked, deleted
+                app.DbProvider.ExecuteCommand("insert into \"$$s_tasktype\" (name, description) values ('azione', 'Azione')");
+                int task = MDBTaskSecurityUtils.Create(app, new TelneVia.DbProviderModels.EVTAFENTaskModel { id_application_section = 1, name = "Esporta", tasktypeid = 1, gestione_auth = true });
+                Assert.False(MDBTaskSecurityUtils.Check_TaskAuthorization(app, "security", "Esporta"));
+                MDBTaskSecurityUtils.UpdateSecurity(app, new TelneVia.DbProviderModels.EVTAFENTaskModel { id = task, id_gruppi = new System.Collections.Generic.List<int> { 1 } });
+                var listed = (System.Collections.Generic.IEnumerable<TelneVia.DbProviderModels.EVTAFENTaskModel>)MDBTaskSecurityUtils.GetDataAsync(app, new TelneVia.DbProviderModels.DataParams()).GetAwaiter().GetResult().Data;
+                Assert.Equal("security Azione Esporta: Administrators", listed.Select(t => t.sezione + " " + t.tipo + " " + t.name + ": " + t.gruppi).Single());
+                Assert.True(MDBTaskSecurityUtils.Check_TaskAuthorization(app, "security", "Esporta"));
+                MDBTaskSecurityUtils.DeleteAsync(app, task).GetAwaiter().GetResult();
+                Assert.Empty(Col(app, "select name from \"$$s_tasks\" union all select groupid from \"$$s_tasksecurity\""));
             }
         }
     }

@@ -1420,7 +1420,7 @@ namespace TelneVia.Fixer
 				foreach( XmlNode xmlTable in xmlTables)
 				{
 					string tableName = xmlTable.Attributes["Name"].Value;
-                    MDBTable table = m_Application.GetTable(tableName, false);
+                    MDBTable table = m_Application.DbProvider.TableExist(tableName) ? m_Application.GetTable(tableName, false) : null;
 					MDBColumns columns = new MDBColumns();
 
 					bool newTable = true;
