@@ -168,6 +168,16 @@ static class Example008Data
             Console.WriteLine("class -> " + string.Join(", ", res.files.Select(f => Path.GetFileName(f) + " (" + new FileInfo(f).Length + " bytes)")) + ", " + res.totalCount + " rows");
         }
         Console.WriteLine(File.ReadAllText(Directory.GetFiles(dir, "clienti_*.geojson").First()));
+        // a class with lookups: contracts of a customer (combo box) on several zones (tag box), exported with the descriptions, then with the codes
+        Sql(app, "create table zone (id integer primary key, nome varchar(20)); insert into zone values (1, 'Nord'), (2, 'Centro'), (3, 'Sud');"
+            + "create table contratti (id integer primary key autoincrement, numero varchar(10), id_cliente int, zone varchar(20)); insert into contratti (numero, id_cliente, zone) values ('C-1', 1, '1,3'), ('C-2', 2, '2')");
+        AddClass(app, "CL002", "contratti", "id", "('id', 'Codice', 'INT', null, null), ('numero', 'Numero', 'CHAR', 10, null), ('id_cliente', 'Cliente', 'INT', null, null), ('zone', 'Zone', 'CHAR', 20, null)");
+        Sql(app, "update \"$$ListaCampi\" set TipoVisualizzazioneCampo = 'COMBOBOX', OrigineValori = 'select id as CODICE, nome as DESCRIZIONE from clienti' where NomeTabella = 'contratti' and NomeCampo = 'id_cliente';"
+            + "update \"$$ListaCampi\" set TipoVisualizzazioneCampo = 'TAGBOX', OrigineValori = 'select id as CODICE, nome as DESCRIZIONE from zone' where NomeTabella = 'contratti' and NomeCampo = 'zone'");
+        app.RefreshAllClasses();
+        foreach (var g in new[] { TelneVia.Export.EnumGestioneLookup.lookup, TelneVia.Export.EnumGestioneLookup.realvalue })
+            Console.WriteLine("contratti, " + (g == TelneVia.Export.EnumGestioneLookup.lookup ? "lookup" : "realvalue") + ": " + string.Join(" | ",
+                File.ReadAllLines(app.GetClass("CL002").ExportToFileAsync(dir, new EVTAFENClass_ExportToFilePar { gestioneLookup = g }, null).GetAwaiter().GetResult().files.Single())));
     }
 
     // Job 18: csv files imported into a table (append, append of new keys, rows with errors mailed); scanned documents
@@ -206,7 +216,8 @@ static class Example008Data
             + Rows(app, "select id_allegato, scansionata, numero_scansioni, n_documenti from LG_Allegati"));
         Console.WriteLine("documents: " + Rows(app, "select ID, DOC_KEY, STORED_NAME, NOTES from \"$$DOCCAT_DOCUMENTS\"") + "; archive: "
             + string.Join(", ", Directory.GetFiles(archive, "*", SearchOption.AllDirectories).Select(f => f.Substring(archive.Length + 1))));
-        Console.WriteLine("log: " + Rows(app, "select messaggio from log_import_scansioni"));
+        Console.WriteLine("log: " + Rows(app, "select messaggio from log_import_scansioni") + "; refused in " + Path.Combine(scans, "Errori") + ": "
+            + string.Join(", ", Directory.GetFiles(Path.Combine(scans, "Errori")).Select(Path.GetFileName).OrderBy(f => f)));
     }
 
     static void Print(TelneVia.DBClasses.dts.dts_import_log log)

@@ -112,6 +112,12 @@ static class Example008Docs
             + "('2024-04-01 08:00:00', '2024-04-01 12:00:00', 'Revisione', 0, '2024-04-01 08:00:00', '2024-04-01 12:00:00', 1, 1)");
         var appointments = new MDB_lp_indisponibilita_mezzi_Appointment(app).SelectMethodHandler(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), null, null, null, null);
         Console.WriteLine("unavailable in March: " + string.Join(", ", appointments.Cast<MDB_lp_indisponibilita_mezzi>().Select(a => a.SUBJECT + " " + a.desc_entita + " " + a.START.ToString("dd/MM HH:mm") + " (" + a.desc_tipo_indisponibilita + ")")));
+        Sql(app, "update p_anagraficamezzi set categoria = 3; insert into lp_tipi_indisponibilita_mezzi (descrizione, color) values ('Guasto', '#FF0000');"
+            + "insert into lp_indisponibilita_mezzi (START, END, SUBJECT, ALLDAY, INTERVALSTART, INTERVALEND, id_mezzo, id_tipo_indisponibilita) values "
+            + "('2024-03-06 08:00:00', '2024-03-06 18:00:00', 'Gomma', 0, '2024-03-06 08:00:00', '2024-03-06 18:00:00', 1, 2)");
+        foreach (string category in new[] { "3", "4" })
+            Console.WriteLine("type 2 (Guasto), category " + category + ", vehicle 1 in March: " + string.Join(", ", new MDB_lp_indisponibilita_mezzi_Appointment(app)
+                .SelectMethodHandler(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), null, "2", category, "1").Cast<MDB_lp_indisponibilita_mezzi>().Select(a => a.SUBJECT + " " + a.START.ToString("dd/MM"))));
         Sql(app, "insert into oa_tipo_entita (descrizione, nome_tabella, nome_campo_chiave, select_comune) values ('Clienti', 'clienti', 'id', 'select id_comune from clienti where id = #id#')");
         Sql(app, "insert into oa_orari (id_modello, id_giorno, inizio, fine, chiave_entita, id_tipo_entita) values (null, 1, '08:00:00', '12:00:00', '1', 1), (null, 2, '08:00:00', '12:00:00', '1', 1), (null, 2, '14:00:00', '18:00:00', '1', 1)");
         Sql(app, "insert into oa_eccezioni (id_tipo_entita, chiave_entita, data, chiuso, inizio, fine, note) values (1, '1', '2024-03-05 00:00:00', 0, '09:00:00', '10:00:00', 'inventario')");
@@ -192,7 +198,6 @@ static class Example008Docs
         custom.DeleteCustom();
         Console.WriteLine("customs left: " + new MDBCustoms(app).Count + ", " + app.DbProvider.ExecuteScalar("select count(*) from \"$$CUSTOM_CLASSES\""));
 
-        Console.WriteLine("custom procedures before: " + app.CustomProcedures.Count);   // loaded first, as CreateProcedure adds to the loaded list
         MDBCustomProcedure proc = MDBCustomProcedure.CreateProcedure("Stampa.Etichette", "stampa etichette", new System.Collections.ArrayList { "AN001", "AN002" }, null, app);
         Sql(app, "insert into \"$$S_ActionSecurity\" (GroupID, ActionName, Allowed) values (" + group + ", 'Stampa.Etichette', 1)");
         proc.Description = "stampa le etichette";

@@ -209,6 +209,18 @@ namespace BackEnd.Tests
                 Assert.Contains("<coordinates>11.3,46.5,0</coordinates>", File.ReadAllText(cls.ExportToFileAsync(m_Dir, new EVTAFENClass_ExportToFilePar { format = "kml" }, null).GetAwaiter().GetResult().files.Single()));
                 using (var zip = ZipFile.OpenRead(cls.ExportToFileAsync(m_Dir, new EVTAFENClass_ExportToFilePar { format = "shp.zip" }, null).GetAwaiter().GetResult().files.Single()))
                     Assert.Equal(new[] { ".dbf", ".prj", ".shp", ".shx" }, zip.Entries.Select(e => Path.GetExtension(e.Name)).OrderBy(e => e).ToArray());
+
+                // lookups decoded: the description of a zone code and of several tag codes; the codes with realvalue
+                Sql(app, "create table zone (id integer primary key, nome varchar(20)); insert into zone values (1, 'Nord'), (2, 'Sud'); alter table clienti add column zona int;"
+                    + "alter table clienti add column tag varchar(20); update clienti set zona = 2, tag = '1,2' where nome = 'Rossi'; insert into \"$$ListaCampi\" (NomeTabella, NomeCampo, TipoCampo, OrdineCampo,"
+                    + " TipoVisualizzazioneCampo, OrigineValori) values ('clienti', 'zona', 'INT', 4, 'COMBOBOX', 'select id as CODICE, nome as DESCRIZIONE from zone'), ('clienti', 'tag', 'CHAR', 5, 'TAGBOX',"
+                    + " 'select id as CODICE, nome as DESCRIZIONE from zone');" + TelneViaDb.GrantAll);
+                app.RemoveTable(app.GetTable("clienti"));
+                app.RefreshAllClasses();
+                Func<TelneVia.Export.EnumGestioneLookup, string> export = g => File.ReadAllLines(app.GetClass("CL001").ExportToFileAsync(m_Dir, new EVTAFENClass_ExportToFilePar
+                    { selectFields = new List<string> { "nome", "zona", "tag" }, filter = "nome = 'Rossi'", gestioneLookup = g }, null).GetAwaiter().GetResult().files.Single())[1];
+                Assert.Equal("Rossi;Sud;Nord, Sud", export(TelneVia.Export.EnumGestioneLookup.lookup));
+                Assert.Equal("Rossi;2;1,2", export(TelneVia.Export.EnumGestioneLookup.realvalue));
             }
         }
 
@@ -248,6 +260,7 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { "LG_Allegati!10" }, Col(app, "select DOC_KEY from \"$$DOCCAT_DOCUMENTS\""));
                 Assert.True(File.Exists(Path.Combine(archive, "1_10.pdf")));
                 Assert.Contains("File: 1_99.pdf - File non importato(Allegato con codice 99 non presente in banca dati)", Col(app, "select messaggio from log_import_scansioni"));
+                Assert.Equal(new[] { "1_99.pdf", "scan.pdf" }, Directory.GetFiles(Path.Combine(scans, "Errori")).Select(Path.GetFileName).OrderBy(f => f));   // refused scans
             }
         }
 

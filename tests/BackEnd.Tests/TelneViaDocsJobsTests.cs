@@ -99,6 +99,12 @@ namespace BackEnd.Tests
                 + "insert into lp_indisponibilita_mezzi (START, INTERVALSTART, INTERVALEND, id_mezzo, id_tipo_indisponibilita) values ('2024-03-04 08:00:00', '2024-03-04 08:00:00', '2024-03-04 12:00:00', 1, 1)");
             var found = new MDB_lp_indisponibilita_mezzi_Appointment(m_App).SelectMethodHandler(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), null, null, null, null);
             Assert.Equal(" - AB123CD", Assert.Single(found.Cast<MDB_lp_indisponibilita_mezzi>()).desc_entita);
+            Sql("update p_anagraficamezzi set categoria = 3; insert into lp_tipi_indisponibilita_mezzi (descrizione) values ('Revisione');"
+                + "insert into lp_indisponibilita_mezzi (INTERVALSTART, INTERVALEND, id_mezzo, id_tipo_indisponibilita) values ('2024-03-05 08:00:00', '2024-03-05 12:00:00', 1, 2)");
+            Func<string, string, int[]> filtered = (tipo, categoria) => new MDB_lp_indisponibilita_mezzi_Appointment(m_App).SelectMethodHandler(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), null, tipo, categoria, "1")
+                .Cast<MDB_lp_indisponibilita_mezzi>().Select(a => a.ID).ToArray();
+            Assert.Equal(new[] { 2 }, filtered("2", "3"));   // type, category and vehicle together
+            Assert.Empty(filtered("2", "4"));
             Sql("insert into oa_tipo_entita (select_comune) values (''); insert into oa_orari (id_giorno, inizio, fine, chiave_entita, id_tipo_entita) values (1, '08:00:00', '12:00:00', 'k', 1);"
                 + "insert into oa_eccezioni (id_tipo_entita, chiave_entita, data, chiuso) values (1, 'k', '2024-03-11 00:00:00', 1)");
             var shop = new EVTAFEN_oa_entita(m_App, 1, "k");
@@ -121,6 +127,8 @@ namespace BackEnd.Tests
             Assert.Equal("Tutti", Assert.Single(menu.AllElements).Text);
             MDBOption.CreateOption(m_App, "PageSize", 50, m_App.CurrentUser, null);
             Assert.Equal("50", Assert.Single(new MDBOptions(m_App).Cast<MDBOption>()).Value);
+            MDBOption.CreateOption(m_App, "Theme", "dark", null, null);   // a global option (no user) is listed beside the user's
+            Assert.Equal(new[] { "PageSize=50", "Theme=dark" }, new MDBOptions(m_App).Cast<MDBOption>().Select(o => o.Name + "=" + o.Value));
             new EVTAFENClassLayout("AN001", 1, 1, "form", "<div/>", 1, m_App);
             Assert.Throws<EVTAFENException>(() => new EVTAFENClassLayout("AN001", 1, 1, "form", "", 0, m_App));   // the key check sees the stored row
             var alarms = new MDBAlarms(m_App);
@@ -134,6 +142,7 @@ namespace BackEnd.Tests
             new MDBCustom(m_App, "Mappa", "", "", 300, 400, CustomType.Class, new EVTAFENClasses { cls }).SaveNewCustom();
             Assert.Equal("Mappa", Assert.Single(new MDBCustoms(m_App, cls)).Name);
             MDBCustomProcedure.CreateProcedure("Stampa", "stampa", new System.Collections.ArrayList { "AN001" }, null, m_App);
+            Assert.Equal("Stampa", Assert.Single(cls.CustomProcedures).ProgID);   // listed once
             Sql("insert into \"$$S_ActionSecurity\" (GroupID, ActionName, Allowed) values (1, 'Stampa', 1); insert into \"$$MultiSelect\" (Name, FromTable, ToTable) values ('a', 'clienti', 'x')");
             Assert.True(Assert.Single(new MDBCustomProcedures(m_App)).Allowed);
             Assert.Single(new MDBMultiSelects(m_App, cls)).Name = "b";

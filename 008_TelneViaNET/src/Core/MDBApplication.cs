@@ -124,6 +124,8 @@ namespace TelneVia
             if (!await l_user.LogonAsync(a_sUserName))
                 throw new MDBEndUserException(string.Format("User '{0}' not found.", a_sUserName));
             m_CurrentUser = l_user;
+            // procedure custom lette all'accesso: MDBCustomProcedure.CreateProcedure aggiunge le nuove alla lista già letta
+            if (m_DbProvider.TableExist("$$CustomProc")) m_CustomProcedures = new MDBCustomProcedures(this);
         }
         #endregion
 

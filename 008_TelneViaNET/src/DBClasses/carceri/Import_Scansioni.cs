@@ -43,7 +43,7 @@ namespace TelneVia.DBClasses.carceri
             {
                 throw new Exception(string.Format("Path di origine non impostato o non corretto"));
             }
-            m_PathErrori = string.Format("{0}\\Errori", m_PathSource);
+            m_PathErrori = Path.Combine(m_PathSource, "Errori");
             if (!Directory.Exists(m_PathErrori))
             {
                 Directory.CreateDirectory(m_PathErrori);

@@ -37,15 +37,15 @@ namespace TelneVia.DBClasses.loc
             filtroSQL.AppendFormat("where {2} <= {0} and {3} >= {1}", mdbApplication.DbProvider.ValidateValue(end), mdbApplication.DbProvider.ValidateValue(start), mdbApplication.DbProvider.ValidateName("INTERVALSTART"), mdbApplication.DbProvider.ValidateName("INTERVALEND"));
             if (!string.IsNullOrEmpty(tipoindisp))
             {
-                filtroSQL.Append("and lp_indisponibilita_mezzi.id_tipo_indisponibilita = " + MDBUtilities.ToInt(tipoindisp));
+                filtroSQL.Append(" and lp_indisponibilita_mezzi.id_tipo_indisponibilita = " + MDBUtilities.ToInt(tipoindisp));
             }
             if (!string.IsNullOrEmpty(categoriamezzo))
             {
-                filtroSQL.Append("and p_anagraficamezzi.categoria = " + MDBUtilities.ToInt(categoriamezzo));
+                filtroSQL.Append(" and p_anagraficamezzi.categoria = " + MDBUtilities.ToInt(categoriamezzo));
             }
             if (!string.IsNullOrEmpty(id_mezzo))
             {
-                filtroSQL.Append("and lp_indisponibilita_mezzi.id_mezzo = " + MDBUtilities.ToInt(id_mezzo));
+                filtroSQL.Append(" and lp_indisponibilita_mezzi.id_mezzo = " + MDBUtilities.ToInt(id_mezzo));
             }
 
 

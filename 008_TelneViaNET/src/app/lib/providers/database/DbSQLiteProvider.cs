@@ -275,7 +275,14 @@ namespace TelneVia
             else
             {
                 foreach (string l_field in p_par.Fields)
+                {
                     l_fields.Add(m_Application.Vn(l_field));
+                    // lookup decodificato: colonna <campo>_lookup (letta dagli export) con la descrizione del codice, o dei codici separati da virgola (multiselect)
+                    LookupTable l_lookup = p_par.DecodeLookup ? p_par.lookups?.FirstOrDefault(l => l.column == l_field) : null;
+                    if (l_lookup != null)
+                        l_fields.Add(string.Format(l_lookup.is_multiselect ? "(select group_concat(l.{1}, ', ') from ({0}) l where ',' || {3} || ',' like '%,' || l.{2} || ',%') as {4}" : "(select l.{1} from ({0}) l where l.{2} = {3}) as {4}",
+                            l_lookup.query, ValidateName(l_lookup.descField), ValidateName(l_lookup.valueField), ValidateName(l_table.Name) + "." + ValidateName(l_field), ValidateName(l_field + "_lookup")));
+                }
             }
 
             string l_Query = string.Format("select {0} from {1}", string.Join(", ", l_fields), ValidateName(l_table.Name));

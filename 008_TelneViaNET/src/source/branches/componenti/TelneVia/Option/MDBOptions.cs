@@ -26,7 +26,7 @@ namespace TelneVia
             try
             {
                 MDBTable tbl = a_Application.GetTable("$$Options", false);
-                tbl.Fill(string.Format("( {0}={1} or {0} is null )", a_Application.DbProvider.ValidateName("OptUser"), a_Application.DbProvider.ValidateValue(a_Application.CurrentUser.Name)));
+                tbl.Fill(string.Format("( {0}={1} or {0} is null or {0}='' )", a_Application.DbProvider.ValidateName("OptUser"), a_Application.DbProvider.ValidateValue(a_Application.CurrentUser.Name)));
                 foreach (DataRow dr in tbl.Rows)
                 {
                     MDBOption opt = new MDBOption(a_Application, dr);
