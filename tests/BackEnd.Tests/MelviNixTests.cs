@@ -108,10 +108,19 @@ namespace BackEnd.Tests
             {
                 using (new RefusingLicenseServer(prefix))
                     RunMain("MelviNix.Test", "MelviNix.Test.NET.Program");
-                var utils = (Utils)Assembly.Load("MelviNix.Test").GetType("MelviNix.Test.NET.Program").GetField("Utils", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                Type launcher = Assembly.Load("MelviNix.Test").GetType("MelviNix.Test.NET.Program");
+                var utils = (Utils)launcher.GetField("Utils", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
                 Assert.False(utils.IsLoginOk());
                 Assert.Contains("403", utils.LastError);
                 Assert.Empty(Application.OpenForms.Cast<Form>());
+                // past a granted login 014 opens the report manager on its own Utils
+                object lcUtils = null;
+                Drive(() => launcher.GetMethod("StartReport").Invoke(null, new object[] { m_Conn }), f =>
+                {
+                    if (f is ReportsView) lcUtils = typeof(ReportsView).GetField("_lcUtils", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                    f.Close();
+                });
+                Assert.Same(utils, lcUtils);
             }
             finally { Environment.SetEnvironmentVariable("LICENSECHECKER_URL", old); }
         }
@@ -119,9 +128,21 @@ namespace BackEnd.Tests
         [Fact]
         public void Job29_ManageReports_lists_the_reports_and_previews_one()
         {
+            // classes on persone (3 columns) and uffici, joined by two links; a report on a SQL query
+            using (var app = new MDBApplication(m_Conn))
+            {
+                app.DbProvider.ExecuteCommand("create table uffici (id integer primary key autoincrement, nome varchar(50));"
+                    + "insert into \"$$CATEGORIAELEMENTO\" values ('CL', 'Anagrafe', 1); insert into \"$$Lista\" (CodificaElemento, NomeTabella, Descrizione, NomeCampoID, Tipo)"
+                    + " values ('CL001', 'persone', 'Persone', 'id', 'DAT'), ('CL002', 'uffici', 'Uffici', 'id', 'DAT');"
+                    + "insert into \"$$ListaCampi\" (NomeTabella, NomeCampo, TipoCampo) values ('persone', 'id', 'INT'), ('persone', 'nome', 'CHAR'), ('persone', 'eta', 'INT'), ('uffici', 'id', 'INT');"
+                    + "insert into \"$$Links\" (LinkName, FromTable, ToTable, FromFields, ToFields, LinkType) values ('L1', 'persone', 'uffici', 'id', 'id', 'CLDA'), ('L2', 'persone', 'uffici', 'id', 'id', 'CLDA');");
+                int id = MDBReport.CreateReportOnQuery(app, "Su query", null, null, 0, 0, "test", false, null, true, false, null, null).ID;
+                app.DbProvider.ExecuteCommand("insert into \"$$reports_queries\" (id_report, name, query) values (" + id + ", '_Master', 'select nome from persone')");
+            }
             var rm = new MDBReportManagement { Language = "I", ConnectionString = m_Conn };
             int count = -1;
-            string preview = null;
+            string preview = null, kind = null, query = null;
+            var selected = new List<int>();
             Drive(() => rm.ManageReports("", "", "", false), f =>
             {
                 if (f is ReportsView view)
@@ -129,19 +150,33 @@ namespace BackEnd.Tests
                     Application.DoEvents();
                     count = view.Count;
                     var grd = (DataGridView)view.Controls["grdReports"];
+                    kind = grd.Rows.Cast<DataGridViewRow>().Single(r => "Su query".Equals(r.Cells["Nome"].Value)).Cells["Tipologia"].Value.ToString();
                     grd.CurrentCell = grd.Rows[0].Cells[1];
                     grd.ContextMenuStrip.Items["miRun"].PerformClick();
+                    grd.ContextMenuStrip.Items["miQuery"].PerformClick();
+                    var miNew = (ToolStripMenuItem)((ToolStripMenuItem)((MenuStrip)view.Controls["mnuMain"]).Items["miReport"]).DropDownItems["miNew"];
+                    miNew.DropDownItems["miNewAdvanced"].PerformClick();
                     view.Close();
                 }
-                else if (f.Controls["preview"] is TextBox tb)
+                else if (f is WizardSheet wz)
                 {
-                    preview = tb.Text;
-                    f.Close();
+                    // ">>" and "<<" on the columns of the class, then on its links
+                    foreach (string button in new[] { "_btnSelectAll", "_btnDeselectAll", "_btnSelectAll", "btnNext", "_btnSelectAll", "_btnDeselectAll" })
+                    {
+                        ((Button)wz.Controls.Find(button, true)[0]).PerformClick();
+                        selected.Add(((ListView)wz.CurrentPage.Controls["_lvSelectedColumns"]).Items.Count);
+                    }
+                    wz.Close();
                 }
+                else if (f is ReportQueryViewer) { query = f.Controls["_tbQuery"].Text; f.Close(); }
+                else if (f.Controls["preview"] is TextBox tb) { preview = tb.Text; f.Close(); }
             });
-            Assert.Equal(1, count);
+            Assert.Equal(2, count);
             Assert.Contains("Bruno", preview);
             Assert.Contains("31 anni", preview);
+            Assert.Equal("Su query", kind);
+            Assert.Contains("from \"persone\" as m", query);
+            Assert.Equal(new[] { 3, 0, 3, 0, 2, 0 }, selected);
         }
 
         [Fact]
@@ -160,6 +195,7 @@ namespace BackEnd.Tests
                 ctx.Initialize(app);
                 var history = new ReportsHistoryView(app, ctx, loc, utils, -1, new Report(app, ctx, loc, utils, null), 10);
                 string preview = null;
+                bool closedOnEmptyName = false;
                 Drive(() => history.ShowDialog(), f =>
                 {
                     if (f == history)
@@ -173,20 +209,36 @@ namespace BackEnd.Tests
                     }
                     else if (f.Controls["preview"] is TextBox tb) { preview = tb.Text; f.Close(); }
                     else if (f.GetType().Name.Contains("MessageBox")) f.DialogResult = DialogResult.Yes;
-                    else if (f is RestoreReportVersion) f.DialogResult = DialogResult.OK;
+                    else if (f is RestoreReportVersion)
+                    {
+                        // saving the current report in the history: an empty name is refused and the dialog does not close; a name restores
+                        f.FormClosing += (s, e) => closedOnEmptyName |= f.Controls["_tbVersionName"].Text.Length == 0;
+                        ((CheckBox)f.Controls["_checkSaveToHistory"]).Checked = true;
+                        ((Button)f.Controls["_btnContinue"]).PerformClick();
+                        f.Controls["_tbVersionName"].Text = "prima del ripristino";
+                        ((Button)f.Controls["_btnContinue"]).PerformClick();
+                    }
                 });
                 Assert.Contains("Anna", preview);
+                Assert.False(closedOnEmptyName);
                 Assert.True(history.RefreshReportsView);
-                DataTable rows = app.DbProvider.GetTableData("select r.Name, s.Tipo_operazione from \"$$Reports\" r join \"$$Reports_Storico\" s on s.Id_Report = r.ID order by s.ID");
-                Assert.Equal(new[] { "UPDATE", "RESTORE" }, rows.Rows.Cast<DataRow>().Select(r => r[1].ToString()));
+                DataTable rows = app.DbProvider.GetTableData("select r.Name, s.Tipo_operazione, s.VersionName from \"$$Reports\" r join \"$$Reports_Storico\" s on s.Id_Report = r.ID order by s.ID");
+                Assert.Equal(new[] { "UPDATE", "UPDATE", "RESTORE" }, rows.Rows.Cast<DataRow>().Select(r => r[1].ToString()));
+                Assert.Equal("prima del ripristino", rows.Rows[1][2]);
                 Assert.Equal("Persone", rows.Rows[0][0]);
 
+                // change log of a report on a view
+                app.DbProvider.ExecuteCommand("create view v_adulti as select id, nome from persone where eta >= 18");
+                var columns = new MDBCollection<MDBColumn>();
+                foreach (MDBColumn c in app.GetTable("v_adulti").GetColumns()) columns.Add(c);
+                int viewReport = MDBReport.CreateSimpleReport(app, app.GetTable("v_adulti"), columns, null, "Adulti", null, null, 0, 0, null, "test", false, null, true, false, null, null).ID;
                 var changeLog = Activator.CreateInstance(typeof(Report).Assembly.GetType("MelviNix.ReportChangeLog"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
-                    new object[] { app, loc, m_ReportId, "Persone", m_Dir }, null);
+                    new object[] { app, loc, viewReport, "Adulti", m_Dir }, null);
                 Drive(() => changeLog.GetType().GetMethod("ExportAsXml").Invoke(changeLog, null), f => f.Close());
-                string xml = File.ReadAllText(Directory.GetFiles(m_Dir, "*_rp_Persone.xml").Single());
+                string xml = File.ReadAllText(Directory.GetFiles(m_Dir, "*_rp_Adulti.xml").Single());
                 Assert.Contains("databaseChangeLog", xml);
                 Assert.Contains("tableName=\"$$Reports\"", xml);
+                Assert.Contains("<createView viewName=\"v_adulti\"><![CDATA[CREATE VIEW v_adulti as select id, nome from persone where eta >= 18]]>", xml);
             }
         }
 

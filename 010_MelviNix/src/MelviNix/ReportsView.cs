@@ -121,7 +121,7 @@ namespace MelviNix
                     if (_Context._IsReadOnly && !rep.Enabled)
                         continue;
                     dtReports.Rows.Add(rep.ID, rep.Name, rep.Description,
-                        rep.Simple ? (rep.IsOnQuery ? _Localizer["Su_query"] : _Localizer["Semplice"]) : _Localizer["Avanzato"],
+                        rep.IsOnQuery ? _Localizer["Su_query"] : (rep.Simple ? _Localizer["Semplice"] : _Localizer["Avanzato"]),
                         rep.IsOnQuery ? string.Empty : (rep.Simple ? rep.Table?.Name : rep.Class?.Description),
                         rep.Enabled, rep.Standard, rep.Codice, rep.Note);
                 }

@@ -62,7 +62,7 @@ namespace MelviNix
             // 
             // _btnContinue
             // 
-            _btnContinue.DialogResult = System.Windows.Forms.DialogResult.OK;
+            _btnContinue.DialogResult = System.Windows.Forms.DialogResult.None;
             _btnContinue.Location = new System.Drawing.Point(156, 86);
             _btnContinue.Name = "_btnContinue";
             _btnContinue.Size = new System.Drawing.Size(75, 23);

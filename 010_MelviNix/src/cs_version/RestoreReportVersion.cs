@@ -38,10 +38,11 @@ namespace MelviNix
             {
                 if (string.IsNullOrEmpty(_tbVersionName.Text) || _tbVersionName.Text.Length > 255)
                 {
-                    DialogResult = DialogResult.None;
                     MessageBox.Show(_Localizer["nome_versione_non_vuoto_max_255_caratteri"]);
+                    return;
                 }
             }
+            DialogResult = DialogResult.OK;
         }
     }
 }

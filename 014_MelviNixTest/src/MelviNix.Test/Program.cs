@@ -21,7 +21,7 @@ namespace MelviNix.Test.NET
     { 
       try
       {
-        MDBReportManagement rpM = new MDBReportManagement();
+        MDBReportManagement rpM = new MDBReportManagement(Utils);
         string sErr = string.Empty;
         string sCurrDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         rpM.LoadMessagesFile(Path.Combine(sCurrDir, "MelviNix.NET.msg"), out sErr);

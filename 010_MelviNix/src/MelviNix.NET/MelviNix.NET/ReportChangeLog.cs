@@ -322,7 +322,7 @@ namespace MelviNix
             }
             else if (_App.TypeProvider == EDbProvider.dtSQLite)
             {
-                query = "SELECT sql FROM sqlite_master WHERE type = 'view' and name = " + _App.DbProvider.ValidateName(table.Name);
+                query = "SELECT sql FROM sqlite_master WHERE type = 'view' and name = " + _App.DbProvider.ValidateValue(table.Name);
             }
             else
             {

@@ -290,7 +290,7 @@ namespace MelviNix
 
 		private void _btnSelectAll_Click(object sender, EventArgs e)
 		{
-			foreach (ListViewItem item in this._lvColumns.Items)
+			foreach (ListViewItem item in new System.Collections.ArrayList(this._lvColumns.Items))
 			{
 				_lvColumns.Items.Remove(item);
 				_lvSelectedColumns.Items.Add(item);
@@ -309,7 +309,7 @@ namespace MelviNix
 
 		private void _btnDeselectAll_Click(object sender, EventArgs e)
 		{
-			foreach (ListViewItem item in _lvSelectedColumns.Items)
+			foreach (ListViewItem item in new System.Collections.ArrayList(_lvSelectedColumns.Items))
 			{
 				_lvSelectedColumns.Items.Remove(item);
 				_lvColumns.Items.Add(item);

@@ -153,7 +153,7 @@ namespace MelviNix
 
 		private void _btnSelectAll_Click(object sender, System.EventArgs e)
 		{
-			foreach (ListViewItem selectedItem in _lvColumns.Items)
+			foreach (ListViewItem selectedItem in new System.Collections.ArrayList(_lvColumns.Items))
 			{
 				_lvColumns.Items.Remove(selectedItem);
 				_lvSelectedColumns.Items.Add(selectedItem);
@@ -173,7 +173,7 @@ namespace MelviNix
 
 		private void _btnDeselectAll_Click(object sender, System.EventArgs e)
 		{
-			foreach (ListViewItem selectedItem in _lvSelectedColumns.Items)
+			foreach (ListViewItem selectedItem in new System.Collections.ArrayList(_lvSelectedColumns.Items))
 			{
 				_lvSelectedColumns.Items.Remove(selectedItem);
 				_lvColumns.Items.Add(selectedItem);

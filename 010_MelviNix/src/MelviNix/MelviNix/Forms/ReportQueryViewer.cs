@@ -115,6 +115,7 @@ namespace MelviNix
 				}
 			}
 			_lvSelector.Items[0].Selected = true;
+			Load += (s, e) => _lvSelector_ItemSelectionChanged(_lvSelector, null);
 			_lvSelector.EndUpdate();
 		}
 
