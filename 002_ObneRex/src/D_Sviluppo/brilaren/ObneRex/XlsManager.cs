@@ -186,7 +186,7 @@ namespace ObneRex
             // Inserimento del testo
             int index = InsertSharedStringItem(text, shareStringPart);
 
-            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().First(sh => (string)sh.Name == sheetName);
+            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().FirstOrDefault(sh => (string)sh.Name == sheetName);
 
             if (!this.sheetExist(sheetName))
             {
@@ -216,7 +216,7 @@ namespace ObneRex
         /// <returns></returns>
         public bool setCellValue(string sheetName, string colName, UInt32 rowName, int iValue)
         {
-            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().First(sh => (string)sh.Name == sheetName);
+            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().FirstOrDefault(sh => (string)sh.Name == sheetName);
 
             if (!this.sheetExist(sheetName))
             {
@@ -247,7 +247,7 @@ namespace ObneRex
         /// <returns></returns>
         public bool setCellValue(string sheetName, string colName, UInt32 rowName, double rValue)
         {
-            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().First(sh => (string)sh.Name == sheetName);
+            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().FirstOrDefault(sh => (string)sh.Name == sheetName);
 
             if (!this.sheetExist(sheetName))
             {
@@ -523,7 +523,7 @@ namespace ObneRex
         /// <returns></returns>
         public bool InsertImage(string sheetName, long x, long y, long? width, long? height, string sImagePath, spType spT = spType.xls, double resize = 100.00)
         {
-            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().First(sh => (string)sh.Name == sheetName);
+            Sheet theSheet = m_spreadsheetDocument.WorkbookPart.Workbook.Descendants<Sheet>().FirstOrDefault(sh => (string)sh.Name == sheetName);
 
             if (theSheet == null)
             {
