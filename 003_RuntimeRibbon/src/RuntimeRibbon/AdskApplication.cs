@@ -50,14 +50,14 @@ namespace RuntimeRibbon
         {
             get
             {
-                return AcAp.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+                return AcAp.Core.Application.DocumentManager.MdiActiveDocument?.Editor;
             }
         }
 
 
         public void Initialize()
         {
-            ed.WriteMessage("Comando: 'BRAVOLIN_RIBBON' per la gestione dei Ribbon.\n");
+            ed?.WriteMessage("Comando: 'BRAVOLIN_RIBBON' per la gestione dei Ribbon.\n");
         }
         public void Terminate()
         {
@@ -474,6 +474,7 @@ namespace RuntimeRibbon
 
                 tabSrcRef.SetParent(wsRoot);
                 tabCollection.Add(tabSrcRef);
+                cs.Save();
 
                 // Validate the new Tab is added succesfully
                 if (tabCollection.Count != nTabs + 1)
