@@ -18,17 +18,29 @@ namespace ACStart
     // Declare Application as an Extension Application. The class must implement IExtensionApplication interface
     public class AdskApplication : IExtensionApplication
     {
-        Editor ed => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+        Editor ed => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Editor;
 
         // Explicit Application initialization handler
         public void Initialize()
         {
-            ed.WriteMessage("Modulo aggiuntivo TOPak (AC), caricato - (2027)!\n");
+            ed?.WriteMessage("Modulo aggiuntivo TOPak (AC), caricato - (2027)!\n");
         }
 
         // Application Termination handler - once called memebers can return fail if accessed
         public void Terminate()
         {
+        }
+
+        private static string? TrovaFile(string name, Database db)
+        {
+            try
+            {
+                return HostApplicationServices.Current.FindFile(name, db, FindFileHint.Default);
+            }
+            catch (Autodesk.AutoCAD.Runtime.Exception)
+            {
+                return null;
+            }
         }
 
         // Expose the CommandMethod attribute to the user
@@ -45,7 +57,7 @@ namespace ACStart
             var db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
 
             string fileProvinceName = "provinceOA.csv";
-            string fileProvinceNamePath = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(fileProvinceName, db, FindFileHint.Default);
+            string fileProvinceNamePath = TrovaFile(fileProvinceName, db) ?? string.Empty;
 
             LandXMLDlg? _LandXMLDlg = new LandXMLDlg
             {
@@ -53,7 +65,7 @@ namespace ACStart
             };
 
             string fileCodiciName = "CODICI1.TXT";
-            fileCodiciName = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(fileCodiciName, db, FindFileHint.Default);
+            fileCodiciName = TrovaFile(fileCodiciName, db);
             _LandXMLDlg.m_Codici = fileCodiciName ?? string.Empty;
 
             _LandXMLDlg.ShowDialog();
