@@ -421,7 +421,7 @@ namespace InputCurve
 			
 			if (dataTable.Columns[0].DataType == typeof(DateTime))
 			{
-				row[0] = DateTime.FromOADate(x);
+				row[0] = new DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local).AddSeconds(x);
 			}
 			else
 			{
