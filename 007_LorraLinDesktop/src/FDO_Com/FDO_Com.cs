@@ -221,7 +221,7 @@ namespace FDO_Com
         public void CloseConnection()
         {
             PurgeResources();
-            MgByteReader reader = ResourceService.EnumerateResources(new MgResourceIdentifier("Library://"), 0, "FeatureSource");
+            MgByteReader reader = ResourceService.EnumerateResources(new MgResourceIdentifier("Library://"), 1, "FeatureSource");
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(reader.ToString());
             MgResourceIdentifier resourceId = null;
@@ -1433,7 +1433,7 @@ namespace FDO_Com
                     MgFeatureCommandCollection commands = new MgFeatureCommandCollection();
                     MgPropertyCollection properties = new MgPropertyCollection();
                     MgPropertyDefinitionCollection definitions = mapLayer.GetClassDefinition().GetProperties();
-                    for (int row = sValues.GetLowerBound(0); row < sValues.GetUpperBound(0); row++)
+                    for (int row = sValues.GetLowerBound(0); row <= sValues.GetUpperBound(0); row++)
                     {
                         object value = sValues[row, 1];
                         if (value == null)
@@ -1728,17 +1728,17 @@ namespace FDO_Com
                         XmlDocument doc = new XmlDocument();
                         doc.LoadXml(content.ToString());
                         XmlNode layerNode = doc.SelectSingleNode(sLayerDefaultPath);
-                        XmlNode filterNode = layerNode.SelectSingleNode("/" + sFilterFieldName);
+                        XmlNode filterNode = layerNode.SelectSingleNode(sFilterFieldName);
                         if (filterNode == null)
                         {
                             filterNode = doc.CreateNode(XmlNodeType.Element, "Filter", null);
                             filterNode.InnerText = string.Format("( {0} )", filter);
+                            layerNode.AppendChild(filterNode);
                         }
                         else
                         {
-                            filterNode.InnerText = string.Format("( {0} ) AND ( {1} )", filter, filterNode.InnerText);
+                            filterNode.InnerText = string.Format("( {0} )", filter);
                         }
-                        layerNode.AppendChild(filterNode);
                         byte[] bytes = Utility.StringToBytes(doc.OuterXml.ToString());
                         content = new MgByteSource(bytes, bytes.Length).GetReader();
                     }
