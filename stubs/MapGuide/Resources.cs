@@ -99,8 +99,8 @@ namespace OSGeo.MapGuide
         public MgByteReader EnumerateResources(MgResourceIdentifier folder, int depth, string type)
         {
             string root = Path.Combine(m_Folder, folder.RelativePath);
-            SearchOption option = depth == 0 ? SearchOption.TopDirectoryOnly : SearchOption.AllDirectories;
-            IEnumerable<string> found = !Directory.Exists(root) ? new string[0] : type == "Folder"
+            SearchOption option = depth == 1 ? SearchOption.TopDirectoryOnly : SearchOption.AllDirectories;
+            IEnumerable<string> found = !Directory.Exists(root) || depth == 0 ? new string[0] : type == "Folder"
                 ? Directory.GetDirectories(root, "*", option).Select(d => d + "/")
                 : Directory.GetFiles(root, "*." + type, option);
             StringBuilder xml = new StringBuilder("<ResourceList>");

@@ -365,13 +365,13 @@ namespace FDO_Com
 
                 child = GetNode(doc, root, "Extents");
                 XmlNode child2 = GetNode(doc, child, "MinX");
-                child2.InnerText = minX.ToString();
+                child2.InnerText = minX.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 child2 = GetNode(doc, child, "MaxX");
-                child2.InnerText = maxX.ToString();
+                child2.InnerText = maxX.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 child2 = GetNode(doc, child, "MinY");
-                child2.InnerText = minY.ToString();
+                child2.InnerText = minY.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 child2 = GetNode(doc, child, "MaxY");
-                child2.InnerText = maxY.ToString();
+                child2.InnerText = maxY.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
                 child = GetNode(doc, root, "BackgroundColor");
                 child.InnerText = bgColor;
@@ -544,7 +544,7 @@ namespace FDO_Com
             try
             {
                 List<string> maps = new List<string>();
-                OSGeo.MapGuide.MgByteReader btr = ((OSGeo.MapGuide.MgResourceService)Autodesk.Gis.Map.Platform.AcMapServiceFactory.GetService((int)OSGeo.MapGuide.MgServiceType.ResourceService)).EnumerateResources(new OSGeo.MapGuide.MgResourceIdentifier("Library://"), 0, "Folder");
+                OSGeo.MapGuide.MgByteReader btr = ((OSGeo.MapGuide.MgResourceService)Autodesk.Gis.Map.Platform.AcMapServiceFactory.GetService((int)OSGeo.MapGuide.MgServiceType.ResourceService)).EnumerateResources(new OSGeo.MapGuide.MgResourceIdentifier("Library://"), 1, "Folder");
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(btr.ToString());
                 
