@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
@@ -99,6 +100,8 @@ namespace FDO_Com
 
 		public void MSExporter(string user, string password, double minX, double minY, double maxX, double maxY, string projectPath, string mapName, List<LorraLinLayer> layerDefinitions)
 		{
+			CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			try
 			{
                 AcMapMapCollection maps = FDO_Com.MapService.GetMaps();
@@ -192,6 +195,10 @@ namespace FDO_Com
                 ed.WriteMessage(ex.StackTrace + "\n");
                 ed.WriteMessage(ex.Source + "\n");
 			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		void BuildGridLayer(GridLayerDefinitionType layer)
@@ -268,8 +275,8 @@ namespace FDO_Com
         {
             string pattern = $@"[-+]?([\d]*\.\d+|\d+)";
             Match m = Regex.Match(input, pattern);
-            number1 = Double.Parse(m.Value);
-            number2 = Double.Parse(m.NextMatch().Value);
+            number1 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
+            number2 = Double.Parse(m.NextMatch().Value, CultureInfo.InvariantCulture);
         }
 
         // Return a number from the string
@@ -277,20 +284,26 @@ namespace FDO_Com
         {
             string pattern = $@"[-+]?([\d]*\.\d+|\d+)";
             Match m = Regex.Match(input, pattern);
-            number1 = Double.Parse(m.Value);
+            number1 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
         }
 
         void GetSevenNumbers(string input, out double number1, out double number2, out double number3, out double number4, out double number5, out double number6, out double number7)
         {
             string pattern = $@"[-+]?([\d]*\.\d+|\d+)";
             Match m = Regex.Match(input, pattern);
-            number1 = Double.Parse(m.Value);
-            number2 = Double.Parse(m.NextMatch().Value);
-            number3 = Double.Parse(m.NextMatch().Value);
-            number4 = Double.Parse(m.NextMatch().Value);
-            number5 = Double.Parse(m.NextMatch().Value);
-            number6 = Double.Parse(m.NextMatch().Value);
-            number7 = Double.Parse(m.NextMatch().Value);
+            number1 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
+            m = m.NextMatch();
+            number2 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
+            m = m.NextMatch();
+            number3 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
+            m = m.NextMatch();
+            number4 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
+            m = m.NextMatch();
+            number5 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
+            m = m.NextMatch();
+            number6 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
+            m = m.NextMatch();
+            number7 = Double.Parse(m.Value, CultureInfo.InvariantCulture);
         }
 
 
@@ -1728,6 +1741,9 @@ namespace FDO_Com
 
             string result = " ";
 
+            if (!(comp is MgLineString))
+                return result;
+
             MgCoordinateIterator itor = ((MgLineString)comp).GetCoordinates();
 
             List<MgCoordinate> points = new List<MgCoordinate>();
@@ -1746,7 +1762,7 @@ namespace FDO_Com
                 x = (points[ind + 1].GetX() - points[ind].GetX()) * scale_x * first_scale;
                 ind += 2;
 
-                if (ind < points.Count)
+                if (ind + 1 < points.Count)
                 {
                     y = (points[ind + 1].GetX() - points[ind - 1].GetX()) * scale_x * first_scale;
                 }
@@ -2357,7 +2373,7 @@ namespace FDO_Com
         {
             double dif = by > 0 ? 1 : -1;
 
-            double res = 2 * Math.PI + dif * Math.Acos(bx / Math.Sqrt(bx * bx + by * by)) % 2 * Math.PI;
+            double res = (2 * Math.PI + dif * Math.Acos(bx / Math.Sqrt(bx * bx + by * by))) % (2 * Math.PI);
 
             return res;
         }
