@@ -403,9 +403,10 @@ namespace FDO_Com
         }
         private static OSGeo.MapGuide.Schema.LayerDefinition.VectorLayerDefinitionType MakeDefaultStyleForSurface(MgColor defaultColor)
         {
-            const int defaultStyleMinScale = 10000;
+            const int defaultStyleMaxScale = 10000;
             OSGeo.MapGuide.Schema.LayerDefinition.VectorScaleRangeType vectorScaleRange = new OSGeo.MapGuide.Schema.LayerDefinition.VectorScaleRangeType();
-            vectorScaleRange.MinScale = defaultStyleMinScale;
+            vectorScaleRange.MaxScale = defaultStyleMaxScale;
+            vectorScaleRange.MaxScaleSpecified = true;
 
             OSGeo.MapGuide.Schema.LayerDefinition.VectorLayerDefinitionType vectorLayerDefinition = new OSGeo.MapGuide.Schema.LayerDefinition.VectorLayerDefinitionType();
 
