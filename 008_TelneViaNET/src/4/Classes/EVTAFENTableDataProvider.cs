@@ -78,10 +78,10 @@ namespace TelneVia
 				filter += " AND (" + m_sFilter + ") ";
 
 			m_evtafenTable.Fill(filter);
+			m_Table = m_evtafenTable.CoreTable;
 			if (m_Rows != null)
 				m_Rows.Clear();
-			else
-				m_Rows = new EVTAFENTableRows(m_Application, this, m_evtafenTable.CoreTable);
+			m_Rows = new EVTAFENTableRows(m_Application, this, m_Table);
 
 			m_Rows.Load();
 
