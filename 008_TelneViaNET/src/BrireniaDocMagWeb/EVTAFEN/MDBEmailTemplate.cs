@@ -223,7 +223,7 @@ namespace TelneVia
 				Row = a_Application.DbProvider.GetTableData( select ).Rows[0];
 
 				m_ID = System.Convert.ToInt32( Row["ID"] ); // SQLite: Int64
-				m_ID_Model = ( int ) Row["ID_MODEL"];
+				m_ID_Model = System.Convert.ToInt32( Row["ID_MODEL"] );
 				m_nome = Row["NOME"].ToString();
 				m_classCode = Row["CLASSCODE"].ToString();
 				m_mittente = Row["MITTENTE"].ToString();
