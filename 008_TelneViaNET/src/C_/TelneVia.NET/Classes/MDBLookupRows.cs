@@ -274,7 +274,7 @@ namespace TelneVia
 				string sResult = MDBQueryGenerator.Generate(m_Provider.TemplateQuery, a_Parameters);
 				if (m_Application.DbProvider.DbProvider == EDbProvider.MSSqlServer)
 				{
-					sResult = string.Format("select * from ({0}) {1} {2}", sResult, sFilter, ordering);
+					sResult = string.Format("select * from ({0})q {1} {2}", sResult, sFilter, ordering);
 				}
 				else
 				{
@@ -286,6 +286,8 @@ namespace TelneVia
 					switch (m_Application.DbProvider.DbProvider)
 					{
 						case EDbProvider.MSSqlServer:
+							if (string.IsNullOrEmpty(ordering))
+								sResult += " ORDER BY (SELECT NULL)";
 							sResult += string.Format(@" OFFSET {0} ROWS FETCH NEXT {1} ROWS ONLY", p_skip, p_take);
 							break;
 						case EDbProvider.PostgreSql:
