@@ -96,7 +96,7 @@ namespace TelneVia
 		{
 			get
 			{
-				return this.FirstOrDefault(p => p.Key == a_Key).Value;
+				return this.FirstOrDefault(p => p.Key == a_Key)?.Value;
 			}
 			set
 			{
@@ -307,6 +307,8 @@ namespace TelneVia
 				Options = null;
 
 			tbAuthorization = p_Authorization;
+
+			m_ChildElements = new List<MDBMenuElement>();
 
 		}
 
