@@ -398,7 +398,7 @@ namespace TelneVia
         #endregion
 
         #region filtri
-        private static readonly string[] s_InjectionWords = { ";", "--", "/*", "*/", "xp_", "exec ", "execute ", "drop ", "alter ", "truncate ", "insert ", "delete ", "update ", "create ", "grant ", "shutdown" };
+        private static readonly string[] s_InjectionWords = { ";", "--", "/*", "*/", "xp_", "exec ", "execute ", "drop ", "alter ", "truncate ", "insert ", "delete ", "update ", "create ", "grant ", "union ", "shutdown" };
 
         /// <summary>Solleva un errore se il testo contiene comandi SQL non ammessi in un filtro</summary>
         public void CheckSQLInjection(string a_sText)
@@ -409,7 +409,7 @@ namespace TelneVia
         public void CheckSQLInjection(string a_sText, List<string> a_SkipWords)
         {
             if (string.IsNullOrEmpty(a_sText)) return;
-            string l_text = Regex.Replace(a_sText, "'([^']|'')*'", "''").ToLowerInvariant();
+            string l_text = Regex.Replace(Regex.Replace(a_sText, "'([^']|'')*'", "''"), @"\s+", " ").ToLowerInvariant() + " ";
             foreach (string l_word in s_InjectionWords)
             {
                 if (a_SkipWords != null && a_SkipWords.Any(w => string.Equals(w.Trim(), l_word.Trim(), StringComparison.OrdinalIgnoreCase)))
@@ -454,7 +454,7 @@ namespace TelneVia
             string l_keyExpr = l_keyCols.Count == 1
                 ? Vn(l_keyCols[0].Name)
                 : string.Join(TypeProvider == EDbProvider.MSSqlServer || TypeProvider == EDbProvider.MSAccess ? " + '|' + " : " || '|' || ",
-                    l_keyCols.Cast<MDBColumn>().Select(c => "cast(" + Vn(c.Name) + " as varchar(255))"));
+                    l_keyCols.Cast<MDBColumn>().Select(c => TypeProvider == EDbProvider.MSAccess ? "CStr(" + Vn(c.Name) + ")" : "cast(" + Vn(c.Name) + " as varchar(255))"));
             string l_keysFilter = l_keyExpr + " in (" + ValidateValueList(a_Keys) + ")";
             return string.IsNullOrEmpty(l_filter) ? l_keysFilter : "(" + l_filter + ") and " + l_keysFilter;
         }
