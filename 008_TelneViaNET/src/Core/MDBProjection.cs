@@ -115,8 +115,9 @@ namespace TelneVia
                         double l_lon0 = l_proj == "utm" ? (Get(l_p, "zone", 32) * 6 - 183) : Get(l_p, "lon_0", 0);
                         double l_k = l_proj == "utm" ? 0.9996 : Get(l_p, "k", Get(l_p, "k_0", 1));
                         double l_x0 = l_proj == "utm" ? 500000 : Get(l_p, "x_0", 0);
+                        double l_y0 = l_proj == "utm" ? (l_p.ContainsKey("south") ? 10000000 : 0) : Get(l_p, "y_0", 0);
                         return string.Format("PROJCS[\"P\",{0},PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"latitude_of_origin\",{1}],PARAMETER[\"central_meridian\",{2}],PARAMETER[\"scale_factor\",{3}],PARAMETER[\"false_easting\",{4}],PARAMETER[\"false_northing\",{5}],UNIT[\"metre\",1]]",
-                            l_geog, D(Get(l_p, "lat_0", 0)), D(l_lon0), D(l_k), D(l_x0), D(Get(l_p, "y_0", 0)));
+                            l_geog, D(Get(l_p, "lat_0", 0)), D(l_lon0), D(l_k), D(l_x0), D(l_y0));
                     }
                 case "merc":
                     if (l_p.ContainsKey("nadgrids") || (l_p.ContainsKey("a") && l_p.ContainsKey("b") && Get(l_p, "a", 0) == Get(l_p, "b", 1)))
