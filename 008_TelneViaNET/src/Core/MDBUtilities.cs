@@ -258,7 +258,7 @@ namespace TelneVia
                 if (l_p.End >= l_cursor)
                     l_cursor = l_p.End.AddDays(1);
             }
-            if (l_cursor <= a_Range.End && a_Range.End - l_cursor >= TimeSpan.Zero)
+            if (l_cursor <= a_Range.End && a_Range.End.AddDays(1) - l_cursor > a_Tolerance)
                 yield return new DatePeriod(l_cursor, a_Range.End);
         }
         #endregion
