@@ -45,6 +45,7 @@ namespace TelneVia.DBClasses.carceri
             {
                 l_impostazione = new IM_ImpostazioniGenerali(EVTAFENApp);
                 l_impostazione.nome = p_nome;
+                this.Add(l_impostazione);
             }
             l_impostazione.valore = p_valore;
             l_impostazione.Save_ToDB();
