@@ -139,7 +139,7 @@ namespace TelneVia.DBClasses.carceri
             if (m_CaricamentoScansioniMittentiDestinatari)
             {
                 sb.Clear();
-                sb.AppendLine("select LG_MittentiDestinatariDocumenti.id_documento,LG_AnagraficaMittentiDestinatari.id_mittente_destinatario from LG_MittentiDestinatariDocumenti");
+                sb.AppendLine("select LG_MittentiDestinatariDocumenti.id_documento,LG_MittentiDestinatariDocumenti.id_mittentedestinatario from LG_MittentiDestinatariDocumenti");
                 sb.AppendLine("join LG_AnagraficaMittentiDestinatari on LG_MittentiDestinatariDocumenti.id_mittentedestinatario = LG_AnagraficaMittentiDestinatari.id_mittente_destinatario");
                 l_MittentiDestinatariDocumenti.Load_FromQuery(sb.ToString());
             }
@@ -163,7 +163,7 @@ namespace TelneVia.DBClasses.carceri
 
                     LG_Allegati l_allegato = l_Allegati.Where(p => p.id_allegato == l_id_allegato).FirstOrDefault();
                     if (l_allegato == null) { throw new Exception(string.Format("Allegato con codice {0} non presente in banca dati", l_id_allegato)); }
-                    if (l_allegato.MDBRow == null) { continue; }
+                    if (l_allegato.MDBRow == null) { throw new Exception(string.Format("Allegato con codice {0} non presente nel catalogo", l_id_allegato)); }
                     //Associo i documenti e il file
                     SaveDocInDoccat(v_File.Name, v_File.Name, "LG_Allegati", l_allegato.id_allegato.ToString());
                     l_allegato.scansionata = true;
@@ -252,10 +252,10 @@ namespace TelneVia.DBClasses.carceri
                         }
                     }
 
-                    m_app.DbProvider.CommitTransaction();
                     string v_Destination = Path.Combine(m_Alias.PATH, v_File.Name);
                     File.Delete(v_Destination);
                     File.Move(v_FilePath, v_Destination);
+                    m_app.DbProvider.CommitTransaction();
 
                     risultato.Importate++;
                 }
@@ -263,7 +263,9 @@ namespace TelneVia.DBClasses.carceri
                 {
                     m_app.DbProvider.RollbackTransaction();
                     Log_Evento(string.Format("File non importato({0})", ex.Message), v_File.Name);
-                    File.Move(v_FilePath, Path.Combine(m_PathErrori, v_File.Name));
+                    string v_DestinationErrori = Path.Combine(m_PathErrori, v_File.Name);
+                    File.Delete(v_DestinationErrori);
+                    File.Move(v_FilePath, v_DestinationErrori);
                     risultato.Errori++;
                 }
                 risultato.Totali++;
