@@ -154,7 +154,7 @@ namespace TelneVia.DBClasses.cerd
         public MDB_DBClassList<MDB_cerd_eventi_impianto> getDetailStoricoTurni(DateTime p_data, int p_id_impianto)
         {
             MDB_DBClassList<MDB_cerd_eventi_impianto> result = new MDB_DBClassList<MDB_cerd_eventi_impianto>(MDBApp);
-            result.Load_FromDB(string.Format("CONVERT(date, [data]) = {0} and id_cerd_impianto = {1}", Vv(p_data), Vv(this.id_cerd_impianto)));
+            result.Load_FromDB(string.Format("CONVERT(date, [data]) = {0} and id_cerd_impianto = {1}", Vv(p_data), Vv(p_id_impianto)));
 
             return result;
         }
