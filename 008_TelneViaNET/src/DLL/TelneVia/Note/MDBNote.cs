@@ -203,6 +203,14 @@ namespace TelneVia
 
         throw new MDBException("[MDBNote]: Impossibile aggiungere la nota", MDBE);
       }
+      catch
+      {
+        // Se non ero in transazione faccio fare il "roll back" delle modifiche...
+        if ( !TransactionActive && Provider.TransactionActive )
+          Provider.RollbackTransaction();
+
+        throw;
+      }
       finally
       {
         Provider.SkipSecurity = PreviousSkipSecurity;
@@ -303,6 +311,14 @@ namespace TelneVia
           Provider.RollbackTransaction();
 
         throw new MDBException("Non è possibile eliminare la nota", MDBE);
+      }
+      catch
+      {
+        // Se non ero in transazione faccio fare il "roll back" delle modifiche...
+        if ( !TransactionActive && Provider.TransactionActive )
+          Provider.RollbackTransaction();
+
+        throw;
       }
       finally
       {
