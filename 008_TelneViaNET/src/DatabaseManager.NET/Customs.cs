@@ -704,12 +704,33 @@ namespace TelneVia
 				string cmd="";
 				if(a_Value!= null)
 				{
-					m_Application.DbProvider.UpdateField("$$CUSTOM_OPTIONS_VALUES", a_sField, a_Value,
-						string.Format("{0}={1} AND {2}={3}", 
+					string t_Where = string.Format("{0}={1} AND {2}={3}", 
 						m_Application.DbProvider.ValidateName("ID_Option"),
 						m_Application.DbProvider.ValidateValue(m_id),
 						m_Application.DbProvider.ValidateName("ClassCode"),
-						m_Application.DbProvider.ValidateValue(a_ClassCode))); 
+						m_Application.DbProvider.ValidateValue(a_ClassCode));
+					System.Data.DataTable t_dtValues = m_Application.DbProvider.GetTableData(
+						string.Format("SELECT * FROM {0} WHERE {1}",
+						m_Application.DbProvider.ValidateName("$$CUSTOM_OPTIONS_VALUES"), t_Where));
+					if (t_dtValues.Rows.Count > 0)
+					{
+						m_Application.DbProvider.UpdateField("$$CUSTOM_OPTIONS_VALUES", a_sField, a_Value, t_Where); 
+					}
+					else
+					{
+						cmd = string.Format(@"INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, {7}, {8});",
+							m_Application.DbProvider.ValidateName("$$CUSTOM_OPTIONS_VALUES"),
+							m_Application.DbProvider.ValidateName("ID_Custom"),
+							m_Application.DbProvider.ValidateName("ClassCode"),
+							m_Application.DbProvider.ValidateName("ID_Option"),
+							m_Application.DbProvider.ValidateName(a_sField),
+							m_Application.DbProvider.ValidateValue(m_ID_Custom),
+							m_Application.DbProvider.ValidateValue(a_ClassCode),
+							m_Application.DbProvider.ValidateValue(m_id),
+							m_Application.DbProvider.ValidateValue(a_Value.ToString())
+							);
+						m_Application.DbProvider.ExecuteCommand(cmd);
+					}
 				}
 				else
 				{
