@@ -97,7 +97,8 @@ public class EVTAFENClassLayout
 
 		foreach (DataRow l_row in this.m_Application.DbProvider.GetTableData(strQry).Rows)
 		{
-            new EVTAFENClassLayout(l_row, this.m_Application);
+            CopyFrom(new EVTAFENClassLayout(l_row, this.m_Application));
+            break;
         }
 		//now we have the layout for the main form just for the current user
 	}
@@ -128,7 +129,8 @@ public class EVTAFENClassLayout
 
 		foreach (DataRow l_row in this.m_Application.DbProvider.GetTableData(strQry).Rows)
 		{
-            new EVTAFENClassLayout(l_row, this.m_Application);
+            CopyFrom(new EVTAFENClassLayout(l_row, this.m_Application));
+            break;
 		}
 		//now we have the layout for the main form just for the current user
 	}
@@ -156,7 +158,8 @@ public class EVTAFENClassLayout
 
 		foreach (DataRow l_row in this.m_Application.DbProvider.GetTableData(strQry).Rows)
 		{
-			new EVTAFENClassLayout(l_row, this.m_Application);
+			CopyFrom(new EVTAFENClassLayout(l_row, this.m_Application));
+			break;
 		}
 		//now we have the layout for the main form just for the current user
 	}
@@ -225,6 +228,11 @@ public class EVTAFENClassLayout
             l_NewRecord["Def"] = Def;
             l_NewRecord.Update();
             RetVal = m_iClassLayoutID = (int)(l_NewRecord["ID"]);
+            m_sClassCode = ClassCode;
+            m_iUserID = UserID;
+            m_iGroupID = GroupID;
+            m_sLayoutType = Tipo;
+            m_sLayout = Layout;
         }
         return RetVal;
     }
@@ -248,6 +256,15 @@ public class EVTAFENClassLayout
         this.UpdateField("Layout", p_layout);
     }
     #endregion
+    private void CopyFrom(EVTAFENClassLayout p_Source)
+    {
+        m_sLayout = p_Source.m_sLayout;
+        m_sClassCode = p_Source.m_sClassCode;
+        m_sLayoutType = p_Source.m_sLayoutType;
+        m_iClassLayoutID = p_Source.m_iClassLayoutID;
+        m_iUserID = p_Source.m_iUserID;
+        m_iGroupID = p_Source.m_iGroupID;
+    }
     private void UpdateField(string p_sField, object p_Value)
 	{
 		try
