@@ -42,7 +42,10 @@ public class EVTAFENClassLayouts : MDBCollection<EVTAFENClassLayout>
 			l_strGroup = l_strGroup + l_Group.ID.ToString() + ",";
 		}
 		// remove the last coma
-		l_strGroup = l_strGroup.Substring(0,l_strGroup.Length - 1);
+		if( l_strGroup.Length > 0 )
+			l_strGroup = l_strGroup.Substring(0,l_strGroup.Length - 1);
+		else
+			l_strGroup = "NULL";
 
 		//add the layout just for the current user
 		EVTAFENTableDataProvider l_DataProvider = this.m_Application.GetTable("$$ClassLayouts",false).DataProvider;
