@@ -10,12 +10,16 @@ namespace TelneVia
     public static class EVTAFENCacheManager
     {
         private static List<EVTAFENCacheProvider> Providers { get; set; }
+        private static readonly object ProvidersLock = new object();
         public static EVTAFENCacheProvider GetCacheProvider(this EVTAFENApplication evtafenApplication)
         {
 
-            if (Providers == null)
+            lock (ProvidersLock)
             {
-                Providers = new List<EVTAFENCacheProvider>();
+                if (Providers == null)
+                {
+                    Providers = new List<EVTAFENCacheProvider>();
+                }
             }
 
             if (string.IsNullOrEmpty(evtafenApplication.ApplicationName))
@@ -38,25 +42,28 @@ namespace TelneVia
             }
 
             EVTAFENCacheProvider l_prov;
-            try
+            lock (ProvidersLock)
             {
-                l_prov = Providers
-                    .Where(p => p != null)
-                    .Where(p =>
-                        (string.Equals(p.ConnectionString, evtafenApplication.ConnectionString, StringComparison.OrdinalIgnoreCase) &&
-                        string.Equals(p.ApplicationName, evtafenApplication.ApplicationName, StringComparison.OrdinalIgnoreCase))
-                        ).FirstOrDefault();
-            }
-            catch (Exception)
-            {
-                string msg = JsonConvert.SerializeObject(Providers);
-                throw new Exception($"Impossibile recuperare il provider della cache (Providers: {(evtafenApplication == null ? "null" : $"{evtafenApplication.ApplicationName}({evtafenApplication.ConnectionString})")}, EvtafenApp: {msg})");
-            }
+                try
+                {
+                    l_prov = Providers
+                        .Where(p => p != null)
+                        .Where(p =>
+                            (string.Equals(p.ConnectionString, evtafenApplication.ConnectionString, StringComparison.OrdinalIgnoreCase) &&
+                            string.Equals(p.ApplicationName, evtafenApplication.ApplicationName, StringComparison.OrdinalIgnoreCase))
+                            ).FirstOrDefault();
+                }
+                catch (Exception)
+                {
+                    string msg = JsonConvert.SerializeObject(Providers);
+                    throw new Exception($"Impossibile recuperare il provider della cache (Providers: {(evtafenApplication == null ? "null" : $"{evtafenApplication.ApplicationName}({evtafenApplication.ConnectionString})")}, EvtafenApp: {msg})");
+                }
 
-            if (l_prov == null)
-            {
-                l_prov = new EVTAFENCacheProvider(evtafenApplication);
-                Providers.Add(l_prov);
+                if (l_prov == null)
+                {
+                    l_prov = new EVTAFENCacheProvider(evtafenApplication);
+                    Providers.Add(l_prov);
+                }
             }
 
 
@@ -66,18 +73,21 @@ namespace TelneVia
         public static void RemoveCacheProvider(this EVTAFENApplication evtafenApplication)
         {
 
-            if (Providers == null)
+            lock (ProvidersLock)
             {
-                Providers = new List<EVTAFENCacheProvider>();
-            }
+                if (Providers == null)
+                {
+                    Providers = new List<EVTAFENCacheProvider>();
+                }
 
-            Providers = Providers
-                    .Where(p => p != null)
-                    .Where(p =>
-                        !string.Equals(p.ConnectionString, evtafenApplication.ConnectionString, StringComparison.OrdinalIgnoreCase) &&
-                        !string.Equals(p.ApplicationName, evtafenApplication.ApplicationName, StringComparison.OrdinalIgnoreCase)
-                    )
-                    .ToList();
+                Providers = Providers
+                        .Where(p => p != null)
+                        .Where(p =>
+                            !(string.Equals(p.ConnectionString, evtafenApplication.ConnectionString, StringComparison.OrdinalIgnoreCase) &&
+                            string.Equals(p.ApplicationName, evtafenApplication.ApplicationName, StringComparison.OrdinalIgnoreCase))
+                        )
+                        .ToList();
+            }
         }
     }
 
