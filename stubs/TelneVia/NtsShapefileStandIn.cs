@@ -51,6 +51,9 @@ namespace NetTopologySuite.IO
         public Encoding Encoding { get; set; } = Encoding.UTF8;
     }
 
+    /// <summary>Tipo di shape con i codici ESRI di ShapeType</summary>
+    internal enum ShapeGeometryType { NullShape = ShapeType.NullShape }
+
     internal static class Shapefile
     {
         /// <summary>Tipo di shape della geometria</summary>
@@ -119,7 +122,8 @@ namespace NetTopologySuite.IO
     {
         public static void Write(string a_sBasePath, ShapeType a_Type, DbaseFileHeader a_Header, IList<IFeature> a_Features)
         {
-            var l_options = new ShapefileWriterOptions(a_Type, a_Header.Fields.Select(f => f.ToDbfField()).ToArray())
+            // NetTopologySuite.IO.Esri.Shapefile non scrive il tipo NullShape: lo shapefile vuoto ha il tipo Point
+            var l_options = new ShapefileWriterOptions(a_Type == ShapeType.NullShape ? ShapeType.Point : a_Type, a_Header.Fields.Select(f => f.ToDbfField()).ToArray())
             {
                 Encoding = a_Header.Encoding ?? Encoding.UTF8
             };
@@ -171,6 +175,8 @@ namespace NetTopologySuite.IO
             Type = a_Type;
             PendingShapefile.Get(BasePath).Shp = this;
         }
+
+        public ShapefileWriter(string a_sFileName, ShapeGeometryType a_Type) : this(a_sFileName, (ShapeType)a_Type) { }
 
         public void Write(Geometry a_Geometry) { Geometries.Add(a_Geometry); }
 

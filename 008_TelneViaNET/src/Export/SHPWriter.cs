@@ -209,6 +209,16 @@ namespace TelneVia.Export
                 }
             }
 
+            if (this.shpWriter == null)
+            {
+                var emptyShpPath = p_par.filePath.Substring(0, p_par.filePath.Length - 4);
+                var emptyShpWriter = new ShapefileWriter(emptyShpPath, ShapeGeometryType.NullShape);
+                this.dbfWriter = new DbaseFileWriter(emptyShpPath.Substring(0, emptyShpPath.Length - 4) + ".dbf");
+                this.dbfWriter.Write(ShapefileDataWriter.GetHeader(this.dbfCols.Values.ToArray(), 0));
+                this.dbfWriter.Close();
+                emptyShpWriter.Dispose();
+            }
+
             string[] exts = { "dbf", "shp", "shx", "prj" };
             var path = Path.GetDirectoryName(p_par.filePath);
             var fileNoExt = p_par.filePath.Substring(0, p_par.filePath.Length - 8);
