@@ -34,7 +34,7 @@ namespace TelneVia.DBClasses.loc
                     tagcount += 1;
                 }
             }
-            filtroSQL.AppendFormat("where {2} <= {0} and {3} >= {1}", mdbApplication.DbProvider.ValidateValue(end), mdbApplication.DbProvider.ValidateValue(start), mdbApplication.DbProvider.ValidateName("INTERVALSTART"), mdbApplication.DbProvider.ValidateName("INTERVALEND"));
+            filtroSQL.AppendFormat(" where {2} <= {0} and {3} >= {1}", mdbApplication.DbProvider.ValidateValue(end), mdbApplication.DbProvider.ValidateValue(start), mdbApplication.DbProvider.ValidateName("INTERVALSTART"), mdbApplication.DbProvider.ValidateName("INTERVALEND"));
             if (!string.IsNullOrEmpty(tipoindisp))
             {
                 filtroSQL.Append(" and lp_indisponibilita_mezzi.id_tipo_indisponibilita = " + MDBUtilities.ToInt(tipoindisp));
