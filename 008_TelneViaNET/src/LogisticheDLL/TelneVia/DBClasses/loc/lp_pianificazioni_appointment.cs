@@ -32,15 +32,15 @@ namespace TelneVia.DBClasses.loc
             filtroSQL.AppendFormat("where {2} <= {0} and {3} >= {1}", mdbApplication.DbProvider.ValidateValue(end), mdbApplication.DbProvider.ValidateValue(start), mdbApplication.DbProvider.ValidateName("INTERVALSTART"), mdbApplication.DbProvider.ValidateName("INTERVALEND"));
             if (!string.IsNullOrEmpty(id_missione))
             {
-                filtroSQL.Append("and lp_pianificazioni.id_missione = " + MDBUtilities.ToInt(id_missione));
+                filtroSQL.Append(" and lp_pianificazioni.id_missione = " + MDBUtilities.ToInt(id_missione));
             }
             if (!string.IsNullOrEmpty(id_mezzo))
             {
-                filtroSQL.Append("and lp_pianificazioni.id_mezzo = " + MDBUtilities.ToInt(id_mezzo));
+                filtroSQL.Append(" and lp_pianificazioni.id_mezzo = " + MDBUtilities.ToInt(id_mezzo));
             }
             if (!string.IsNullOrEmpty(id_operatore))
             {
-                filtroSQL.Append("and lp_pianificazioni.id_operatore = " + MDBUtilities.ToInt(id_operatore));
+                filtroSQL.Append(" and lp_pianificazioni.id_operatore = " + MDBUtilities.ToInt(id_operatore));
             }
 
             using (DataTable dt = mdbApplication.DbProvider.GetTableData(filtroSQL.ToString()))
