@@ -123,7 +123,8 @@ namespace TelneVia
 
         private void SetValue(object a_Value)
         {
-            m_OldValue = m_Value;
+            if (!m_bModified)
+                m_OldValue = m_Value;
             m_Value = a_Value;
 
             if (m_Column.DataType == EColumnDataType.Boolean)
