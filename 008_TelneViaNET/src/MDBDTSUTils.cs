@@ -168,7 +168,7 @@ namespace TelneVia
                         try
                         {
                             l_lineCount++;
-                            if (l_lineCount == 1 && p_import.riga_intestazione.HasValue())
+                            if (l_lineCount == 1)
                             {
                                 continue;
                             }
@@ -209,8 +209,9 @@ namespace TelneVia
 
                                     if (l_val.HasValue())
                                     {
-                                        l_sInsert.AppendFormat("{0}{1}", h == 0 ? "" : ",", p_app.Vn(l_col.FieldName));
-                                        l_sValues.AppendFormat("{0}{1}", h == 0 ? "" : ",", p_app.Vv(l_val, l_csvColumns.ElementAt(h)));
+                                        string l_sep = l_sInsert[l_sInsert.Length - 1] == '(' ? "" : ",";
+                                        l_sInsert.AppendFormat("{0}{1}", l_sep, p_app.Vn(l_col.FieldName));
+                                        l_sValues.AppendFormat("{0}{1}", l_sep, p_app.Vv(l_val, l_csvColumns.ElementAt(h)));
                                         if (l_col.DataType == EColumnDataType.Char && l_val.Length > l_col.ColumnProperty.Size)
                                         {
                                             l_ret.errors.Add(string.Format("Riga {0} valore troppo lungo per la colonna {1} (valore '{2}' lunghezza {3} dimensione massima {4})", l_lineCount, l_col.FieldName, l_val, l_val.Length, l_col.ColumnProperty.Size));
