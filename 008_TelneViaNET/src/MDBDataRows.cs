@@ -223,9 +223,12 @@ namespace TelneVia {
             DbBaseProvider dbProvider = m_Application.DbProvider;
             try {
                 dbProvider.BeginTransaction();
-                MDBDataRow drToUpadate = m_DataRows[IndexByKeyValues(a_KeyValues)];
-                if (drToUpadate == null)
+                int nIndex = IndexByKeyValues(a_KeyValues);
+                MDBDataRow drToUpadate = nIndex == -1 ? null : m_DataRows[nIndex];
+                if (drToUpadate == null) {
+                    dbProvider.CommitTransaction();
                     return;
+                }
                 drToUpadate.Update();
                 dbProvider.CommitTransaction();
             }
