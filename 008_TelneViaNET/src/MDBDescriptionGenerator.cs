@@ -112,7 +112,8 @@ namespace TelneVia {
                     // проверяем положение символа в строке
                     if (ch == '[') {
                         bEntry = true;
-                        nLayer++;
+                        if (++nLayer == 1)
+                            continue;
                     }
                     else if (ch == ']') {
                         if (--nLayer == 0) {
