@@ -166,7 +166,7 @@ namespace TelneVia
                     ToClassFieldsNames += String.Format(", {0}_{1}", ToClass.Table.Name, c.FieldName);
             }
 
-            sSql = String.Format("DELETE FROM {0} WHERE {1}", TableNameRelation.Name, sWhere);
+            sSql = String.Format("DELETE FROM {0} WHERE {1}; {2}", TableNameRelation.Name, sWhere, Environment.NewLine);
 
             //CREARE NUOVE RELAZIONI
             foreach (object obj in lKeyValue)
@@ -185,7 +185,7 @@ namespace TelneVia
                 else
                     ToClassFieldsValues = obj.ToString();
 
-                sSql += String.Format("INSERT INTO {0} ({1}, {2}) VALUES ({3}, {4})", TableNameRelation.Name, ToClassFieldsNames, FromClassFieldsNames, ToClassFieldsValues, FromClassFieldsValues);
+                sSql += String.Format("INSERT INTO {0} ({1}, {2}) VALUES ({3}, {4}); {5}", TableNameRelation.Name, ToClassFieldsNames, FromClassFieldsNames, ToClassFieldsValues, FromClassFieldsValues, Environment.NewLine);
             }
             return sSql;
         }
@@ -300,7 +300,7 @@ namespace TelneVia
                     FromClassFieldsNames += String.Format(", {0}_{1}", FromClass.Table.Name, c.FieldName);
             }
 
-            sSql = String.Format("DELETE FROM {0} WHERE {1}", TableNameRelation.Name, sWhere);
+            sSql = String.Format("DELETE FROM {0} WHERE {1}; {2}", TableNameRelation.Name, sWhere, Environment.NewLine);
 
             //CREARE NUOVE RELAZIONI
             foreach (object obj in lKeyValue)
@@ -319,7 +319,7 @@ namespace TelneVia
                 else
                     FromClassFieldsValues = obj.ToString();
 
-                sSql += String.Format("INSERT INTO {0} ({1}, {2}) VALUES ({3}, {4})", TableNameRelation.Name, FromClassFieldsNames, ToClassFieldsNames, FromClassFieldsValues, ToClassFieldsValues);
+                sSql += String.Format("INSERT INTO {0} ({1}, {2}) VALUES ({3}, {4}); {5}", TableNameRelation.Name, FromClassFieldsNames, ToClassFieldsNames, FromClassFieldsValues, ToClassFieldsValues, Environment.NewLine);
             }
             return sSql;
         }
@@ -524,7 +524,7 @@ namespace TelneVia
                 if (m_sToTable == sClass)
                     return;
 
-                this.UpdateField("ToClass", sClass);
+                this.UpdateField("ToTable", sClass);
                 m_sToTable = sClass;
             }
         }
