@@ -87,6 +87,12 @@ namespace TelneVia
 				strSql = string.Format("UPDATE {0} SET NomeTabella = {1}, DESCRIZIONE = {2}, TESTO_PREDEFINITO = {3},oggetto_predefinito={4} WHERE ID = {5}", tblname, test(NomeTabella), test(Descrizione), test(TestoPredefinito), test(OggettoPredefinito), ID);
 			}
 			m_Application.DbProvider.ExecuteCommand(strSql);
+			if (!ID.HasValue)
+			{
+				var dt = m_Application.DbProvider.GetTableData(string.Format("SELECT MAX(ID) FROM {0} WHERE NomeTabella = {1} AND DESCRIZIONE = {2}", tblname, test(NomeTabella), test(Descrizione)));
+				if (dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value)
+					m_nID = Convert.ToInt32(dt.Rows[0][0]);
+			}
 		}
 
 		public void Delete()
