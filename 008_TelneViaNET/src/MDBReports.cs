@@ -194,7 +194,7 @@ namespace TelneVia
 		
 				MDBMap fm = new MDBMap();
 				fm.Add("ID", Max);
-				fm.Add("ParentID", m_ReportId);
+				fm.Add("Parent_ID", m_ReportId);
 				fm.Add("Category_ID", m_CategoryId);
 				fm.Add("Type_ID", m_TypeId);
 				fm.Add("SizeType", m_SizeType);
@@ -831,6 +831,7 @@ namespace TelneVia
 			}
 			catch (Exception)
 			{
+				return a_Value.ToString();
 			}
 			return string.Empty;
 		}
