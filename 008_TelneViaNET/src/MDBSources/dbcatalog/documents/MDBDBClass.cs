@@ -44,7 +44,7 @@ namespace TelneVia
                             var value = a_Row[prop.Name];
 
                             if(dcs[prop.Name].DataType != pInfo.PropertyType) {
-                                value = Convert.ChangeType(value, pInfo.PropertyType);
+                                value = Convert.ChangeType(value, Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType);
                             }
                             pInfo.SetValue(this, value, null);
                         }
