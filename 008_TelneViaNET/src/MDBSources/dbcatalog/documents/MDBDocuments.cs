@@ -249,6 +249,7 @@ namespace TelneVia
         public MDBDocuments GetItemsByStoredName(string a_sFileName, int a_iAlias)
         {
             MDBDocuments docs = new MDBDocuments();
+            docs.Application = this.Application;
             foreach (MDBDocument doc in this)
                 if (doc.Alias != null)
                 {
@@ -276,6 +277,7 @@ namespace TelneVia
             get
             {
                 MDBDocuments auths = new MDBDocuments();
+                auths.Application = this.Application;
                 foreach (MDBDocument doc in this)
                 {
                     if (Application.CurrentUser != null)
