@@ -46,13 +46,25 @@ namespace TelneVia
             if (!p_extension.StartsWith(".")) 
             { p_extension = string.Format(".{0}", p_extension); }
             
-            var r = this.FirstOrDefault(p => p.Extentions != null && p.Extentions.ToLower().Contains(p_extension.ToLower()));
+            var r = this.FirstOrDefault(p => p.Extentions != null && HasExtension(p.Extentions.ToLower(), p_extension.ToLower()));
             
             if (r == null) { r = this.FirstOrDefault(p => string.Equals("non definito", p.Name, StringComparison.OrdinalIgnoreCase)); }
             if (r == null) { r = GetItemById(1); }
             
             if (r == null) { throw new Exception("default MDBDocumentType not defined"); }
             return r;
+        }
+
+        private static bool HasExtension(string a_sList, string a_sExt)
+        {
+            int i = a_sList.IndexOf(a_sExt, StringComparison.Ordinal);
+            while (i >= 0)
+            {
+                int end = i + a_sExt.Length;
+                if (end == a_sList.Length || !char.IsLetterOrDigit(a_sList[end])) return true;
+                i = a_sList.IndexOf(a_sExt, i + 1, StringComparison.Ordinal);
+            }
+            return false;
         }
     }
 
