@@ -54,7 +54,7 @@ namespace TelneVia
 
 				this.m_sOrdering = this.m_sOrdering.TrimEnd(',');
 
-				this.m_sOrdering += a_eSorting == ESorting.KeyAsc ? " asc" : "desc";
+				this.m_sOrdering += a_eSorting == ESorting.KeyAsc ? " asc" : " desc";
 				m_Table = a_Class.Table;
 				m_Table.Fill(new GetData_Par() { Skip = a_nSkip, Take = a_nTake, Filter = a_sFilter, Sort = m_sOrdering });
 				m_Rows = new MDBDataRows(a_Application, a_Class);
@@ -184,7 +184,7 @@ namespace TelneVia
 
 			if (!String.IsNullOrEmpty(p_AncheNote))
 			{
-				string pkFieldsDot = String.Join("+','+{1}.", pkeys);
+				string pkFieldsDot = String.Join("+','+{6}.", pkeys);
 				sresult = string.Format(
 				@"select {3}{0}, isnull(CercaNote.num, 0) as noteCercate from {1} left join (
 									select Record_key, count(*) as num
@@ -192,7 +192,7 @@ namespace TelneVia
 										inner join [$$NOTES] on[$$NOTES_DETAIL].ID_Nota = [$$NOTES].ID and [$$NOTES].NomeTabella = '{5}'
 										where[$$NOTES].Testo like '%{4}%'
 										group by Record_key
-									) as CercaNote on CercaNote.Record_Key = {1}." + pkFieldsDot + "{2} or CercaNote.num > 0", fields, tableName, filter, p_XpoKey ? pkFields + " AS __dxpk," : "", p_AncheNote.Replace("'", "''"), m_Class.Table.Name);
+									) as CercaNote on CercaNote.Record_Key = {6}." + pkFieldsDot + "{2} or CercaNote.num > 0", fields, tableName, filter, p_XpoKey ? pkFields + " AS __dxpk," : "", p_AncheNote.Replace("'", "''"), m_Class.Table.Name, m_Application.DbProvider.ValidateName(m_Class.Table.Name));
 
 			}
 			else
@@ -295,22 +295,23 @@ namespace TelneVia
 				}
 
 				string securityFilter;
+				string filter = m_sFilter;
 				if (!m_Application.DbProvider.SkipSecurity)
 				{
 					securityFilter = m_Class.GetPermissions().GetFilter();
 					if (!string.IsNullOrEmpty(securityFilter))
 					{
-						if (!string.IsNullOrEmpty(m_sFilter))
+						if (!string.IsNullOrEmpty(filter))
 						{
-							m_sFilter = m_sFilter + " and " + securityFilter;
+							filter = filter + " and " + securityFilter;
 						}
 						else
 						{
-							m_sFilter = securityFilter;
+							filter = securityFilter;
 						}
 					}
 				}
-				m_sFilter = (string.IsNullOrEmpty(m_sFilter)) ? string.Empty : " where " + m_sFilter;
+				filter = (string.IsNullOrEmpty(filter)) ? string.Empty : " where " + filter;
 				orderBy = (string.IsNullOrEmpty(orderBy)) ? string.Empty : " order by " + orderBy;
 
 
@@ -333,7 +334,7 @@ namespace TelneVia
 					}
 				}
 
-				return string.Format("select {0} from {1} {2} {3}", fields.TrimEnd(','), m_Application.DbProvider.ValidateName(m_Table.Name), m_sFilter, orderBy);
+				return string.Format("select {0} from {1} {2} {3}", fields.TrimEnd(','), m_Application.DbProvider.ValidateName(m_Table.Name), filter, orderBy);
 			}
 			catch (Exception e)
 			{
