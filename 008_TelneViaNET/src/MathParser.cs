@@ -26,7 +26,7 @@ namespace TelneVia
             int adj = 0;
             for (int i = 0; i < toks.Count; i++) {
                 var t = toks[i];
-                if (t.Value == "-") {
+                if (t.Groups[1].Value == "-") {
                     if (i == 0) {
                         s = "(" + s;
                         t = toks[++i];
@@ -35,7 +35,7 @@ namespace TelneVia
                     }
                     else {
                         t = toks[i - 1];
-                        if (ops.Contains(toks[i - 1].Value)) {
+                        if (ops.Contains(toks[i - 1].Groups[1].Value)) {
                             t = toks[i];
                             s = s.Insert(t.Index + adj, "(");
                             adj += 1;
@@ -109,16 +109,23 @@ namespace TelneVia
         }
         double Term ()
         {
-            var ops = new string[] { "*", "/", "%", "^" };
-            var ret = Factor();
+            var ops = new string[] { "*", "/", "%" };
+            var ret = Power();
             string op;
             while (ops.Contains(op = Curr) && Next())
-                ret = Eval(op, ret, Factor());
+                ret = Eval(op, ret, Power());
+            return ret;
+        }
+        double Power ()
+        {
+            var ret = Factor();
+            if (Curr == "^" && Next())
+                ret = Eval("^", ret, Power());
             return ret;
         }
         double Factor ()
         {
-            char c = Curr[0];
+            char c = Curr == null ? '\0' : Curr[0];
             if (char.IsDigit (c))
                 return Number();
             if (char.IsLower (c) || char.IsUpper (c))
@@ -181,7 +188,7 @@ namespace TelneVia
             { "/(2)", a => a[0] / a[1] },
             { "%(2)", a => a[0] % a[1] },
             { "^(2)", a => Math.Pow(a[0], a[1]) },
-            { "!(1)", a => { double d = a[0]; int n = (int)d; while (--n > 0) d *= n; return d; } },
+            { "!(1)", a => { double d = a[0]; int n = (int)d; if (d == 0) return 1; while (--n > 0) d *= n; return d; } },
             { "-(1)", a => -a[0] },
             { "(1)", a => a[0] },
 
@@ -189,12 +196,12 @@ namespace TelneVia
             { "sin(1)", a => Math.Sin(DEG_RAD * a[0]) },
             { "cos(1)", a => Math.Cos(DEG_RAD * a[0]) },
             { "tan(1)", a => Math.Tan(DEG_RAD * a[0]) },
-            { "asin(1)", a => Math.Asin(DEG_RAD * a[0]) },
-            { "acos(1)", a => Math.Acos(DEG_RAD * a[0]) },
-            { "atan(1)", a => Math.Atan(DEG_RAD * a[0]) },
-            { "sinh(1)", a => Math.Sinh(DEG_RAD * a[0]) },
-            { "cosh(1)", a => Math.Cosh(DEG_RAD * a[0]) },
-            { "tanh(1)", a => Math.Tanh(DEG_RAD * a[0]) },
+            { "asin(1)", a => Math.Asin(a[0]) / DEG_RAD },
+            { "acos(1)", a => Math.Acos(a[0]) / DEG_RAD },
+            { "atan(1)", a => Math.Atan(a[0]) / DEG_RAD },
+            { "sinh(1)", a => Math.Sinh(a[0]) },
+            { "cosh(1)", a => Math.Cosh(a[0]) },
+            { "tanh(1)", a => Math.Tanh(a[0]) },
             { "exp(1)", a => Math.Exp(a[0]) },
             { "ln(1)", a => Math.Log(a[0]) },
             { "log(1)", a => Math.Log10(a[0]) },
