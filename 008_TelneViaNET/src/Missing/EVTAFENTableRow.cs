@@ -72,7 +72,7 @@ namespace TelneVia
 					MDBMap l_Keys = new MDBMap();
 					IEnumerable<string> l_KeyColumns = m_Table.PrimaryKey.Length > 0 ? m_Table.PrimaryKey.Select(c => c.ColumnName) : new[] { "ID" };
 					foreach (string l_sKey in l_KeyColumns)
-						l_Keys.Add(l_sKey, m_Row[l_sKey]);
+						l_Keys.Add(l_sKey, m_Modified.Contains(l_sKey) ? m_Row[l_sKey] : this[l_sKey]);
 					m_Application.DbProvider.UpdateFields(m_Table.TableName, l_Values, l_Keys);
 				}
 				m_Modified.Clear();
