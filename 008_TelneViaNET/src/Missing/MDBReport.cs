@@ -17,6 +17,7 @@ namespace TelneVia
 		private string m_sColumns;
 		private MDBCollection<MDBColumn> m_Columns;
 		private Dictionary<MDBLink, List<MDBColumn>> m_dcLink;
+		private string m_sLinkColumns;
 		private MDBReportDocuments m_Documents;
 		private bool m_bCreated;
 
@@ -32,6 +33,7 @@ namespace TelneVia
 				Layout = MDBUtilities.ToInt(a_Row["Layout"]);
 				PrintOrientation = MDBUtilities.ToInt(a_Row["PrintOrientation"]);
 				m_sColumns = MDBUtilities.ToString(a_Row["Columns"]);
+				m_sLinkColumns = MDBUtilities.ToString(a_Row["LinkColumns"]);
 				Filter = MDBUtilities.ToString(a_Row["Filter"]);
 				SortExpression = MDBUtilities.ToString(a_Row["SortExpression"]);
 				Simple = MDBUtilities.ToBool(a_Row["Simple"]);
@@ -156,7 +158,19 @@ namespace TelneVia
 					MDBLinks l_Links = IsOnQuery ? null : (Simple ? Table?.Links : Class?.Links);
 					if (l_Links != null)
 						foreach (MDBLink l_Link in l_Links)
-							m_dcLink.Add(l_Link, l_Link.ToTable.GetColumns().Cast<MDBColumn>().ToList());
+						{
+							List<MDBColumn> l_LinkColumns = l_Link.ToTable.GetColumns().Cast<MDBColumn>().ToList();
+							if (m_sLinkColumns != null)
+							{
+								string l_sEntry = m_sLinkColumns.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault(e => e.Split('(')[0] == l_Link.Name);
+								if (l_sEntry == null)
+									continue;
+								string[] l_Parts = l_sEntry.Split('(', ')');
+								string[] l_Names = (l_Parts.Length > 1 ? l_Parts[1] : string.Empty).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+								l_LinkColumns = l_Names.Select(n => l_LinkColumns.FirstOrDefault(c => c.Name == n)).Where(c => c != null).ToList();
+							}
+							m_dcLink.Add(l_Link, l_LinkColumns);
+						}
 				}
 				return m_dcLink;
 			}
