@@ -62,8 +62,8 @@ namespace TelneVia.Trigger.TipiEventi
 	/// </summary>
 	public enum TipiEventiKey
 	{
-		TaskManager = EnumTipoEvento.InvioEmail,
-		EmailProgrammata = EnumTipoEvento.InvioMailProgrammata,
+		TaskManager = (int)EnumTipoEvento.InvioEmail,
+		EmailProgrammata = (int)EnumTipoEvento.InvioMailProgrammata,
 	}
 
 	/// <summary>
