@@ -1306,6 +1306,11 @@ namespace TelneVia
                 db.RollbackTransaction();
                 throw new MDBException(this, "Deleting operation for column [" + Name + "] was not executed.", e);
             }
+            catch (Exception e)
+            {
+                db.RollbackTransaction();
+                throw new MDBException(this, "Deleting operation for column [" + Name + "] was not executed.", e);
+            }
         }
 
         /// <summary>
@@ -1617,7 +1622,7 @@ namespace TelneVia
                 case EColumnDataType.Float:
                     try
                     {
-                        if (value != null || this.Required)
+                        if (!string.IsNullOrEmpty(value) || this.Required)
                         {
                             double.Parse(string.Format(Application.CultureInfo, "{0}", value), Application.CultureInfo);
                         }
@@ -1637,7 +1642,7 @@ namespace TelneVia
                 case EColumnDataType.Int:
                     try
                     {
-                        if (value != null || this.Required)
+                        if (!string.IsNullOrEmpty(value) || this.Required)
                         {
                             int.Parse(string.Format(Application.CultureInfo, "{0}", value), Application.CultureInfo);
                         }
@@ -1692,7 +1697,7 @@ namespace TelneVia
                     {
                         string date = value;
                         string time = value;
-                        if (value.Contains(" "))
+                        if (value != null && value.Contains(" "))
                         {
                             date = value.Split(new char[] { ' ' })[0];
                             time = value.Split(new char[] { ' ' })[1];
@@ -1713,7 +1718,7 @@ namespace TelneVia
                     break;
                 case EColumnDataType.Char:
                 case EColumnDataType.Memo:
-                    if (value.Length > this.Real_Length && this.Real_Length != -1)
+                    if (value != null && value.Length > this.Real_Length && this.Real_Length != -1)
                     {
                         validateDescription = "StringOverflow";
                         return false;
@@ -1872,6 +1877,9 @@ namespace TelneVia
                     if (string.IsNullOrEmpty(Value.ToString()))
                         return null;
                     result = DateTime.Parse(Value.ToString());
+                    break;
+                default:
+                    result = Value;
                     break;
             }
             return result;
