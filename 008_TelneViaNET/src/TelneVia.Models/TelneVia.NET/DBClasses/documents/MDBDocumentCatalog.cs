@@ -1207,11 +1207,11 @@ namespace TelneVia
                     var edit_permission = ESecurityState.Denied;
                     var view_permission = ESecurityState.Denied;
 
-                    var l_Auth = auth.Where(a => a.Category != null && a.Category.ID == cat.ID && lst_gruppi.Contains(a.UserGroup.ID)).FirstOrDefault();
-                    if (l_Auth != null)
+                    var l_Auth = auth.Where(a => a.Category != null && a.UserGroup != null && a.Category.ID == cat.ID && lst_gruppi.Contains(a.UserGroup.ID));
+                    if (l_Auth.Any())
                     {
-                        edit_permission = l_Auth.Edit;
-                        view_permission = l_Auth.View;
+                        edit_permission = l_Auth.Max(t => t.Edit);
+                        view_permission = l_Auth.Max(t => t.View);
                     }
 
                     if (!(edit_permission == ESecurityState.Denied && view_permission == ESecurityState.Denied))
@@ -1385,6 +1385,8 @@ namespace TelneVia
 
             Data_Req l_model = new Data_Req();
             List<string> l_documents = l_lst_token_doc.Select(t => t.DOCUMENT_ID.ToString()).ToList();
+            if (!l_documents.Any())
+                l_documents.Add("-1");
             l_model.filterParams.AddRange(l_documents);
 
             List<string> l_filters = new List<string>();
@@ -1619,7 +1621,7 @@ namespace TelneVia
                 Console.Clear();
 
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine("select top 50000 doc.id,CONCAT(al.PATH,stored_name) as path");
+                sb.AppendLine("select top 50000 doc.id,CONCAT(al.PATH,'\\',stored_name) as path");
                 sb.AppendLine("from [$$DOCCAT_DOCUMENTS] doc join [$$DOCCAT_DOCUMENT_ALIASES] al on al.ID = doc.ALIAS_ID");
                 sb.AppendLine("where file_empty is null");
 
