@@ -510,7 +510,11 @@ namespace TelneVia
             {
                 if (m_Columns == null)
                 {
-                    if (m_Simple)
+                    if (m_IsOnQuery)
+                    {
+                        m_Columns = new MDBCollection<MDBColumn>();
+                    }
+                    else if (m_Simple)
                     {
                         m_Columns = GetSimpleReportColumns(this.Table, m_sColumns);
                     }
