@@ -109,7 +109,7 @@ namespace TelneVia
 			var _db = a_Application.DbProvider;
 			string sSql = null;
 			if (a_Application.TypeProvider == EDbProvider.PostgreSql)
-				sSql = string.Format("select max({0}) from {1} where substring({2}, char_length({3})-2, 2)={4}", _db.ValidateName("CodificaElemento"), _db.ValidateName("$$Lista"), _db.ValidateName("CodificaElemento"), _db.ValidateName("CodificaElemento"), _db.ValidateValue(a_sCode));
+				sSql = string.Format("select max({0}) from {1} where substring({2}, 1, 2)={4}", _db.ValidateName("CodificaElemento"), _db.ValidateName("$$Lista"), _db.ValidateName("CodificaElemento"), _db.ValidateName("CodificaElemento"), _db.ValidateValue(a_sCode));
 			else
 				sSql = string.Format("select max({0}) from {1} where left({2},2)={3}", _db.ValidateName("CodificaElemento"), _db.ValidateName("$$Lista"), _db.ValidateName("CodificaElemento"), _db.ValidateValue(a_sCode));
 
@@ -341,8 +341,9 @@ namespace TelneVia
 
 				MDBClass oClass = new MDBClass(a_Application);
 				oClass.m_Table = a_Table;
+				oClass.m_sTableName = a_Table.Name;
 				oClass.m_sCode = sCode;
-				oClass.m_sKeyFieldNames = sKeyColumns;
+				oClass.m_sKeyFieldNames = sKeyColumns.TrimEnd(',');
 				oClass.m_eType = a_eType;
 				oClass.m_sDescription = a_sDescription;
 
@@ -800,7 +801,7 @@ namespace TelneVia
 			{
 				if (m_bVisibile == value)
 					return;
-				UpdateField("nVisibile", value);
+				UpdateField("Visibile", value);
 				m_bVisibile = value;
 			}
 		}
@@ -826,7 +827,7 @@ namespace TelneVia
 			{
 				if (value == null)
 					throw new MDBException(this, "class can't be without table.");
-				if (m_Table.Name == value.Name)
+				if (m_Table != null && m_Table.Name == value.Name)
 					return;
 				UpdateField("NomeTabella", value.Name);
 				m_Table = value;
@@ -954,7 +955,8 @@ namespace TelneVia
 		public MDBFilter CreateFilter(string a_sName, string a_sDescription, string a_sLayersName, string a_sLinkID, string a_sSqlStatement, string a_sInternalState)
 		{
 			MDBFilter filter = MDBFilter.CreateFilter(m_Application, this, a_sName, a_sDescription, a_sLayersName, a_sLinkID, a_sSqlStatement, a_sInternalState);
-			m_Filters.Add(filter);
+			if (m_Filters != null)
+				m_Filters.Add(filter);
 			return filter;
 		}
 
@@ -1041,7 +1043,8 @@ namespace TelneVia
 			try
 			{
 				_db.BeginTransaction();
-				string sGetClass = string.Format("select top 1 {0} from {1} where {0} like {2} and {3}<{4} order by {3} desc", _db.ValidateName("CodificaElemento"),_db.ValidateName("$$Lista"), _db.ValidateValue(Service.Code + "%"), _db.ValidateName("OrderNumber"), _db.ValidateValue(m_nPosition));
+				string sGetFormat = m_Application.TypeProvider == EDbProvider.PostgreSql ? "select {0} from {1} where {0} like {2} and {3}<{4} order by {3} desc limit 1" : "select top 1 {0} from {1} where {0} like {2} and {3}<{4} order by {3} desc";
+				string sGetClass = string.Format(sGetFormat, _db.ValidateName("CodificaElemento"),_db.ValidateName("$$Lista"), _db.ValidateValue(Service.Code + "%"), _db.ValidateName("OrderNumber"), _db.ValidateValue(m_nPosition));
 				oData = _db.GetTableData(sGetClass);
 				MDBClass oInverseClass = null;
 				if (oData.Rows.Count > 0)
@@ -1079,7 +1082,8 @@ namespace TelneVia
 			try
 			{
 				_db.BeginTransaction();
-				string sGetClass = string.Format("select top 1 {0} from {1} where {0} like {2} and {3}>{4} order by {3}", _db.ValidateName("CodificaElemento"), _db.ValidateName("$$Lista"), _db.ValidateValue(Service.Code + "%"), _db.ValidateName("OrderNumber"), _db.ValidateValue(m_nPosition));
+				string sGetFormat = m_Application.TypeProvider == EDbProvider.PostgreSql ? "select {0} from {1} where {0} like {2} and {3}>{4} order by {3} limit 1" : "select top 1 {0} from {1} where {0} like {2} and {3}>{4} order by {3}";
+				string sGetClass = string.Format(sGetFormat, _db.ValidateName("CodificaElemento"), _db.ValidateName("$$Lista"), _db.ValidateValue(Service.Code + "%"), _db.ValidateName("OrderNumber"), _db.ValidateValue(m_nPosition));
 				oData = _db.GetTableData(sGetClass);
 				MDBClass oInverseClass = null;
 				if (oData.Rows.Count > 0)
