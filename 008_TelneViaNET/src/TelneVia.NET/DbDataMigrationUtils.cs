@@ -37,7 +37,7 @@ namespace TelneVia
                 l_parts += 1;
             }
 
-            if (!l_sqlFrom.Contains("order by"))
+            if (l_sqlFrom.IndexOf("order by", StringComparison.OrdinalIgnoreCase) < 0)
             {
                 l_sqlFrom = $"{l_sqlFrom} order by 1";
             }
