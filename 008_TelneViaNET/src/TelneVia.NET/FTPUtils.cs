@@ -51,7 +51,7 @@ namespace TelneVia
 
 			using (FileStream fileStream = File.OpenRead(p_path_local))
 			{
-				SFTP_UploadFile(sftdInfo, fileStream, Path.Combine("/", p_url_directory, p_file_name));
+				SFTP_UploadFile(sftdInfo, fileStream, Path.Combine("/", p_url_directory, p_file_name).Replace('\\', '/'));
 			}
 		}
 
@@ -65,6 +65,7 @@ namespace TelneVia
 				sftpClient.Disconnect();
 			}
 
+			outputStream.Position = 0;
 			return outputStream;
 		}
 
@@ -74,7 +75,7 @@ namespace TelneVia
 			using (var sftpClient = new SftpClient(p_url_ftp, SFTP_GetPort(p_port_ftp), p_login_ftp, p_pwd_ftp))
 			{
 				sftpClient.Connect();
-				var files = sftpClient.ListDirectory(p_folder_path);
+				var files = sftpClient.ListDirectory(p_folder_path).Where(file => file.IsRegularFile);
 
 				if (files.Count() > 0)
 				{
@@ -83,6 +84,7 @@ namespace TelneVia
 				sftpClient.Disconnect();
 			}
 
+			outputStream.Position = 0;
 			return outputStream;
 		}
 
@@ -103,7 +105,7 @@ namespace TelneVia
 					string fileName = Path.Combine(p_destinationPath, file.Name);
 					using (Stream outputStream = File.Create(fileName))
 					{
-						sftpClient.DownloadFile(Path.Combine(p_remoteDirectory, file.Name), outputStream);
+						sftpClient.DownloadFile(Path.Combine(p_remoteDirectory, file.Name).Replace('\\', '/'), outputStream);
 						fileNameList.Add(fileName);
 					}
 				}
@@ -118,7 +120,7 @@ namespace TelneVia
 				sftpClient.Connect();
 				foreach (string fileName in p_fileNames)
 				{
-					sftpClient.DeleteFile(Path.Combine(p_remoteDirectory, fileName));
+					sftpClient.DeleteFile(Path.Combine(p_remoteDirectory, fileName).Replace('\\', '/'));
 				}
 			}
 		}
