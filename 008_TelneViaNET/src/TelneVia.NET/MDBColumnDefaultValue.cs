@@ -894,7 +894,7 @@ namespace TelneVia
 			}
 			set
 			{
-				if( m_sValue.Equals(value) )
+				if( string.Equals(m_sValue, value) )
 					return;
 
 				UpdateField("ValoreDefault", value);
