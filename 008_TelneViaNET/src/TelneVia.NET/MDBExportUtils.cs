@@ -198,7 +198,7 @@ namespace TelneVia
                                             string colname = l_columnName.EndsWith("_lookup") ? l_columnName.Substring(0, l_columnName.Length - "_lookup".Length) : l_columnName;
                                             if (p_par.ColumnCaptions.ContainsKey(colname))
                                             {
-                                                if (p_par.FieldsToExport.Contains(l_columnName + "_lookup"))
+                                                if (p_par.FieldsToExport != null && p_par.FieldsToExport.Contains(l_columnName + "_lookup"))
                                                 {
                                                     l_columnName = "ID " + p_par.ColumnCaptions[colname];
                                                 }
@@ -410,7 +410,7 @@ namespace TelneVia
                         {
                             try
                             {
-                                GeomPoint gp = MDBUtilities.ConvertPoint(new GeomPoint(p_wktGeo), p_par.par.mdbApplication.SRID, "4326");
+                                GeomPoint gp = MDBUtilities.ConvertPoint(new GeomPoint(p_wktGeo), p_par.srid, "4326");
                                 line += string.Format(";{0};{1}", gp.lat, gp.lng);
                             }
                             catch (Exception)
@@ -566,7 +566,7 @@ namespace TelneVia
                                     }
 
                                 }
-                                else
+                                else if (p_par.ColumnCaptions.ContainsKey(colname))
                                 {
                                     column = p_par.ColumnCaptions[colname];
                                 }

@@ -226,7 +226,7 @@ namespace TelneVia
                                             columnName = p_par.ColumnCaptions[l_lookupCol];
                                         }
                                     }
-                                    else
+                                    else if (p_par.ColumnCaptions.ContainsKey(l_lookupCol))
                                     {
                                         columnName = p_par.ColumnCaptions[l_lookupCol];
                                     }
