@@ -246,6 +246,7 @@ namespace TelneVia
             set
             {
                 if (m_sFilter == value) return;
+                m_sFilter = value;
                 UpdateField("Filter", value);
             }
         }
@@ -259,6 +260,7 @@ namespace TelneVia
             set
             {
                 if (m_sExpandState == value) return;
+                m_sExpandState = value;
                 UpdateField("ExpandState", value);
             }
         }
@@ -282,6 +284,7 @@ namespace TelneVia
             set
             {
                 if (m_iUserID == value.ID) return;
+                m_iUserID = value.ID;
                 UpdateField("UserID", value.ID);
             }
         }
@@ -294,6 +297,7 @@ namespace TelneVia
             get { return m_iUserID; }
             set
             {
+                m_iUserID = value;
                 UpdateField("UserID", value);
             }
         }
@@ -317,6 +321,7 @@ namespace TelneVia
             set
             {
                 if (m_iGroupID == value.ID) return;
+                m_iGroupID = value.ID;
                 UpdateField("GroupID", value.ID);
             }
         }
@@ -333,6 +338,7 @@ namespace TelneVia
             set
             {
                 if (m_sCodificaElemento == value.Code) return;
+                m_sCodificaElemento = value.Code;
                 UpdateField("CodificaElemento", value.Code);
             }
         }
@@ -363,6 +369,8 @@ namespace TelneVia
                     _Test_string = _Test_string.Substring(0, _Test_string.Length - 1);
                 }
                 this.UpdateField("ColumnOrder", _Test_string);
+                this.m_sColumnOrder = _Test_string;
+                this.m_ColumnsOrder = null;
                 this.m_ColumnsOrder = this.ColumnsOrder;
             }
         }
@@ -390,6 +398,8 @@ namespace TelneVia
                     _Test_string = _Test_string.Substring(0, _Test_string.Length - 1);
                 }
                 this.UpdateField("ColumnGroupsOrder", _Test_string);
+                this.m_sColumGroupsOrder = _Test_string;
+                this.m_ColumnGroupsOrder = null;
                 this.m_ColumnGroupsOrder = this.ColumnsGroupsOrder;
             }
         }
@@ -420,6 +430,8 @@ namespace TelneVia
                     _Test_string = _Test_string.Substring(0, _Test_string.Length - 1);
                 }
                 this.UpdateField("ColumnSort", _Test_string);
+                this.m_sColumnSort = _Test_string;
+                this.m_ColumnsSort = null;
                 this.m_ColumnsSort = this.ColumnsSort;
             }
         }
@@ -449,6 +461,8 @@ namespace TelneVia
                     _Test_string = _Test_string.Substring(0, _Test_string.Length - 1);
                 }
                 this.UpdateField("ColumnWidth", _Test_string);
+                this.m_sColumnWidth = _Test_string;
+                this.m_ColumnsWidth = null;
                 this.m_ColumnsWidth = this.ColumnsWidth;
             }
         }
@@ -478,6 +492,8 @@ namespace TelneVia
                     _Test_string = _Test_string.Substring(0, _Test_string.Length - 1);
                 }
                 this.UpdateField("ColumnGroup", _Test_string);
+                this.m_sColumnGroup = _Test_string;
+                this.m_ColumnsGroup = null;
                 this.m_ColumnsGroup = this.ColumnsGroup;
             }
         }
@@ -511,6 +527,8 @@ namespace TelneVia
                     _Test_string = _Test_string.Substring(0, _Test_string.Length - 1);
                 }
                 this.UpdateField("ColumnInvisible", _Test_string);
+                this.m_sColumnInvisible = _Test_string;
+                this.m_ColumnsInvisible = null;
                 this.m_ColumnsInvisible = this.ColumnsInvisible;
             }
         }
@@ -544,6 +562,8 @@ namespace TelneVia
                     _Test_string = _Test_string.Substring(0, _Test_string.Length - 1);
                 }
                 this.UpdateField("ColumnGroupsInvisible", _Test_string);
+                this.m_sColumnGroupsInvisible = _Test_string;
+                this.m_ColumnGroupsInvisible = null;
                 this.m_ColumnGroupsInvisible = this.ColumnGroupsInvisible;
             }
         }
@@ -559,6 +579,7 @@ namespace TelneVia
             set
             {
                 if (m_iPageSize == value) return;
+                m_iPageSize = value;
                 UpdateField("PageSize", value);
             }
         }
@@ -699,7 +720,7 @@ namespace TelneVia
 
         private void RemoveDefaultLayout()
         {
-            string _Test_SQL = string.Format("UPDATE [$$GridLayouts] SET [Default] = 0 WHERE CodificaElemento = '{0}' AND [Default] = 1 AND UserID = {1}", (this.Class.Code ?? string.Empty).Replace("'", "''"), this.User.ID);
+            string _Test_SQL = string.Format("UPDATE [$$GridLayouts] SET [Default] = 0 WHERE CodificaElemento = '{0}' AND [Default] = 1 AND UserID = {1}", (this.Class.Code ?? string.Empty).Replace("'", "''"), this.m_iUserID);
             m_Application.DbProvider.ExecuteScalar(_Test_SQL);
         }
 
@@ -909,7 +930,7 @@ namespace TelneVia
             {
                 _sql = _sql + a_Application.DbProvider.ValidateValue(_UserGroup.ID) + ",";
             }
-            _sql = _sql.Substring(0, _sql.Length - 1);
+            _sql = _sql.Length > 0 ? _sql.Substring(0, _sql.Length - 1) : "NULL";
             _sSQL.AppendLine("SELECT* FROM [$$GridLayouts] ");
             _sSQL.AppendLine("LEFT JOIN [$$GridLayoutsCondivisi] ON [$$GridLayoutsCondivisi].ID_Layout = [$$GridLayouts].Id ");
             _sSQL.AppendLine("WHERE");
@@ -925,7 +946,9 @@ namespace TelneVia
                );
             foreach (DataRow row in a_Application.DbProvider.GetTableData(_sSQL.ToString()).Rows)
 			{
-                m_GridLayouts.Add(new MDBGridLayout(a_Application, a_Class.Table, row));
+                MDBGridLayout _Layout = new MDBGridLayout(a_Application, a_Class.Table, row);
+                if (FindByID(_Layout.ID) == null)
+                    m_GridLayouts.Add(_Layout);
 			}
         }
 
