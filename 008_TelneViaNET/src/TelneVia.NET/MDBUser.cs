@@ -160,6 +160,10 @@ namespace TelneVia {
 
                         try {
                             var user             = res.Entries[0];
+                            if (string.IsNullOrEmpty(p_password)) {
+                                l_loginResponse = new LoginResponse(false, EnumLoginResponse.INVALID_CREDENTIAL);
+                                break;
+                            }
                             ldapConnection.Bind(new NetworkCredential(user.DistinguishedName, p_password));
                             l_authenticated      = true;
                             l_loginResponse      = new LoginResponse(true, EnumLoginResponse.SUCCESS);
@@ -220,7 +224,7 @@ namespace TelneVia {
                 }
 
                 string l_Password = m_Application.GetConfigValueBool("EncryptPassword") ? EncryptPassword(p_password) : p_password;
-                if (l_Password != l_user.Password && p_password!=l_user.Password) {
+                if (l_Password != l_user.Password && (p_password != l_user.Password || Regex.IsMatch(l_user.Password, "^[0-9A-F]{40}$"))) {
                     l_user.attempts_incorrect_password++;
                     if (l_user.attempts_incorrect_password == max_attempts_incorrect_password) {
                         string note = $"Bloccato dopo {max_attempts_incorrect_password} tentativi inserimento password, in data {DateTime.Now.ToStringITA()}";
@@ -1589,23 +1593,23 @@ namespace TelneVia {
 
                         l_Permit = l_Group.GetPermissions(_spAsteriskType, _spAsteriskCategory);
                         if (l_Permit != null && l_Permit.Edit == ESecurityState.Allowed)
-                            l_ReturValue = l_Permit.View;
+                            l_ReturValue = l_Permit.Edit;
 
                         foreach (MDBDocumentCategory l_Category in m_Document.Categories) {
 
                             l_Permit = l_Group.GetPermissions(_spAsteriskType, l_Category);
                             if (l_Permit != null && l_Permit.Edit == ESecurityState.Allowed)
-                                l_ReturValue = l_Permit.View;
+                                l_ReturValue = l_Permit.Edit;
 
                             l_Permit = l_Group.GetPermissions(m_Document.Type, l_Category);
                             if (l_Permit != null && l_Permit.Edit == ESecurityState.Allowed)
-                                l_ReturValue = l_Permit.View;
+                                l_ReturValue = l_Permit.Edit;
                         }
 
                         
                         l_Permit = l_Group.GetPermissions(m_Document.Type, _spAsteriskCategory);
                         if (l_Permit != null && l_Permit.Edit == ESecurityState.Allowed)
-                            l_ReturValue = l_Permit.View;
+                            l_ReturValue = l_Permit.Edit;
 
                     }
 
