@@ -122,7 +122,7 @@ namespace TelneVia.Trigger
                 app.Vn(Const._Lista), app.Vn(ListaCampi.NomeTabella));
             if (app.db.DbProvider == EDbProvider.PostgreSql)
             {
-                sb.AppendLine(@"JOIN LATERAL (
+                sb.AppendLine(@"LEFT JOIN LATERAL (
 									SELECT CONCAT('|', STRING_AGG(te.id_tipo_evento::TEXT, '|'), '|') AS id_eventi, id_regola
 									FROM trigger_eventi AS te
 									WHERE te.id_regola = tr.id 
