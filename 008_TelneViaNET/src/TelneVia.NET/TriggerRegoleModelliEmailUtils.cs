@@ -14,7 +14,7 @@ namespace TelneVia.Trigger
         public static async Task CheckAsync(MDBApplication app, int idModelloEmail)
         {
             trigger_regole_modelli_email entity = new trigger_regole_modelli_email(app);
-            await entity.Load_FromDBAsync(idModelloEmail);
+            await entity.Load_FromDBFilterAsync($"id_modello_email = {idModelloEmail}");
 
             if (entity.ExistInDB)
             {
