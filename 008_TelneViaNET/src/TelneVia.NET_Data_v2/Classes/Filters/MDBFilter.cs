@@ -102,6 +102,7 @@ namespace TelneVia
             }
             else m_sWhereSQL = a_sSqlStatement;
 
+            m_sInternalState = a_sXmlQuery;
             LoadXml(a_sXmlQuery);
 
             m_Application = a_Application;
