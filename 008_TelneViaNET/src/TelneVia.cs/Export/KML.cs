@@ -188,7 +188,10 @@ namespace TelneVia.Export
             double[] z = new double[1];
 
             Reproject.ReprojectPoints(points, z, src, trg, 0, 1);
-            return new Coordinate(points[0], points[1]);
+            Coordinate result = coord.Copy();
+            result.X = points[0];
+            result.Y = points[1];
+            return result;
 
         }
 
