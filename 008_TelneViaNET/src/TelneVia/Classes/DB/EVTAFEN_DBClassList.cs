@@ -379,6 +379,7 @@ namespace TelneVia
                     HistoryOfValueApiModel singleHov = new HistoryOfValueApiModel();
                     singleHov.operation = "CREATED";
                     singleHov.TableName = this.ClassDef.TableName;
+                    singleHov.key_group = key_group;
 
                     foreach (ColumnProperty col in l_colPro)
                     {
@@ -388,6 +389,7 @@ namespace TelneVia
                         if (!l_retId && col.ColumnName == this.ClassDef.KeyFieldName && item.GetProperty(col.ColumnName) != null)
                         {
                             idKeys.Add(item.GetProperty(col.ColumnName).ToString());
+                            singleHov.key = item.GetProperty(col.ColumnName).ToString();
                         }
                         if (col.CustomDataType == null)
                         {
