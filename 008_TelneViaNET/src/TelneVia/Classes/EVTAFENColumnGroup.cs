@@ -164,8 +164,10 @@ namespace TelneVia {
 
                 if (Data.Rows.Count > 0)
                     PreviousGroup = Class.ColumnGroups[Data.Rows[0][0].ToString()];
-                else
+                else {
+                    provider.CommitTransaction();
                     return;
+                }
 
 
                 Query = string.Format("update {0} set {1}={2} where {3}={4} and {5}={6}",
@@ -220,8 +222,10 @@ namespace TelneVia {
 
                 if (Data.Rows.Count > 0)
                     PreviousGroup = Class.ColumnGroups[Data.Rows[0][0].ToString()];
-                else
+                else {
+                    provider.CommitTransaction();
                     return;
+                }
 
 
                 // Update the Group Table
