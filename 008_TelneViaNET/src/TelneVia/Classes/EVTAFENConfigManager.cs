@@ -11,8 +11,12 @@ namespace TelneVia
     {
         private static List<EVTAFENConfigProvider> Providers { get; set; }
 
+        private static readonly object ProvidersLock = new object();
+
         public static EVTAFENConfigProvider GetConfigProvider(this EVTAFENApplication evtafenApplication)
         {
+            lock (ProvidersLock)
+            {
             if (Providers == null)
                 Providers = new List<EVTAFENConfigProvider>();
 
@@ -40,7 +44,7 @@ namespace TelneVia
 			catch (Exception)
 			{
                 var jsonLastData = JsonConvert.SerializeObject(Providers);
-				throw new Exception(string.Format("Impossibile recuperare il provider delle configurazioni (Providers: {0}, EvtafenApp: {1})", evtafenApplication == null ? "null" : evtafenApplication.ApplicationName + "(" + evtafenApplication.ConnectionString + ")", jsonLastData));
+				throw new Exception(string.Format("Impossibile recuperare il provider delle configurazioni (Providers: {0}, EvtafenApp: {1})", evtafenApplication == null ? "null" : evtafenApplication.ApplicationName, jsonLastData));
 			}
 
             if (configProvider != null)
@@ -56,6 +60,7 @@ namespace TelneVia
             }
 
             return configProvider;
+            }
         }
 
         public static void RefreshProvider(this EVTAFENApplication evtafenApplication)
