@@ -67,7 +67,7 @@ namespace TelneVia
 			}
 			string l_fldsJoin = string.Join(", ", l_flds);
 			string l_query = string.Empty;
-			if (p_par.Take > 0)
+			if (p_par.Skip > 0 && p_par.Take > 0)
 			{
 				string l_keys = "";
 				//recupero i campi chiave
@@ -87,9 +87,9 @@ namespace TelneVia
 				//in Access, invece, mi servono i campi chiave per fare una SELECT TOP SKIP
 				l_keys = l_keys.TrimEnd(new[] { '+' });
 				l_query = string.Format("select top {0} {1} from {2} where {3} not in (select top {4} {3} from {2}{5}{6}){7}{6}",
-						p_par.Take, l_fldsJoin, ValidateName(l_ClassTable.Name), l_keys, p_par.Take, l_Filter, l_Sort,
+						p_par.Take, l_fldsJoin, ValidateName(l_ClassTable.Name), l_keys, p_par.Skip, l_Filter, l_Sort,
 						!string.IsNullOrEmpty(l_Filter)
-						? $" and {l_Filter}"
+						? $" and ({p_par.Filter})"
 						: string.Empty);
 			}
 			else
@@ -407,6 +407,8 @@ namespace TelneVia
 
 		private void adapter_RowUpdated(object sender, OleDbRowUpdatedEventArgs e)
 		{
+			if (e.StatementType != StatementType.Insert || e.Status != UpdateStatus.Continue)
+				return;
 			// get the identity column
 			Int32 pIdentity = (Int32)this.ExecuteScalar("SELECT @@IDENTITY");
 			foreach (var iDataCol in e.Row.Table.Columns)
