@@ -312,9 +312,16 @@ namespace TelneVia
                 if (_menuElement.IsAuthorized)
                 {
                     m_Elements.Add(_menuElement);
-                    m_AllElements.Add(_menuElement);
+                    AddToAllElements(_menuElement);
                 }
             }
+        }
+
+        private void AddToAllElements(MDBMenuElement p_Element)
+        {
+            m_AllElements.Add(p_Element);
+            foreach (MDBMenuElement _child in p_Element.m_ChildElements.Where(c => c.IsAuthorized))
+                AddToAllElements(_child);
         }
 
         private List<MDBMenuElement> LoadXMLElements(IEnumerable<XElement> p_Elements)
