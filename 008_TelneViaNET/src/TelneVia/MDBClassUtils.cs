@@ -58,9 +58,6 @@ namespace TelneVia {
                         //importazione della classe
                         ImportClass(p_app, l_classe);
 
-                        // registrazione dell'avvenuta importazione
-                        ClassImportChangelog.InsertClassImport(p_app, l_classElement, l_filename, l_codificaElemento);
-
                         //importazione della visibilità della classe per applicazione
                         ImportClassAppVisibility(p_app, l_classAppVisibility, l_classe.NomeTabella);
 
@@ -71,9 +68,14 @@ namespace TelneVia {
                         //cancellazione dei campi
                         DeleteColumns(p_app, l_columnNamesToDelete, l_classe.NomeTabella, l_tableSecurityId);
 
+                        // registrazione dell'avvenuta importazione
+                        ClassImportChangelog.InsertClassImport(p_app, l_classElement, l_filename, l_codificaElemento);
+
                     } catch (Exception ex) {
                         if (l_codificaElemento != null) {
                             l_result.Add(l_codificaElemento, ex.ToString());
+                        } else {
+                            l_result[l_classElement.Attribute("CodificaElemento")?.Value ?? l_classElement.ToString()] = ex.ToString();
                         }
                     }
                 }
