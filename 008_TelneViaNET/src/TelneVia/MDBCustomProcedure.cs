@@ -241,6 +241,11 @@ namespace TelneVia
                         {
                             sInClause += m_group.ID.ToString() + ",";
                         }
+                        if (sInClause == null)
+                        {
+                            m_nAllowed = 0;
+                            return false;
+                        }
                         sInClause = sInClause.TrimEnd(',');
 
                         DbBaseProvider db = m_Application.DbProvider;
