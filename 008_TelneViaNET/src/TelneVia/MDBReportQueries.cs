@@ -21,6 +21,7 @@ namespace TelneVia
             _App = App;
             _Master = new MDBReportQuery(_App, this, -1, "_Master");
             _Details = new List<MDBReportQuery>();
+            _DeletedQueries = new List<MDBReportQuery>();
         }
 
         public MDBReportQueries(MDBApplication App, int ReportId)
@@ -69,6 +70,10 @@ namespace TelneVia
                     continue;
                 }
                 _Details.Add(new MDBReportQuery(_App, this, data));
+            }
+            if (_Master == null)
+            {
+                _Master = new MDBReportQuery(_App, this, ReportId, "_Master");
             }
             foreach (var detail in this)
             {
