@@ -22,7 +22,7 @@ namespace TelneVia
                 if (value == null)
                     return;
                 _LinkedTo = value;
-                LinkedQueryId = _Queries.Where(d => d?.Name == value).First()?.ID;
+                LinkedQueryId = _Queries.Where(d => d?.Name == value).FirstOrDefault()?.ID ?? -1;
             }
         }
         public string FromField;
