@@ -227,7 +227,7 @@ namespace TelneVia
 
                     // cambio nome servizio per ogni classe appartenente al servizio
                     foreach (MDBClass l_oClass in this.Classes)
-                        l_oClass.Code = value + l_oClass.Code.Substring(0, 2);
+                        l_oClass.Code = value + l_oClass.Code.Substring(2);
                     this.UpdateField("CODE", value);
                     m_sCode = value;
 
@@ -371,7 +371,10 @@ namespace TelneVia
                     l_service = this.m_Application.Services[l_dt.Rows[0][0].ToString()];
                 }
                 else //resource not exists
+                {
+                    l_dbprovider.CommitTransaction();
                     return;
+                }
 
                 l_sql = string.Format("update {0} set {1}={2} where {3}={4}"
                     , l_dbprovider.ValidateName("$$CATEGORIAELEMENTO")
@@ -434,7 +437,10 @@ namespace TelneVia
                     l_service = this.m_Application.Services[l_dt.Rows[0][0].ToString()];
                 }
                 else //resource not exists
+                {
+                    l_dbprovider.CommitTransaction();
                     return;
+                }
 
                 l_sql = string.Format("update {0} set {1}={2} where {3}={4}"
                     , l_dbprovider.ValidateName("$$CATEGORIAELEMENTO")
