@@ -419,7 +419,7 @@ namespace TelneVia
 						if (value.Value != null && value.Value != DBNull.Value)
 							singleCols.Add(GetSqlGeometryValue(col, value.Value.ToString(), false).TrimEnd(','));
 						else
-							singleCols.Add("null");
+							singleCols.Add(string.Format("{0}=null", m_Application.DbProvider.ValidateName(col.Name)));
 					}
 					else
 						singleCols.Add(string.Format("{0}={1}", m_Application.DbProvider.ValidateName(col.Name), m_Application.DbProvider.ValidateValue(value.Value, col)));
