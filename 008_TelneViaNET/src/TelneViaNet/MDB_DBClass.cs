@@ -580,7 +580,7 @@ namespace TelneVia
                     else
                         l_newID = await m_mdbApplication.DbProvider.ExecuteInsert_GetIdentityAsync(l_insert);
 
-                    m_Accessor[Instance, l_key.Name] = l_newID;
+                    m_Accessor[Instance, l_key.Name] = CreateValue(l_key, l_newID);
 
 
                 }
