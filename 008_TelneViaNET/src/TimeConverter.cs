@@ -10,7 +10,9 @@ namespace TelneVia
         static int m_nLeapYear = 31622400;
         static int m_nYear = 31536000;
 
+        [ThreadStatic]
         static int m_nResultYear;
+        [ThreadStatic]
         static int m_nResultMonth;
 
         static DateTime m_dtTimeStart = new DateTime(1970, 1, 1, 0, 0, 0);
@@ -51,7 +53,7 @@ namespace TelneVia
 
         public static DateTime FromUniversalTime(DateTime a_dtDateUtc)
         {
-            return a_dtDateUtc.AddHours(DateTime.Now.Hour - DateTime.UtcNow.Hour);
+            return a_dtDateUtc.Add(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now));
         }
 
         
