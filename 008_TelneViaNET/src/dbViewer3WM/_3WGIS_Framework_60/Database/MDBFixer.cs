@@ -377,7 +377,7 @@ namespace TelneVia.Fixer
         public ProblemReport CheckMissingControlsSecurity()
         {
             object result = Command.ExecuteScalar(
-                string.Format("select count(*) from {0} as cs left outer join (select g.{1} AS {2}, c.{1} as {3} from {4} g, {5} c) x on cs.{2} = x.{2} and cs.{3} = x.{3} where x.{2} is null",
+                string.Format("select count(*) from (select g.{1} AS {2}, c.{1} as {3} from {4} g, {5} c) x left outer join {0} as cs on cs.{2} = x.{2} and cs.{3} = x.{3} where cs.{2} is null",
                     m_Application.DbProvider.ValidateName("$$S_ControlSecurity5"),
                     m_Application.DbProvider.ValidateName("ID"),
                     m_Application.DbProvider.ValidateName("GroupID"),
@@ -1168,7 +1168,7 @@ namespace TelneVia.Fixer
 
         public void FixMissingControlsSecurity()
         {
-            m_Application.DbProvider.ExecuteCommand(string.Format("insert into {0} ({1},{2},{3}) select cs.{1}, cs.{2}, 0 as {3} from {0} as cs left outer join (select g.{4} as {1}, c.{4} as {2} from {5} g, {6} c) x on cs.{1} = x.{1} and cs.{2} = x.{2} where x.{2} is null",
+            m_Application.DbProvider.ExecuteCommand(string.Format("insert into {0} ({1},{2},{3}) select x.{1}, x.{2}, 0 as {3} from (select g.{4} as {1}, c.{4} as {2} from {5} g, {6} c) x left outer join {0} as cs on cs.{1} = x.{1} and cs.{2} = x.{2} where cs.{2} is null",
                     m_Application.DbProvider.ValidateName("$$S_ControlSecurity5"),
                     m_Application.DbProvider.ValidateName("GroupID"),
                     m_Application.DbProvider.ValidateName("ControlID"),
