@@ -21,7 +21,7 @@ namespace TelneVia
             Clear();
             foreach (EVTAFENUserGroup gg in m_Group.Class.Application.CurrentUser.GetGroups())
             { LTUID = LTUID + gg.ID.ToString() + ","; }
-            LTUID = LTUID.Substring(0, LTUID.Length - 1);
+            if (LTUID.Length > 0) LTUID = LTUID.Substring(0, LTUID.Length - 1);
             EVTAFENTableDataProvider TDP = m_Application.GetTable("$$GroupLayouts", false).DataProvider;
             TDP.Load();
             foreach (EVTAFENTableRow TR in TDP.Rows)
