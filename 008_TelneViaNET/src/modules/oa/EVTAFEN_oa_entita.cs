@@ -196,7 +196,7 @@ namespace TelneVia.oa
 			if (GetFestivita(p_DataControllo.Date, p_DataControllo.AddDays(1).Date).Exists(p => p.data == p_DataControllo.Date))
 				return false;
 
-			EVTAFEN_oa_modelli _Modello = Modelli.FirstOrDefault(p => p.data_inizio <= p_DataControllo.Date && p.data_fine >= p_DataControllo.Date);
+			EVTAFEN_oa_modelli _Modello = Modelli.OrderBy(p => p.predefinito).FirstOrDefault(p => p.data_inizio <= p_DataControllo.Date && p.data_fine >= p_DataControllo.Date);
 			if (_Modello == null)
 				_Modello = Modelli.FirstOrDefault(p => p.predefinito);
             
