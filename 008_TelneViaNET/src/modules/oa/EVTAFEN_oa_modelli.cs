@@ -139,7 +139,11 @@ namespace TelneVia.oa
 			EVTAFENMap map = new EVTAFENMap();
 			map.Add("id_giorno", p_giorno);
 			if (p_id_modello == -1)
+			{
 				map.Add("id_modello", null);
+				map.Add("id_tipo_entita", id_tipo_entita);
+				map.Add("chiave_entita", chiave_entita);
+			}
 			else
 				map.Add("id_modello", p_id_modello);
 			m_mdbApplication.DbProvider.Delete("oa_orari", map);
