@@ -349,6 +349,7 @@ namespace MelviNix
             catch (Exception ex)
             {
                 MessageBox.Show(string.Format(_Localizer["fmt_errore_lettura_definizione_vista"], table.Name, ex.Message));
+                throw;
             }
             return changeSet;
         }
@@ -490,9 +491,9 @@ namespace MelviNix
         {
             Name = _FileName;
             var filename = System.IO.Path.Combine(_Path, Name);
-            XDocument doc = FormatChangeLog();
             try
             {
+                XDocument doc = FormatChangeLog();
                 System.IO.File.WriteAllText(filename, doc.ToString().Replace(" xmlns=\"\"", ""));
 
                 string message = string.Format(_Localizer["fmt_successo_salvataggio_changelog"], filename);
