@@ -118,7 +118,7 @@ namespace MelviNix
 
             foreach (MDBReport report in m_App.Reports)
             {
-                if (!string.IsNullOrWhiteSpace(report.Codice)
+                if (_cbStandard.Checked && !string.IsNullOrWhiteSpace(report.Codice)
                     && report.Codice.Equals(_tbCodice.Text, StringComparison.OrdinalIgnoreCase))
                 {
                     if (report.Name != m_Context._ProjectName || !m_bIsEditing)
