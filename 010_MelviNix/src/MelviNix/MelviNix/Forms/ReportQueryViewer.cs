@@ -123,6 +123,7 @@ namespace MelviNix
 		{
 			System.Windows.Forms.ListView.SelectedListViewItemCollection selectedItem = _lvSelector.SelectedItems;
 			if (selectedItem == null || selectedItem.Count == 0) return;
+			if (_MasterQuery == null) return;
 			string sSelectedElementKey = selectedItem[0].SubItems[1].Text;
 			
 			SelectorItem? oSelectedElement = _SelectorItems.Where(item => (item.NameInReport == sSelectedElementKey)).First();
