@@ -952,7 +952,7 @@ namespace MelviNix
 
     foreach (MDBLink link in _App.GetClass(_Context._ClassCode).Links)
     {
-     localColumns.Clear();
+     localColumns = new List<MDBRMColumn>();
      if (_Context._Simple || (link.ToClass != null))
      {
       foreach (MDBColumn mdbColumn in link.ToClass.GetColumns())
