@@ -756,6 +756,7 @@ namespace MelviNix
                     RestoreReportVersion oRestoreReportVersion = new RestoreReportVersion(_Localizer);
                     if (oRestoreReportVersion.ShowDialog(this) == DialogResult.Cancel)
                     {
+                        SplashScreenManager.CloseDefaultWaitForm();
                         return;
                     }
                     bool bSaveHistory = oRestoreReportVersion.SaveHistory;
