@@ -145,7 +145,7 @@ namespace MelviNix {
             m_GridView.OptionsView.ShowIndicator = false;
             m_GridView.OptionsBehavior.AllowAddRows = (m_bValueMode ? DevExpress.Utils.DefaultBoolean.False : DevExpress.Utils.DefaultBoolean.True);
             m_GridView.OptionsBehavior.AllowDeleteRows = (m_bValueMode ? DevExpress.Utils.DefaultBoolean.False : DevExpress.Utils.DefaultBoolean.True);
-            m_GridView.OptionsView.NewItemRowPosition = (m_bValueMode ? NewItemRowPosition.Top : NewItemRowPosition.None);
+            m_GridView.OptionsView.NewItemRowPosition = (m_bValueMode ? NewItemRowPosition.None : NewItemRowPosition.Top);
             m_GridView.OptionsView.ShowColumnHeaders = true;
             m_GridView.OptionsView.RowAutoHeight = true;
             m_GridView.PopupMenuShowing += Grdinfo_PopupMenuShowing;
