@@ -156,6 +156,10 @@ namespace MelviNix
 					{
 						classCode = ((ClassItem)_cbClasses.Items[_cbClasses.SelectedIndex])._Code;
 					}
+					else
+					{
+						classCode = "";
+					}
 				}
 			}
 			catch (Exception ex)
