@@ -155,7 +155,11 @@ namespace MelviNix.WizardPages
             });
 
             // Aggiunge un nuovo dettaglio
-            ListViewItem newItem = new ListViewItem("_Detail_" + lvQuerySelector.Items.Count);
+            int detailNumber = lvQuerySelector.Items.Count;
+            while (lvQuerySelector.Items.Cast<ListViewItem>().Any(lvItem => lvItem.Text == "_Detail_" + detailNumber) ||
+                   m_Context._ReportQueries._Details.Any(d => d.Name == "_Detail_" + detailNumber))
+                detailNumber++;
+            ListViewItem newItem = new ListViewItem("_Detail_" + detailNumber);
             newItem.SubItems.Add("_Master");
             lvQuerySelector.Items.Add(newItem);
 
