@@ -24,6 +24,7 @@ namespace WaterBalance
     {
         private SqlConnection connection;
         private int networkId;
+        private object? currentConfigId;
         private const string CONFIG_LIST_TABLE_NAME = "$$water_balance_config";
         private const string CONFIG_DETAILS_TABLE_NAME = "$$water_balance_config_details";
 
@@ -38,6 +39,7 @@ namespace WaterBalance
 
             InitializeComponent();
             PopulateConfigSelector();
+            currentConfigId = ((DataRowView?)cbConfigSelection.SelectedItem)?["id"];
             CreateGridView();
             CreateContextMenu();
 
@@ -59,6 +61,7 @@ namespace WaterBalance
             if (idConfig == -1) return false;
 
             string classi = GetTabelleDaClasseEraclito(EraclitoClasses.Misuratore).Select((string tabella) => "SELECT [NM_U_ID], [TAG_TLC_MIS] FROM [" + tabella + "]")
+                .DefaultIfEmpty("SELECT CAST(NULL AS NVARCHAR(MAX)) AS [NM_U_ID], CAST(NULL AS NVARCHAR(MAX)) AS [TAG_TLC_MIS]")
                 .Aggregate((string a, string b) =>
                 {
                     return a + " UNION ALL " + b;
@@ -150,7 +153,7 @@ namespace WaterBalance
                     return;
                 }
 
-                HashSet<string> currentValues = currentDt.AsEnumerable().Select(r => r.Field<string>("misuratore")).ToHashSet();
+                HashSet<string> currentValues = currentDt.AsEnumerable().Where(r => r.RowState != DataRowState.Deleted).Select(r => r.Field<string>("misuratore")).ToHashSet();
                 foreach (DataRow row in dt.Rows)
                 {
                     if (currentValues.Add(row.Field<string>("misuratore")!))
@@ -173,14 +176,14 @@ namespace WaterBalance
             DataTable? dataTable = (DataTable?)grid.DataSource;
             if (dataTable == null) return false;
 
-            bool errors = dataTable.Rows.Cast<DataRow>().Any((DataRow row) => (bool)row["validato"] && IsNullOrEmpty(row["acquedotto"]));
+            bool errors = dataTable.Rows.Cast<DataRow>().Any((DataRow row) => row.RowState != DataRowState.Deleted && (bool)row["validato"] && IsNullOrEmpty(row["acquedotto"]));
             if (errors)
             {
                 MessageBox.Show("Ogni misuratore validato deve avere un acquedotto associato.");
                 return false;
             }
 
-            errors = dataTable.Rows.Cast<DataRow>().Any((DataRow row) => (bool)row["validato"] && IsNullOrEmpty(row["misuratore"]));
+            errors = dataTable.Rows.Cast<DataRow>().Any((DataRow row) => row.RowState != DataRowState.Deleted && (bool)row["validato"] && IsNullOrEmpty(row["misuratore"]));
             if (errors)
             {
                 MessageBox.Show("Ogni misuratore validato deve avere un codice misuratore associato.");
@@ -190,7 +193,7 @@ namespace WaterBalance
             connection.Open();
             try
             {
-                int idConfig = (Int32)((DataRowView)cbConfigSelection.SelectedItem)["id"];
+                int idConfig = (Int32)(currentConfigId ?? ((DataRowView)cbConfigSelection.SelectedItem)["id"]);
                 if (idConfig == -1)
                 {
                     SqlCommand cmd = new SqlCommand($@"INSERT INTO [{CONFIG_LIST_TABLE_NAME}] (nome, id_network, data_inizio, data_fine) 
@@ -203,11 +206,7 @@ namespace WaterBalance
                     cmd.Parameters.AddWithValue("@dataFine", cbConfigurazioneValida.Checked ? DBNull.Value : dtpFineValidita.Value);
 
                     idConfig = (Int32)cmd.ExecuteScalar();
-
-                    dataTable.AsEnumerable().ForEach((DataRow row) =>
-                    {
-                        row["id_config"] = idConfig;
-                    });
+                    currentConfigId = idConfig;
                 }
                 else
                 {
@@ -222,6 +221,11 @@ WHERE id = @id", connection);
 
                     cmd.ExecuteNonQuery();
                 }
+
+                dataTable.AsEnumerable().Where((DataRow row) => row.RowState != DataRowState.Deleted).ForEach((DataRow row) =>
+                {
+                    row["id_config"] = idConfig;
+                });
 
                 using (SqlTransaction transaction = connection.BeginTransaction())
                 {
@@ -811,6 +815,11 @@ WHERE id = @id", connection);
             }
 
             DataRow? dataRow = view.GetDataRow(hit.RowHandle);
+            if (dataRow == null)
+            {
+                e.Cancel = true;
+                return;
+            }
 
             contextMenu.Items.Add("Aggiungi canale", null, (s, args) => AggiungiCanale_Click(dataRow));
             contextMenu.Items.Add("Duplica misuratore", null, (s, args) => DuplicaMisuratore_Click(dataRow));
@@ -889,7 +898,7 @@ WHERE id = @id", connection);
 
             cbConfigSelection.SelectedIndexChanged -= cbConfigSelection_SelectedIndexChanged;
             PopulateConfigSelector();
-            cbConfigSelection.SelectedValue = ((DataRowView)cbConfigSelection.SelectedItem)["id"];
+            cbConfigSelection.SelectedValue = currentConfigId;
             cbConfigSelection.SelectedIndexChanged += cbConfigSelection_SelectedIndexChanged;
         }
 
@@ -906,7 +915,7 @@ WHERE id = @id", connection);
                 {
                     MessageBox.Show("Si è verificato un errore durante il salvataggio della configurazione.");
                     cbConfigSelection.SelectedIndexChanged -= cbConfigSelection_SelectedIndexChanged;
-                    cbConfigSelection.SelectedValue = ((DataRowView)cbConfigSelection.SelectedItem)["id"];
+                    cbConfigSelection.SelectedValue = currentConfigId;
                     cbConfigSelection.SelectedIndexChanged += cbConfigSelection_SelectedIndexChanged;
 
                     return false;
@@ -917,7 +926,7 @@ WHERE id = @id", connection);
             else if (res == DialogResult.Cancel)
             {
                 cbConfigSelection.SelectedIndexChanged -= cbConfigSelection_SelectedIndexChanged;
-                cbConfigSelection.SelectedValue = ((DataRowView)cbConfigSelection.SelectedItem)["id"];
+                cbConfigSelection.SelectedValue = currentConfigId;
                 cbConfigSelection.SelectedIndexChanged += cbConfigSelection_SelectedIndexChanged;
                 return false;
             }
@@ -982,11 +991,12 @@ WHERE id = @id", connection);
             PopulateViewFromTable();
             cbConfigSelection.SelectedIndexChanged -= cbConfigSelection_SelectedIndexChanged;
             cbConfigSelection.SelectedValue = -1;
+            currentConfigId = -1;
             cbConfigSelection.SelectedIndexChanged += cbConfigSelection_SelectedIndexChanged;
             txtConfigName.Text += " - Copia";
 
             dt = (DataTable)grid.DataSource;
-            dt.AsEnumerable().ForEach((DataRow row) =>
+            dt.AsEnumerable().Where((DataRow row) => row.RowState != DataRowState.Deleted).ForEach((DataRow row) =>
             {
                 row["id_config"] = -1;
             });
@@ -1053,7 +1063,6 @@ WHERE id = @id", connection);
             if (grid.DataSource == null) return;
             DataTable dataTable = (DataTable)grid.DataSource;
             dataRow.Delete();
-            dataTable.AcceptChanges();
         }
 
         /// <summary>
@@ -1120,6 +1129,7 @@ WHERE id = @id", connection);
             }
 
             DataRowView selectedConfig = (DataRowView)cbConfigSelection.SelectedItem;
+            currentConfigId = selectedConfig["id"];
             txtConfigName.Text = selectedConfig["nome"].ToString();
 
             if ((Int32)selectedConfig["id"] == -1)
