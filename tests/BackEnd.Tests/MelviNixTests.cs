@@ -143,6 +143,7 @@ namespace BackEnd.Tests
             int count = -1;
             string preview = null, kind = null, query = null;
             var selected = new List<int>();
+            string[] details = null;
             Drive(() => rm.ManageReports("", "", "", false), f =>
             {
                 if (f is ReportsView view)
@@ -156,7 +157,21 @@ namespace BackEnd.Tests
                     grd.ContextMenuStrip.Items["miQuery"].PerformClick();
                     var miNew = (ToolStripMenuItem)((ToolStripMenuItem)((MenuStrip)view.Controls["mnuMain"]).Items["miReport"]).DropDownItems["miNew"];
                     miNew.DropDownItems["miNewAdvanced"].PerformClick();
+                    miNew.DropDownItems["miNewOnQuery"].PerformClick();
                     view.Close();
+                }
+                else if (f is WizardSheet qz && qz.CurrentPage is MelviNix.WizardPages.SetReportQueries)
+                {
+                    // two details, the first removed, one more added: each keeps its own name
+                    var lv = (ListView)qz.Controls.Find("lvQuerySelector", true)[0];
+                    var add = (Button)qz.Controls.Find("btnAddQuery", true)[0];
+                    add.PerformClick();
+                    add.PerformClick();
+                    lv.Items[1].Selected = true;
+                    ((Button)qz.Controls.Find("btnRemoveQuery", true)[0]).PerformClick();
+                    add.PerformClick();
+                    details = lv.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    qz.Close();
                 }
                 else if (f is WizardSheet wz)
                 {
@@ -177,6 +192,7 @@ namespace BackEnd.Tests
             Assert.Equal("Su query", kind);
             Assert.Contains("from \"persone\" as m", query);
             Assert.Equal(new[] { 3, 0, 3, 0, 2, 0 }, selected);
+            Assert.Equal(new[] { "_Master", "_Detail_2", "_Detail_3" }, details);
         }
 
         [Fact]
@@ -239,6 +255,12 @@ namespace BackEnd.Tests
                 Assert.Contains("databaseChangeLog", xml);
                 Assert.Contains("tableName=\"$$Reports\"", xml);
                 Assert.Contains("<createView viewName=\"v_adulti\"><![CDATA[CREATE VIEW v_adulti as select id, nome from persone where eta >= 18]]>", xml);
+                // the view is gone: its definition cannot be read, so no change log is written
+                app.DbProvider.ExecuteCommand("drop view v_adulti");
+                changeLog = Activator.CreateInstance(changeLog.GetType(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new object[] { app, loc, viewReport, "Orfano", m_Dir }, null);
+                Drive(() => changeLog.GetType().GetMethod("ExportAsXml").Invoke(changeLog, null), f => f.Close());
+                Assert.Empty(Directory.GetFiles(m_Dir, "*_rp_Orfano.xml"));
             }
         }
 
