@@ -261,6 +261,8 @@ namespace BackEnd.Tests
                 Assert.True(File.Exists(Path.Combine(archive, "1_10.pdf")));
                 Assert.Contains("File: 1_99.pdf - File non importato(Allegato con codice 99 non presente in banca dati)", Col(app, "select messaggio from log_import_scansioni"));
                 Assert.Equal(new[] { "1_99.pdf", "scan.pdf" }, Directory.GetFiles(Path.Combine(scans, "Errori")).Select(Path.GetFileName).OrderBy(f => f));   // refused scans
+                File.WriteAllText(Path.Combine(scans, "scan.pdf"), "again");
+                Assert.Equal(1, new TelneVia.DBClasses.carceri.Import_Scansioni(app).Avvia_Importazione().Errori);   // refused again: it replaces the one in Errori
             }
         }
 

@@ -136,7 +136,9 @@ namespace BackEnd.Tests
             Assert.Equal("50", Assert.Single(new MDBOptions(m_App).Cast<MDBOption>()).Value);
             MDBOption.CreateOption(m_App, "Theme", "dark", null, null);   // a global option (no user) is listed beside the user's
             Assert.Equal(new[] { "PageSize=50", "Theme=dark" }, new MDBOptions(m_App).Cast<MDBOption>().Select(o => o.Name + "=" + o.Value));
-            new EVTAFENClassLayout("AN001", 1, 1, "form", "<div/>", 1, m_App);
+            var layout = new EVTAFENClassLayout("AN001", 1, 1, "form", "<div/>", 1, m_App);
+            var byId = new EVTAFENClassLayout(layout.ID.ToString(), m_App);
+            Assert.Equal("AN001 form <div/>", byId.ClassCode + " " + byId.LayoutType + " " + byId.Layout);   // read back by its ID
             Assert.Throws<EVTAFENException>(() => new EVTAFENClassLayout("AN001", 1, 1, "form", "", 0, m_App));   // the key check sees the stored row
             var alarms = new MDBAlarms(m_App);
             Assert.Equal("AN001", alarms.NewAlarm("AN001").ClassCode);
