@@ -9,10 +9,10 @@ namespace ZWStart
         {
             public static LandXMLDlg LandXMLDlg = new LandXMLDlg();
         }
-        ZW.EditorInput.Editor ed { get { return ZW.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor; } }
+        ZW.EditorInput.Editor ed { get { return ZW.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Editor; } }
         public void Initialize()
         {
-            ed.WriteMessage("Modulo aggiuntivo TOPak (ZW), caricato - (2027)!\n");
+            ed?.WriteMessage("Modulo aggiuntivo TOPak (ZW), caricato - (2027)!\n");
         }
         public void Terminate() { }
 
