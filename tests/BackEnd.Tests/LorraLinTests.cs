@@ -69,6 +69,10 @@ namespace BackEnd.Tests
             Assert.Contains("OUTLINECOLOR 68 85 102", Read("out", "M", "dbo_AR.layer"));
             Assert.Contains("NAME \"P_dbo_PT_S_PT_0\"", Read("out", "M", "symbols.sym"));
             Assert.Contains("fill:#112233;", Read("out", "M", "P_dbo_PT_S_PT_0.svg"));
+            // under a decimal-comma locale the files are the same
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("it-IT");
+            m_Data.PublishMap("u", "p", 0, 0, 10, 10, Path.Combine(m_Dir, "it"), "M", null);
+            Assert.Equal(Read("out", "M", "symbols.sym"), Read("it", "M", "symbols.sym"));
         }
 
         [Fact]
@@ -89,6 +93,8 @@ namespace BackEnd.Tests
             Assert.Equal(0, m_Com.InsertFeature("AR", "A2", new object[,] { { "K", "A2" }, { "G", "POLYGON ((0 0, 2 0, 2 5, 0 5, 0 0))" }, { null, null } }));
             Assert.Equal(10d, m_Com.GetArea("AR", "A2"));
             Assert.Equal(14d, m_Com.GetPerimeter("AR", "A2"));
+            Assert.Equal(0, m_Com.InsertFeature("AR", "A3", new object[,] { { "K", "A3" }, { "G", "POLYGON ((0 0, 1 0, 1 1, 0 1, 0 0))" } }));
+            Assert.Equal(1d, m_Com.GetArea("AR", "A3"));
             Assert.Equal(5d, m_Com.GetLength("LN", "LN"));
             // layer state calls find their map layer (issue 14): name, selectable, visibility, saved state
             var pt = m_Com.GetLayerFromLabel("M", "L_PT");
