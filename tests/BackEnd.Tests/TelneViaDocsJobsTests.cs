@@ -164,6 +164,8 @@ namespace BackEnd.Tests
             MDBService.CreateService(m_App, "RT", "Reti");
             MDBService.CreateService(m_App, "SV", "Servizi");
             Assert.Equal(2, m_App.RefreshServices().First(s => s.Code == "SV").Position);
+            m_App.RefreshServices().First(s => s.Code == "AN").Code = "AX";   // its classes keep their own number
+            Assert.Equal("AX001", m_App.DbProvider.ExecuteScalar("select CodificaElemento from \"$$Lista\""));
         }
 
         [Fact]
@@ -178,10 +180,14 @@ namespace BackEnd.Tests
             // security of the interface controls: a row of a group and one of a control that are gone, found and removed
             Sql("insert into \"$$T_Controls5\" (ID) values (1); insert into \"$$S_ControlSecurity5\" values (1, 1, 1), (9, 1, 0), (1, 7, 0)");
             Func<ProblemReport[]> controls = () => new[] { fixer.CheckGroupsSecurity(), fixer.CheckControlsSecurity(), fixer.CheckMissingControlsSecurity() };
-            Assert.Equal(new[] { ProblemReport.UnusedGroupsSecurity, ProblemReport.UnusedControlsSecurity, ProblemReport.MissingControlsSecurity }, controls());
+            Assert.Equal(new[] { ProblemReport.UnusedGroupsSecurity, ProblemReport.UnusedControlsSecurity, ProblemReport.Success }, controls());   // no group/control pair lacks its row
             fixer.FixGroupsSecurity();
             fixer.FixControlsSecurity();
             Assert.Equal(new[] { ProblemReport.Success, ProblemReport.Success, ProblemReport.Success }, controls());
+            Sql("insert into \"$$T_Controls5\" (ID) values (2)");   // a new control without rights: found and given a row
+            Assert.Equal(ProblemReport.MissingControlsSecurity, fixer.CheckMissingControlsSecurity());
+            fixer.FixMissingControlsSecurity();
+            Assert.Equal("1 1 1,1 2 0", m_App.DbProvider.ExecuteScalar("select group_concat(GroupID || ' ' || ControlID || ' ' || AllowToView, ',') from \"$$S_ControlSecurity5\""));
 
             // system tables against MDBStructure.xml: a dropped column and a dropped table are found and made again
             Assert.Equal(ProblemReport.Success, fixer.CheckTables());
