@@ -647,6 +647,7 @@ namespace TelneVia
 			}
 
 			MDBDocuments okDocs = new MDBDocuments();
+			okDocs.Application = m_Application;
 
 			List<string> _processedLists = new List<string>();
 			using (var _processedSharedDocs = all.GroupBy(c => c.StoredName).Where(c => c.Count() == this.Rows.Count).SelectMany(r => r).ToList().GetEnumerator())
@@ -669,6 +670,7 @@ namespace TelneVia
 		public MDBDocuments GetTempDocuments(int a_iAlias, string doc_key)
 		{
 			MDBDocuments tempDocs = new MDBDocuments();
+			tempDocs.Application = m_Application;
 
 			string key = $"{Class.Table.Name}!{doc_key}";
 
