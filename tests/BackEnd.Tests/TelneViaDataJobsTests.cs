@@ -209,6 +209,8 @@ namespace BackEnd.Tests
                 Assert.Contains("<coordinates>11.3,46.5,0</coordinates>", File.ReadAllText(cls.ExportToFileAsync(m_Dir, new EVTAFENClass_ExportToFilePar { format = "kml" }, null).GetAwaiter().GetResult().files.Single()));
                 using (var zip = ZipFile.OpenRead(cls.ExportToFileAsync(m_Dir, new EVTAFENClass_ExportToFilePar { format = "shp.zip" }, null).GetAwaiter().GetResult().files.Single()))
                     Assert.Equal(new[] { ".dbf", ".prj", ".shp", ".shx" }, zip.Entries.Select(e => Path.GetExtension(e.Name)).OrderBy(e => e).ToArray());
+                using (var zip = ZipFile.OpenRead(cls.ExportToFileAsync(Directory.CreateDirectory(Path.Combine(m_Dir, "vuoto")).FullName, new EVTAFENClass_ExportToFilePar { format = "shp.zip", filter = "nome = 'Nessuno'" }, null).GetAwaiter().GetResult().files.Single()))   // no rows: an empty shapefile
+                    Assert.Equal(new[] { ".dbf", ".prj", ".shp", ".shx" }, zip.Entries.Select(e => Path.GetExtension(e.Name)).OrderBy(e => e).ToArray());
 
                 // lookups decoded: the description of a zone code and of several tag codes; the codes with realvalue
                 Sql(app, "create table zone (id integer primary key, nome varchar(20)); insert into zone values (1, 'Nord'), (2, 'Sud'); alter table clienti add column zona int;"
@@ -245,6 +247,9 @@ namespace BackEnd.Tests
                 Assert.Single(Directory.GetFiles(Path.Combine(m_Dir, "dts_import_error_logs")));
                 Assert.Contains("Segnalazione errore importazione automatica letture", m_Mails.Single());
                 Assert.Equal(new[] { "2", "1", "2" }, Col(app, "select record_importati from dts_import_log order by id"));
+                import.riga_intestazione = null;   // the header is the file's first line: it is not a row
+                Assert.Null(run(new[] { "contatore;valore;nota", "C6;6;letta" }).errori);
+                Assert.Equal(new[] { "C1", "C2", "C3", "C6" }, Col(app, "select contatore from letture order by 1"));
 
                 string scans = Directory.CreateDirectory(Path.Combine(m_Dir, "scans")).FullName, archive = Directory.CreateDirectory(Path.Combine(m_Dir, "archive")).FullName;
                 Sql(app, "insert into \"$$DOCCAT_DOCUMENT_ALIASES\" (ID, NAME, PATH) values (1, 'a', '" + archive + "'); insert into \"$$DOCCAT_DOCUMENT_TYPES\" (ID, NAME) values (1, 'PDF');"
