@@ -147,7 +147,10 @@ namespace BackEnd.Tests
 
             // grid/group layouts, customs, custom procedures, multiselect, networks, services
             MDBClass cls = m_App.GetClass("AN001");
-            Assert.Equal("predefinito", cls.GridLayouts.FindByID(MDBGridLayout.CreateClassDefaultGridLayout(cls)).Name);
+            MDBGridLayout gridLayout = cls.GridLayouts.FindByID(MDBGridLayout.CreateClassDefaultGridLayout(cls));
+            Assert.Equal("predefinito", gridLayout.Name);
+            gridLayout.Filter = "[nome] = 'Rossi Srl'";
+            Assert.Equal("[nome] = 'Rossi Srl'", gridLayout.Filter);   // read back on the same object
             new MDBGroupLayout("AN001", "Dati", 1, 1, "<div/>", 1, m_App).UpdateLayout("<b/>");
             Assert.Equal("<b/>", m_App.DbProvider.ExecuteScalar("select Layout from \"$$GroupLayouts\""));
             new MDBCustom(m_App, "Mappa", "", "", 300, 400, CustomType.Class, new EVTAFENClasses { cls }).SaveNewCustom();

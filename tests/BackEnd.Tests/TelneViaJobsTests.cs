@@ -190,9 +190,10 @@ namespace BackEnd.Tests
             {
                 MDBClass cls = MakeClass(app);
                 app.DbProvider.ExecuteCommand("insert into \"$$applications_sections\" values (1, 2, 'security', 'Sicurezza');"
-                    + "insert into \"$$CONFIG\" (nome, valore, id_application_section) values ('PasswordErrorControl', '3', 1), ('PasswordStrength', '1111', 1);"
+                    + "insert into \"$$CONFIG\" (nome, valore, id_application_section) values ('PasswordErrorControl', '3', 1), ('PasswordStrength', '1111', 1), ('EncryptPassword', '1', null);"
                     + "insert into \"$$S_Api_Paths\" (id, path, action) values (1, 'api/clienti/{id}', 'GET'); insert into \"$$S_Api_Authority\" (id_path, GroupID) values (1, 1)");
                 new EVTAFEN_User(app) { Name = "mario", Password = "Pwd.Mario1", Enabled = true }.Save_ToDB();
+                new EVTAFEN_User(app) { Name = "luigi", Password = MDBUser.EncryptPassword("Pwd.Luigi1"), Enabled = true }.Save_ToDB();
                 app.RefreshProvider();
                 MDBUser admin = app.CurrentUser;
                 Assert.True(admin.IsAdministrator);
@@ -206,7 +207,9 @@ namespace BackEnd.Tests
                 Assert.Equal("Italiano", Col(app, "select Name from \"$$S_Languages\"").Single());
 
                 Func<string, EnumLoginResponse> logon = p => new MDBUser(app, "mario").LogonAsync("mario", p).GetAwaiter().GetResult().loginResponse;
-                Assert.Equal(EnumLoginResponse.SUCCESS, logon("Pwd.Mario1"));
+                Assert.Equal(EnumLoginResponse.SUCCESS, logon("Pwd.Mario1"));   // stored before EncryptPassword: the plain password still signs in
+                Assert.Equal(EnumLoginResponse.INVALID_CREDENTIAL, new MDBUser(app, "luigi").LogonAsync("luigi", MDBUser.EncryptPassword("Pwd.Luigi1")).GetAwaiter().GetResult().loginResponse);   // the stored hash is no password
+                Assert.Equal(EnumLoginResponse.SUCCESS, new MDBUser(app, "luigi").LogonAsync("luigi", "Pwd.Luigi1").GetAwaiter().GetResult().loginResponse);
                 Assert.Equal(EnumLoginResponse.INVALID_CREDENTIAL, logon("wrong"));
                 Assert.Equal(EnumLoginResponse.INVALID_CREDENTIAL, logon("wrong"));
                 Assert.Throws<MDBEndUserException>(() => { logon("wrong"); });       // third try locks, then the notice mail cannot go
