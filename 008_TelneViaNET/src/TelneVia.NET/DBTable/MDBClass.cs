@@ -1050,7 +1050,10 @@ namespace TelneVia
 				if (oData.Rows.Count > 0)
 					oInverseClass = m_Application.GetClass(oData.Rows[0][0].ToString());
 				else
+				{
+					_db.CommitTransaction();
 					return;
+				}
 
 				string sUpdate = string.Format("update {0} set {1}={2} where {3}={4}", _db.ValidateName("$$Lista"), _db.ValidateName("OrderNumber"), _db.ValidateValue( m_nPosition),_db.ValidateName("CodificaElemento"), _db.ValidateValue(oInverseClass.Code));
 				_db.ExecuteCommand(sUpdate);
@@ -1089,7 +1092,10 @@ namespace TelneVia
 				if (oData.Rows.Count > 0)
 					oInverseClass = m_Application.GetClass(oData.Rows[0][0].ToString());
 				else
+				{
+					_db.CommitTransaction();
 					return;
+				}
 
 				string sUpdate = string.Format("update {0} set {1}={2} where {3}={4}", _db.ValidateName("$$Lista"), _db.ValidateName("OrderNumber"), _db.ValidateValue(m_nPosition), _db.ValidateName("CodificaElemento"), _db.ValidateValue(oInverseClass.Code));
 				_db.ExecuteCommand(sUpdate);

@@ -856,7 +856,10 @@ namespace TelneVia
                 if (dt.Rows.Count > 0)
                     oColumnToMove = this.Class.GetColumns()[dt.Rows[0][0].ToString()];
                 else
+                {
+                    db.CommitTransaction();
                     return;
+                }
 
                 sComando = string.Format("update {0} set {1}={2} where {3}={4} and {5}={6}",
                     db.ValidateName("$$ListaCampi"),
@@ -921,7 +924,10 @@ namespace TelneVia
                 if (dt.Rows.Count > 0)
                     oColumnToMove = this.Class.GetColumns()[dt.Rows[0][0].ToString()];
                 else
+                {
+                    db.CommitTransaction();
                     return;
+                }
 
                 sComando = string.Format("update {0} set {1}={2} where {3}={4} and {5}={6}",
                     db.ValidateName("$$ListaCampi"),
