@@ -165,6 +165,7 @@ namespace TelneVia
                 DataTable dt = m_Application.DbProvider.GetTableData(new DbProviderModels.GetData_Par { TableName = "$$DOCCAT_DOCUMENTS", Filter = strFilter, Fields = new string[] { "ID" } });
 
                 MDBDocuments l_Docs = new MDBDocuments();
+                l_Docs.Application = m_Application;
                 foreach (DataRow l_Row in dt.Rows)
                     l_Docs.Add(new MDBDocuments(m_Application, Convert.ToInt32(l_Row["ID"]))[0]);
 
@@ -196,6 +197,7 @@ namespace TelneVia
                 DataTable dt = this.m_Application.DbProvider.GetTableData(new DbProviderModels.GetData_Par { TableName = "$$DOCCAT_DOCUMENTS", Filter = strFilter, Fields = new string[] { "ID" } }); ;
 
                 MDBDocuments l_Docs = new MDBDocuments();
+                l_Docs.Application = m_Application;
                 foreach (DataRow l_Row in dt.Rows)
                     l_Docs.Add(new MDBDocuments(this.m_Application, Convert.ToInt32(l_Row["ID"]))[0]);
 
