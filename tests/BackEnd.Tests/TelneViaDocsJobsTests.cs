@@ -136,7 +136,9 @@ namespace BackEnd.Tests
             Assert.Equal("50", Assert.Single(new MDBOptions(m_App).Cast<MDBOption>()).Value);
             MDBOption.CreateOption(m_App, "Theme", "dark", null, null);   // a global option (no user) is listed beside the user's
             Assert.Equal(new[] { "PageSize=50", "Theme=dark" }, new MDBOptions(m_App).Cast<MDBOption>().Select(o => o.Name + "=" + o.Value));
-            new EVTAFENClassLayout("AN001", 1, 1, "form", "<div/>", 1, m_App);
+            var layout = new EVTAFENClassLayout("AN001", 1, 1, "form", "<div/>", 1, m_App);
+            var byId = new EVTAFENClassLayout(layout.ID.ToString(), m_App);
+            Assert.Equal("AN001 form <div/>", byId.ClassCode + " " + byId.LayoutType + " " + byId.Layout);   // read back by its ID
             Assert.Throws<EVTAFENException>(() => new EVTAFENClassLayout("AN001", 1, 1, "form", "", 0, m_App));   // the key check sees the stored row
             var alarms = new MDBAlarms(m_App);
             Assert.Equal("AN001", alarms.NewAlarm("AN001").ClassCode);
@@ -145,7 +147,10 @@ namespace BackEnd.Tests
 
             // grid/group layouts, customs, custom procedures, multiselect, networks, services
             MDBClass cls = m_App.GetClass("AN001");
-            Assert.Equal("predefinito", cls.GridLayouts.FindByID(MDBGridLayout.CreateClassDefaultGridLayout(cls)).Name);
+            MDBGridLayout gridLayout = cls.GridLayouts.FindByID(MDBGridLayout.CreateClassDefaultGridLayout(cls));
+            Assert.Equal("predefinito", gridLayout.Name);
+            gridLayout.Filter = "[nome] = 'Rossi Srl'";
+            Assert.Equal("[nome] = 'Rossi Srl'", gridLayout.Filter);   // read back on the same object
             new MDBGroupLayout("AN001", "Dati", 1, 1, "<div/>", 1, m_App).UpdateLayout("<b/>");
             Assert.Equal("<b/>", m_App.DbProvider.ExecuteScalar("select Layout from \"$$GroupLayouts\""));
             new MDBCustom(m_App, "Mappa", "", "", 300, 400, CustomType.Class, new EVTAFENClasses { cls }).SaveNewCustom();
@@ -162,6 +167,8 @@ namespace BackEnd.Tests
             MDBService.CreateService(m_App, "RT", "Reti");
             MDBService.CreateService(m_App, "SV", "Servizi");
             Assert.Equal(2, m_App.RefreshServices().First(s => s.Code == "SV").Position);
+            m_App.RefreshServices().First(s => s.Code == "AN").Code = "AX";   // its classes keep their own number
+            Assert.Equal("AX001", m_App.DbProvider.ExecuteScalar("select CodificaElemento from \"$$Lista\""));
         }
 
         [Fact]
@@ -176,10 +183,14 @@ namespace BackEnd.Tests
             // security of the interface controls: a row of a group and one of a control that are gone, found and removed
             Sql("insert into \"$$T_Controls5\" (ID) values (1); insert into \"$$S_ControlSecurity5\" values (1, 1, 1), (9, 1, 0), (1, 7, 0)");
             Func<ProblemReport[]> controls = () => new[] { fixer.CheckGroupsSecurity(), fixer.CheckControlsSecurity(), fixer.CheckMissingControlsSecurity() };
-            Assert.Equal(new[] { ProblemReport.UnusedGroupsSecurity, ProblemReport.UnusedControlsSecurity, ProblemReport.MissingControlsSecurity }, controls());
+            Assert.Equal(new[] { ProblemReport.UnusedGroupsSecurity, ProblemReport.UnusedControlsSecurity, ProblemReport.Success }, controls());   // no group/control pair lacks its row
             fixer.FixGroupsSecurity();
             fixer.FixControlsSecurity();
             Assert.Equal(new[] { ProblemReport.Success, ProblemReport.Success, ProblemReport.Success }, controls());
+            Sql("insert into \"$$T_Controls5\" (ID) values (2)");   // a new control without rights: found and given a row
+            Assert.Equal(ProblemReport.MissingControlsSecurity, fixer.CheckMissingControlsSecurity());
+            fixer.FixMissingControlsSecurity();
+            Assert.Equal("1 1 1,1 2 0", m_App.DbProvider.ExecuteScalar("select group_concat(GroupID || ' ' || ControlID || ' ' || AllowToView, ',') from \"$$S_ControlSecurity5\""));
 
             // system tables against MDBStructure.xml: a dropped column and a dropped table are found and made again
             Assert.Equal(ProblemReport.Success, fixer.CheckTables());
