@@ -4,20 +4,20 @@ using System.Linq;
 using TelneVia;
 
 // 008: TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
-// Examples.exe 008 <file.db> [9|10|11|12|13]   (all jobs when no job is given)
+// Examples.exe 008 <file.db> [records|classes|schema|config|security]   (all when none is given)
 static class Example008
 {
     public static void Run(string[] args)
     {
         string db = args.Length > 0 ? args[0] : "telnevia.db";
-        string job = args.Length > 1 ? args[1] : null;
+        string example = args.Length > 1 ? args[1] : null;
         if (!File.Exists(db)) using (var app = Open(db, false)) Setup(app);
-        // each job on its own application, as a caller would open it
-        if (job == null || job == "9") using (var app = Open(db)) Job9(app);
-        if (job == null || job == "11") using (var app = Open(db)) Job11(app, Path.ChangeExtension(db, ".classes.xml"));
-        if (job == null || job == "10") using (var app = Open(db)) Job10(app);
-        if (job == null || job == "12") using (var app = Open(db)) Job12(app);
-        if (job == null || job == "13") using (var app = Open(db)) Job13(app);
+        // each on its own application, as a caller would open it
+        if (example == null || example == "records") using (var app = Open(db)) Records(app);
+        if (example == null || example == "schema") using (var app = Open(db)) Schema(app, Path.ChangeExtension(db, ".classes.xml"));
+        if (example == null || example == "classes") using (var app = Open(db)) Classes(app);
+        if (example == null || example == "config") using (var app = Open(db)) Configuration(app);
+        if (example == null || example == "security") using (var app = Open(db)) Security(app);
     }
 
     internal static MDBApplication Open(string db, bool logon = true)
@@ -38,8 +38,8 @@ static class Example008
         Console.WriteLine("database created: " + string.Join(", ", app.DbProvider.GetAllTables().Take(5)) + "...");
     }
 
-    // Job 9: entity records (MDB_DBClass / MDB_DBClassList), history of values
-    static void Job9(MDBApplication app)
+    // Entity records (MDB_DBClass / MDB_DBClassList), history of values
+    static void Records(MDBApplication app)
     {
         var u1 = new EVTAFEN_User(app) { Name = "mario", Password = "Pwd.Mario1", Enabled = true, EMail = "mario@example.org" };
         var u2 = new EVTAFEN_User(app) { Name = "lucia", Password = "Pwd.Lucia1", Enabled = true };
@@ -68,8 +68,8 @@ static class Example008
         public Comune(MDBApplication app) : base(app) { Initialize(this); }
     }
 
-    // Job 11: tables, view and column on SQLite; classes imported from XML
-    static void Job11(MDBApplication app, string xml)
+    // Tables, view and column on SQLite; classes imported from XML
+    static void Schema(MDBApplication app, string xml)
     {
         MDB_DBClassUtils.CreateTable(app, typeof(Comune), false);
         new Comune(app) { nome = "Trento" }.Save_ToDB(1);
@@ -106,8 +106,8 @@ static class Example008
         app.DbProvider.ExecuteCommand("insert or ignore into \"$$S_RowSecurity\" select g.ID, t.ID, '', 1, 1 from \"$$S_Groups\" g, \"$$S_Tables\" t where g.Name = 'Administrators'");
     }
 
-    // Job 10: a class from $$Lista/$$ListaCampi: rows filled, filtered, updated, deleted; lookups and links
-    static void Job10(MDBApplication app)
+    // A class from $$Lista/$$ListaCampi: rows filled, filtered, updated, deleted; lookups and links
+    static void Classes(MDBApplication app)
     {
         MDBClass cls = app.GetClass("AN001");
         Console.WriteLine("class " + cls.Code + " on " + cls.Table.Name + ": " + string.Join(", ", cls.GetColumns().Cast<MDBColumn>().Select(c => c.Name + ":" + c.DataType + (c.Required ? "*" : ""))));
@@ -140,8 +140,8 @@ static class Example008
         Console.WriteLine("rows left: " + t.DataSource.Rows.Count);
     }
 
-    // Job 12: configuration = application defaults + $$CONFIG + licence-server extra data (cached in lc_config)
-    static void Job12(MDBApplication app)
+    // Configuration = application defaults + $$CONFIG + licence-server extra data (cached in lc_config)
+    static void Configuration(MDBApplication app)
     {
         if (Environment.GetEnvironmentVariable("LICENSECHECKER_URL") == null)
             Environment.SetEnvironmentVariable("LICENSECHECKER_URL", "http://127.0.0.1:8765/LicenseChecker/");
@@ -162,8 +162,8 @@ static class Example008
             + ", security/PasswordErrorControl=" + app.GetConfigValue("PasswordErrorControl", "security") + ", Missing='" + app.GetConfigValue("Missing") + "'");
     }
 
-    // Job 13: logon, wrong passwords and lock-out, password rules, groups, class permissions, API paths
-    static void Job13(MDBApplication app)
+    // Logon, wrong passwords and lock-out, password rules, groups, class permissions, API paths
+    static void Security(MDBApplication app)
     {
         app.RefreshProvider();
         MDBUser admin = app.CurrentUser;

@@ -9,23 +9,23 @@ using TelneVia.DbProviderModels.Trigger;
 using TelneVia.Trigger;
 using TelneVia.Trigger.Enum;
 
-// 008 data jobs (14-19) on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql.
+// 008 data: trigger rules, e-mail, export, import, copy/sync on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql.
 // E-mail goes to an SMTP server on 127.0.0.1:<port>, e.g.  python3 -m smtpd -n -c DebuggingServer 127.0.0.1:2525
-// Examples.exe 008Data <file.db> <smtp port> [14|15|16|17|18|19]   (all jobs when no job is given)
+// Examples.exe 008Data <file.db> <smtp port> [triggers|expiry|mail|export|import|copy]   (all when none is given)
 static class Example008Data
 {
     public static void Run(string[] args)
     {
         string db = args.Length > 0 ? args[0] : "telnevia-data.db";
         string port = args.Length > 1 ? args[1] : "2525";
-        string job = args.Length > 2 ? args[2] : null;
+        string example = args.Length > 2 ? args[2] : null;
         if (!File.Exists(db)) using (var app = Example008.Open(db, false)) Setup(app, port);
-        if (job == null || job == "14") using (var app = Example008.Open(db)) Job14(app);
-        if (job == null || job == "15") using (var app = Example008.Open(db)) Job15(app);
-        if (job == null || job == "16") using (var app = Example008.Open(db)) Job16(app, Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "17") using (var app = Example008.Open(db)) Job17(app, Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "18") using (var app = Example008.Open(db)) Job18(app, Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "19") using (var app = Example008.Open(db)) Job19(app, Path.ChangeExtension(Path.GetFullPath(db), ".copy.db"));
+        if (example == null || example == "triggers") using (var app = Example008.Open(db)) TriggerRules(app);
+        if (example == null || example == "expiry") using (var app = Example008.Open(db)) ExpiryAndAutomaticMail(app);
+        if (example == null || example == "mail") using (var app = Example008.Open(db)) Mail(app, Path.GetDirectoryName(Path.GetFullPath(db)));
+        if (example == null || example == "export") using (var app = Example008.Open(db)) Export(app, Path.GetDirectoryName(Path.GetFullPath(db)));
+        if (example == null || example == "import") using (var app = Example008.Open(db)) Import(app, Path.GetDirectoryName(Path.GetFullPath(db)));
+        if (example == null || example == "copy") using (var app = Example008.Open(db)) CopyAndSync(app, Path.ChangeExtension(Path.GetFullPath(db), ".copy.db"));
     }
 
     static void Sql(MDBApplication app, string sql) { app.DbProvider.ExecuteCommand(sql); }
@@ -60,8 +60,8 @@ static class Example008Data
         app.RefreshAllClasses();
     }
 
-    // Job 14: rules on new / modified / deleted records and on a user event send their e-mail, logged
-    static void Job14(MDBApplication app)
+    // Rules on new / modified / deleted records and on a user event send their e-mail, logged
+    static void TriggerRules(MDBApplication app)
     {
         var modello = new TelneVia.DBClasses.email.modelli_email(app) { nome = "avviso", oggetto = "Cliente $cl.nome$", testo = "Il cliente <b>$cl.nome$</b> ($cl.email$)" };
         modello.Save_ToDB();
@@ -99,9 +99,9 @@ static class Example008Data
         Console.WriteLine("rule log: " + Rows(app, "select id_regola, id_log, nome_tabella, nome_campo, vecchio_valore, nuovo_valore from trigger_regole_log_email"));
     }
 
-    // Job 15: an expiry rule with its digest mail model (the digest needs get_trigger_regole_scadenza: SQL Server / PostgreSQL only);
+    // An expiry rule with its digest mail model (the digest needs get_trigger_regole_scadenza: SQL Server / PostgreSQL only);
     // automatic mail rules on a field change
-    static void Job15(MDBApplication app)
+    static void ExpiryAndAutomaticMail(MDBApplication app)
     {
         var utils = new TriggerRegoleUtils(app, (int)EnumTipoRegola.Scadenza);
         Console.WriteLine("date fields of clienti: " + string.Join(", ", utils.GetListaCampiAsync("clienti").GetAwaiter().GetResult().Select(c => c.id)));
@@ -126,8 +126,8 @@ static class Example008Data
             + ", for no change: " + TelneVia.MailAutomatiche.MDB_ma_utils.Richiesta_Destinatari_Manuali(app, "clienti", "email", "a@example.org", "a@example.org"));
     }
 
-    // Job 16: one e-mail over SMTP with its log, a failed one resent, e-mail templates
-    static void Job16(MDBApplication app, string dir)
+    // One e-mail over SMTP with its log, a failed one resent, e-mail templates
+    static void Mail(MDBApplication app, string dir)
     {
         MDBEmailTemplate modello = MDBEmailTemplate.CreateEmailTemplate(app, "scadenze", "CL001", "ufficio@example.org", "Scadenze", "<h1>Scadenze</h1>", "<p>Ufficio</p>", "administrator", DateTime.Now);
         MDBEmailBodyTemplate corpo = MDBEmailBodyTemplate.CreateEmailTemplate(app, modello.ID, "promemoria", "CL001", modello.Mittente, "Promemoria", "Promemoria", "Il contratto scade domani.", "administrator", DateTime.Now);
@@ -149,8 +149,8 @@ static class Example008Data
         Console.WriteLine("templates left: " + app.DbProvider.ExecuteScalar("select count(*) from MDB_EMAIL_TEMPLATES"));
     }
 
-    // Job 17: a query to csv / xlsx / ods; class CL001 (with its WKT geometry) to csv in chunks, shp.zip, kml, geojson
-    static void Job17(MDBApplication app, string dir)
+    // A query to csv / xlsx / ods; class CL001 (with its WKT geometry) to csv in chunks, shp.zip, kml, geojson
+    static void Export(MDBApplication app, string dir)
     {
         Sql(app, "insert into clienti (nome, email, scadenza, geom) values ('Rossi Srl', 'rossi@example.org', '2025-03-01', 'POINT(11.12 46.07)'),"
             + " ('Verdi Spa', 'verdi@example.org', '2025-06-30', 'POINT(11.35 46.50)'), ('Bianchi Snc', null, null, 'POINT(10.90 45.89)')");
@@ -180,8 +180,8 @@ static class Example008Data
                 File.ReadAllLines(app.GetClass("CL002").ExportToFileAsync(dir, new EVTAFENClass_ExportToFilePar { gestioneLookup = g }, null).GetAwaiter().GetResult().files.Single())));
     }
 
-    // Job 18: csv files imported into a table (append, append of new keys, rows with errors mailed); scanned documents
-    static void Job18(MDBApplication app, string dir)
+    // Csv files imported into a table (append, append of new keys, rows with errors mailed); scanned documents
+    static void Import(MDBApplication app, string dir)
     {
         Sql(app, "create table letture (contatore varchar(10) primary key, valore float not null, data datetime, nota varchar(20))");
         string csv = Path.Combine(dir, "letture.csv");
@@ -225,8 +225,8 @@ static class Example008Data
         Console.WriteLine("import log " + log.id + ": " + log.record_importati + " rows" + (string.IsNullOrEmpty(log.errori) ? "" : ", errors: " + log.errori.Replace(Environment.NewLine, " | ")));
     }
 
-    // Job 19: a table copied in chunks to a second database; a db sync transaction of two operations on it, then a failing one
-    static void Job19(MDBApplication app, string copy)
+    // A table copied in chunks to a second database; a db sync transaction of two operations on it, then a failing one
+    static void CopyAndSync(MDBApplication app, string copy)
     {
         Sql(app, "create table comuni (id integer primary key, nome varchar(50), abitanti int, geom text);"
             + "insert into comuni values (1, 'Trento', 118000, 'POINT(11.12 46.07)'), (2, 'Bolzano', 107000, 'POINT(11.35 46.5)'), (3, 'Rovereto', 40000, null)");

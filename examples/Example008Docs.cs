@@ -12,29 +12,29 @@ using TelneVia.Fixer;
 using TelneVia.oa;
 using TelneVia.DbProviderModels.Documents;
 
-// 008: documents, notes, scheduler/oa, UI metadata, fixer, FTP/JWT, licence-server tables (jobs 20-26)
-// Examples.exe 008Docs <file.db> [20|21|22|23|24|25|26]   (all jobs when no job is given; the database is made by Example008)
-// job 25 also takes <sftp port> <private key file of the current user> <ftp url>, servers on 127.0.0.1 (README)
+// 008: documents, notes, scheduler/oa, UI metadata, fixer, FTP/JWT, licence-server tables
+// Examples.exe 008Docs <file.db> [documents|notes|scheduler|metadata|fixer|transfer|licences]   (all but transfer when none is given; the database is made by Example008)
+// transfer also takes <sftp port> <private key file of the current user> <ftp url>, servers on 127.0.0.1 (README)
 static class Example008Docs
 {
     public static void Run(string[] args)
     {
         string db = args.Length > 0 ? args[0] : "telnevia.db";
-        string job = args.Length > 1 ? args[1] : null;
-        if (!File.Exists(db)) { Example008.Run(new[] { db, "11" }); Example008.Run(new[] { db, "10" }); }   // class AN001 on "clienti", row 1
-        if (job == null || job == "21") using (var app = Example008.Open(db)) Job21(app);
-        if (job == null || job == "22") using (var app = Example008.Open(db)) Job22(app);
-        if (job == null || job == "23") using (var app = Example008.Open(db)) Job23(app);
-        if (job == null || job == "26") using (var app = Example008.Open(db)) Job26(app);
-        if (job == "25") Job25(int.Parse(args[2]), args[3], args[4], Path.GetDirectoryName(Path.GetFullPath(db)));
-        if (job == null || job == "24") using (var app = Example008.Open(db)) Job24(app);
-        if (job == null || job == "20") using (var app = Example008.Open(db)) Job20(app, Path.Combine(Path.GetDirectoryName(Path.GetFullPath(db)), "docs"));
+        string example = args.Length > 1 ? args[1] : null;
+        if (!File.Exists(db)) { Example008.Run(new[] { db, "schema" }); Example008.Run(new[] { db, "classes" }); }   // class AN001 on "clienti", row 1
+        if (example == null || example == "notes") using (var app = Example008.Open(db)) Notes(app);
+        if (example == null || example == "scheduler") using (var app = Example008.Open(db)) SchedulerAndOpeningHours(app);
+        if (example == null || example == "metadata") using (var app = Example008.Open(db)) UiMetadata(app);
+        if (example == null || example == "licences") using (var app = Example008.Open(db)) LicenceServerTables(app);
+        if (example == "transfer") TokenAndTransfers(int.Parse(args[2]), args[3], args[4], Path.GetDirectoryName(Path.GetFullPath(db)));
+        if (example == null || example == "fixer") using (var app = Example008.Open(db)) Fixer(app);
+        if (example == null || example == "documents") using (var app = Example008.Open(db)) Documents(app, Path.Combine(Path.GetDirectoryName(Path.GetFullPath(db)), "docs"));
     }
 
     static void Sql(MDBApplication app, string sql) => app.DbProvider.ExecuteCommand(sql);
 
-    // Job 20: document catalogue: create (file under the alias folder), list, copy, thumbnail, token, delete
-    static void Job20(MDBApplication app, string root)
+    // Document catalogue: create (file under the alias folder), list, copy, thumbnail, token, delete
+    static void Documents(MDBApplication app, string root)
     {
         Sql(app, "insert into \"$$DOCCAT_DOCUMENT_ALIASES\" (NAME, PATH, TYPE, hash_structure) values ('DEFAULT', " + app.Vv(root) + ", 'MDBW', 0)");
         Sql(app, "insert into \"$$DOCCAT_DOCUMENT_TYPES\" (NAME, EXTENSIONS) values ('non definito', ''), ('immagine', '.png;.jpg')");
@@ -68,8 +68,8 @@ static class Example008Docs
         Console.WriteLine("after delete: " + app.DbProvider.ExecuteScalar("select group_concat(ID || ' ' || DOC_KEY, ', ') from \"$$DOCCAT_DOCUMENTS\""));
     }
 
-    // Job 21: note types and their group rights, notes on a class record (insert, list, update, delete, history), reminders
-    static void Job21(MDBApplication app)
+    // Note types and their group rights, notes on a class record (insert, list, update, delete, history), reminders
+    static void Notes(MDBApplication app)
     {
         var type = new MDBNoteType(app) { NomeTabella = "clienti", Descrizione = "Telefonata", TestoPredefinito = "Chiamato il cliente" };
         type.SaveToDb();
@@ -94,8 +94,8 @@ static class Example008Docs
             "select group_concat(Action || ' ' || FieldName, ', ') from \"$$NOTES_HISTORY\" where FieldName in ('Testo', 'Data_Creazione')"));
     }
 
-    // Job 22: scheduler legends and filters of a class, vehicle unavailability appointments, opening hours, CERD and carceri helpers
-    static void Job22(MDBApplication app)
+    // Scheduler legends and filters of a class, vehicle unavailability appointments, opening hours, CERD and carceri helpers
+    static void SchedulerAndOpeningHours(MDBApplication app)
     {
         MDBClass cls = app.GetClass("AN001");
         Sql(app, "insert into \"$$SCHED_LEGENDS\" (CLASSCODE, USERID, TYPE, NOMECAMPO, VALORECAMPO, BGCOLOR) values ('AN001', 0, 1, 'id_comune', '1', '#FFD700'), ('AN001', 0, 1, 'id_comune', '2', '#ADD8E6'), "
@@ -139,8 +139,8 @@ static class Example008Docs
         Console.WriteLine("carceri setting Path_Origine: " + new IM_ImpostazioniGenerali_List(app).getValore("path_origine"));
     }
 
-    // Job 23: UI metadata: menu tree and left menu, options, class layouts, alarms
-    static void Job23(MDBApplication app)
+    // UI metadata: menu tree and left menu, options, class layouts, alarms
+    static void UiMetadata(MDBApplication app)
     {
         int appId = (int)app.Application, group = app.CurrentUser.GetGroups().First().ID;
         Sql(app, "insert into menu (id, id_application, section, text, link, enabled, id_parent, user_authorization, position, type) values "
@@ -165,11 +165,11 @@ static class Example008Docs
         Console.WriteLine("alarms of AN001: " + string.Join(", ", new MDBAlarms(app, "AN001").Cast<MDBAlarm>().Select(a => a.ID + " " + a.Name + " -" + a.Anticipation + "d")));
         alarms.Delete(alarm.ID);
         Console.WriteLine("alarms left: " + new MDBAlarms(app).Count);
-        Job23More(app, group);
+        UiLayoutsAndServices(app, group);
     }
 
-    // Job 23, continued: grid/group layouts, customs, custom procedures, multiselect, networks, services
-    static void Job23More(MDBApplication app, int group)
+    // grid/group layouts, customs, custom procedures, multiselect, networks, services
+    static void UiLayoutsAndServices(MDBApplication app, int group)
     {
         MDBClass cls = app.GetClass("AN001");
         int grid = MDBGridLayout.CreateClassDefaultGridLayout(cls);
@@ -231,8 +231,8 @@ static class Example008Docs
         catch (Exception ex) { Console.WriteLine("service move stops: " + ex.Message); }
     }
 
-    // Job 26: the licence server's own lookups (customer, product by version or release, licence, module) on rows made here
-    static void Job26(MDBApplication app)
+    // The licence server's own lookups (customer, product by version or release, licence, module) on rows made here
+    static void LicenceServerTables(MDBApplication app)
     {
         Sql(app, "insert into LC_Customer (Username, Password) values ('studio.rossi', 'Segreta.1')");
         Sql(app, "insert into LC_Product (ProductName, PublicName, Version, ProductType, ProductVersionType, FileName) values "
@@ -257,8 +257,8 @@ static class Example008Docs
             + "; 5.1: " + LC_Utils.GetLicense(new Get_License_Par { MDBApp = app, user = "studio.rossi", pwd = "Segreta.1", appName = "LandXML", release = "5.1", licenseTypeID = 1 }).LicenseID);
     }
 
-    // Job 25: RS256 token signed with a PEM key made here; SFTP (key) and FTP (anonymous) transfers on 127.0.0.1
-    static void Job25(int sftpPort, string keyFile, string ftpUrl, string dir)
+    // RS256 token signed with a PEM key made here; SFTP (key) and FTP (anonymous) transfers on 127.0.0.1
+    static void TokenAndTransfers(int sftpPort, string keyFile, string ftpUrl, string dir)
     {
         var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
         keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 2048));
@@ -290,8 +290,8 @@ static class Example008Docs
             + new StreamReader(FTPUtils.FTP_DownloadFile(ftpUrl, "caricato.txt", "anonymous", "")).ReadToEnd());
     }
 
-    // Job 24: consistency checker: every Check* on this database, then a fix of orphan class fields
-    static void Job24(MDBApplication app)
+    // Consistency checker: every Check* on this database, then a fix of orphan class fields
+    static void Fixer(MDBApplication app)
     {
         Sql(app, "insert into \"$$ListaCampi\" (NomeTabella, NomeCampo) values ('tabella_sparita', 'x')");
         Sql(app, "insert into \"$$T_Controls5\" (ID) values (null); insert into \"$$S_ControlSecurity5\" values (1, 1, 1), (99, 1, 0)");   // group 99 does not exist
