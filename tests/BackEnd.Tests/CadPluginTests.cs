@@ -50,7 +50,7 @@ namespace BackEnd.Tests
             ((Button)dlg.Controls[button]).PerformClick();
         };
 
-        // Job 32: a tab made from TOPak's toolbar (2 rows at most), saved, read back, then removed; ARCPak has no file
+        // A tab made from TOPak's toolbar (2 rows at most), saved, read back, then removed; ARCPak has no file
         [Fact]
         public void RuntimeRibbon_CreatesAndRemovesTab()
         {
@@ -68,7 +68,7 @@ namespace BackEnd.Tests
             Assert.Empty(root.RibbonPanelSources);
         }
 
-        // Job 33: Initialize, then CPAK_LandXML stops at the licence refusal (the dialog never opens)
+        // Initialize, then CPAK_LandXML stops at the licence refusal (the dialog never opens)
         [Fact]
         public void ACStart_LandXML_IsRefused()
         {
@@ -88,7 +88,7 @@ namespace BackEnd.Tests
             finally { Environment.SetEnvironmentVariable("LICENSECHECKER_URL", old); }
         }
 
-        // Job 34: HW, then CPAK_LandXML shows the province and codes files found on the support path
+        // HW, then CPAK_LandXML shows the province and codes files found on the support path
         [Fact]
         public void ZWStart_LandXML_ShowsSupportFiles()
         {

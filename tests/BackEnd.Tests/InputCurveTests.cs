@@ -44,7 +44,7 @@ namespace BackEnd.Tests
             return shown;
         }
 
-        // Job 35: edit a point in the grid and the chart follows; highlight by chart click and by row-header
+        // Edit a point in the grid and the chart follows; highlight by chart click and by row-header
         // double-click; OK is refused until the required highlights are there; position and size are remembered
         [Fact]
         public void EditHighlightClose_RemembersBounds()

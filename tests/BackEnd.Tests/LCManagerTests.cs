@@ -43,7 +43,7 @@ namespace BackEnd.Tests
             return shown;
         }
 
-        // Jobs 1 and 2: the window shows the model read from the registry, sets a new one, refuses the same one again
+        // The window shows the model read from the registry, sets a new one, refuses the same one again
         [Fact]
         public void Window_ShowsAndSetsLicenceModel()
         {
@@ -63,7 +63,7 @@ namespace BackEnd.Tests
             }
         }
 
-        // Job 3: enterprise setup (/r) in a program folder holding the packages; Esempi.zip's entry leaves its folder
+        // Enterprise setup (/r) in a program folder holding the packages; Esempi.zip's entry leaves its folder
         [Fact]
         public void EnterpriseSetup_UnpacksPackagesWritesIniAndLog()
         {

@@ -10,7 +10,7 @@ namespace BackEnd.Tests
 {
     public class LicenseCheckerTests
     {
-        // Job 4: JSON request, deserialized answer; a non-200 answer throws
+        // JSON request, deserialized answer; a non-200 answer throws
         [Fact]
         public void RestClient_PostsJson_AndThrowsOnError()
         {
@@ -44,7 +44,7 @@ namespace BackEnd.Tests
             finally { listener.Close(); }
         }
 
-        // Job 5: the licence client against the refusing stand-in
+        // The licence client against the refusing stand-in
         [Fact]
         public void LicenseClient_IsRefused()
         {

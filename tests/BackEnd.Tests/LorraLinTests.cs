@@ -96,7 +96,7 @@ namespace BackEnd.Tests
             Assert.Equal(0, m_Com.InsertFeature("AR", "A3", new object[,] { { "K", "A3" }, { "G", "POLYGON ((0 0, 1 0, 1 1, 0 1, 0 0))" } }));
             Assert.Equal(1d, m_Com.GetArea("AR", "A3"));
             Assert.Equal(5d, m_Com.GetLength("LN", "LN"));
-            // layer state calls find their map layer (issue 14): name, selectable, visibility, saved state
+            // layer state calls find their map layer: name, selectable, visibility, saved state
             var pt = m_Com.GetLayerFromLabel("M", "L_PT");
             var mapLayers = FDO_Com.FDO_Com.MapService.GetMaps().GetItem("M").GetLayers();
             Assert.Equal(2, m_Com.GetLayerVisible(pt));

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    // Jobs 27-31: 010 MelviNix with 009 ConsoleApp and 014 MelviNix.Test, on a SQLite file with a table and one stored report
+    // 010 MelviNix with 009 ConsoleApp and 014 MelviNix.Test, on a SQLite file with a table and one stored report
     public class MelviNixTests : IDisposable
     {
         private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "melvinix_" + Guid.NewGuid().ToString("N"));
@@ -87,7 +87,7 @@ namespace BackEnd.Tests
             Assembly.Load(assembly).GetType(type).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
 
         [Fact]
-        public void Job27_ConsoleApp_runs_a_stored_report_and_writes_the_exports()
+        public void ConsoleApp_runs_a_stored_report_and_writes_the_exports()
         {
             string stem = Path.Combine(m_Dir, "out");
             string printed = Capture(() => RunMain("ConsoleApp", "MelviNixConsole.VS110.Program", (object)new[] { m_ReportId.ToString(), m_Conn, stem, "csv", "pdf" }));
@@ -99,7 +99,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job28_Launcher_ends_at_the_refused_licence_login()
+        public void Launcher_ends_at_the_refused_licence_login()
         {
             string prefix = "http://127.0.0.1:8793/LicenseChecker/";
             string old = Environment.GetEnvironmentVariable("LICENSECHECKER_URL");
@@ -126,7 +126,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job29_ManageReports_lists_the_reports_and_previews_one()
+        public void ManageReports_lists_the_reports_and_previews_one()
         {
             // classes on persone (3 columns) and uffici, joined by two links; a report on a SQL query
             using (var app = new MDBApplication(m_Conn))
@@ -196,7 +196,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job30_History_runs_and_restores_a_version_and_exports_the_change_log()
+        public void History_runs_and_restores_a_version_and_exports_the_change_log()
         {
             using (var app = new MDBApplication(m_Conn))
             {
@@ -265,7 +265,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job31_Api_runs_a_report_and_exports_it_to_every_format()
+        public void Api_runs_a_report_and_exports_it_to_every_format()
         {
             var rm = new MDBReportManagement { Language = "I", ConnectionString = m_Conn };
             rm.CreateReport(new GetReportApiModel { ReportId = m_ReportId });

@@ -13,7 +13,7 @@ namespace BackEnd.Tests
     {
         static string Temp(string ext) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
 
-        // Job 6: create an .xlsx, write string/int/double cells, read them back, insert images (a JPEG without density at 96 dpi)
+        // Create an .xlsx, write string/int/double cells, read them back, insert images (a JPEG without density at 96 dpi)
         [Fact]
         public void XlsManager_WritesReadsCellsAndImage()
         {
@@ -51,7 +51,7 @@ namespace BackEnd.Tests
             return null;
         }
 
-        // Job 7: offline XSD validation and localized messages from a .msg file
+        // Offline XSD validation and localized messages from a .msg file
         [Fact]
         public void XmlManager_Validates_And_XmlLocalizer_ReadsMessages()
         {
@@ -75,7 +75,7 @@ namespace BackEnd.Tests
             Assert.Equal("Message(9) not found !", loc.GetMsg(9));
         }
 
-        // Job 8: registry get/set and admin check; COM registration is Windows-only and reports why it fails
+        // Registry get/set and admin check; COM registration is Windows-only and reports why it fails
         [Fact]
         public void RegManager_And_COMRegister()
         {

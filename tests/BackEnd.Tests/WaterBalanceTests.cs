@@ -6,7 +6,7 @@ namespace BackEnd.Tests
 {
     public class WaterBalanceTests
     {
-        // Job 36: the configuration dialog reads its configurations from SQL Server first; with none answering
+        // The configuration dialog reads its configurations from SQL Server first; with none answering
         // on this machine the start stops with the connection failure
         [Fact]
         public void Start_StopsWithConnectionFailure_WhenNoServerAnswers()

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    // Set-up shared by the 008 TelneVia tests (TelneViaJobsTests, TelneViaDataJobsTests, TelneViaDocsJobsTests)
+    // Set-up shared by the 008 TelneVia tests (TelneViaCoreTests, TelneViaDataTests, TelneViaDocsTests)
     static class TelneViaDb
     {
         // 008_TelneViaNET/sql/TelneVia.sqlite.sql of the checkout this file was built from
@@ -43,14 +43,14 @@ namespace BackEnd.Tests
             + "insert or ignore into \"$$S_ColumnSecurity\" select 1, ID, 1, 1 from \"$$S_Columns\"";
     }
 
-    // Jobs 9-13 of 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
-    public class TelneViaJobsTests
+    // 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
+    public class TelneViaCoreTests
     {
         static MDBApplication NewDb() => TelneViaDb.CreateWithAdministrator(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
 
         static string[] Col(MDBApplication app, string sql) => app.DbProvider.GetData<string>(sql).ToArray();
 
-        // Job 11: table from an entity and from columns, view, column; class "clienti" imported from XML
+        // Table from an entity and from columns, view, column; class "clienti" imported from XML
         static MDBClass MakeClass(MDBApplication app)
         {
             MDB_DBClassUtils.CreateTable(app, typeof(EVTAFEN_S_LDAP_Hosts), false);
@@ -79,7 +79,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job9_EntityRecords_SaveLoadDelete_WithHistory()
+        public void EntityRecords_SaveLoadDelete_WithHistory()
         {
             using (var app = NewDb())
             {
@@ -101,7 +101,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job11_Schema_TablesViewColumn_AndClassImport()
+        public void Schema_TablesViewColumn_AndClassImport()
         {
             using (var app = NewDb())
             {
@@ -125,7 +125,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job10_ClassRows_FillFilterUpdateDelete_LookupAndLink()
+        public void ClassRows_FillFilterUpdateDelete_LookupAndLink()
         {
             using (var app = NewDb())
             {
@@ -162,7 +162,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job12_Config_MergesSources_AndFallsBackToCachedLcConfig()
+        public void Config_MergesSources_AndFallsBackToCachedLcConfig()
         {
             using (new RefusingLicenseServer("http://127.0.0.1:8771/LC/"))
             using (var app = NewDb())
@@ -184,7 +184,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job13_Logon_LockOut_PasswordRules_Permissions_ApiPaths()
+        public void Logon_LockOut_PasswordRules_Permissions_ApiPaths()
         {
             using (var app = NewDb())
             {

@@ -18,15 +18,15 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    // Jobs 14-19 of 008 TelneVia (trigger rules, e-mail, export, import, copy/sync) on SQLite, e-mail to an SMTP sink on 127.0.0.1
-    public class TelneViaDataJobsTests : IDisposable
+    // 008 TelneVia (trigger rules, e-mail, export, import, copy/sync) on SQLite, e-mail to an SMTP sink on 127.0.0.1
+    public class TelneViaDataTests : IDisposable
     {
         readonly string m_Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tvdata-" + Guid.NewGuid().ToString("N"))).FullName;
         readonly TcpListener m_Smtp = new TcpListener(IPAddress.Loopback, 0);
         readonly List<string> m_Mails = new List<string>();
         int Port => ((IPEndPoint)m_Smtp.LocalEndpoint).Port;
 
-        public TelneViaDataJobsTests()
+        public TelneViaDataTests()
         {
             m_Smtp.Start();
             new Thread(Serve) { IsBackground = true }.Start();
@@ -93,7 +93,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job14_TriggerRules_OnNewModifiedDeletedRecordAndUserEvent_SendLoggedMail()
+        public void TriggerRules_OnNewModifiedDeletedRecordAndUserEvent_SendLoggedMail()
         {
             using (var app = NewDb())
             {
@@ -128,7 +128,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job15_ExpiryRuleAndDigest_StopsAtSqlServerProcedure_AutomaticMailRules()
+        public void ExpiryRuleAndDigest_StopsAtSqlServerProcedure_AutomaticMailRules()
         {
             using (var app = NewDb())
             {
@@ -154,7 +154,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job16_Send_LogsEveryMail_ResendsFailedOnes_Templates()
+        public void Send_LogsEveryMail_ResendsFailedOnes_Templates()
         {
             using (var app = NewDb())
             {
@@ -186,7 +186,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job17_ExportQueryAndClass_ToCsvXlsxOdsChunksShpKmlGeojson()
+        public void ExportQueryAndClass_ToCsvXlsxOdsChunksShpKmlGeojson()
         {
             using (var app = NewDb())
             {
@@ -227,7 +227,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job18_CsvImport_AppendNewKeysAndErrors_ScannedDocuments()
+        public void CsvImport_AppendNewKeysAndErrors_ScannedDocuments()
         {
             using (var app = NewDb())
             {
@@ -272,7 +272,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job19_MigrateTableInChunks_DbSyncTransactionCommitsOrRollsBack()
+        public void MigrateTableInChunks_DbSyncTransactionCommitsOrRollsBack()
         {
             using (var app = NewDb())
             using (var dest = new MDBApplication("Data Source=" + Path.Combine(m_Dir, "copy.db")))

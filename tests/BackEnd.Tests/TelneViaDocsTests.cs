@@ -15,13 +15,13 @@ using Xunit;
 
 namespace BackEnd.Tests
 {
-    // Jobs 20-26 of 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
-    public class TelneViaDocsJobsTests : IDisposable
+    // 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
+    public class TelneViaDocsTests : IDisposable
     {
         readonly string m_Dir = Path.Combine(Path.GetTempPath(), "tvdocs-" + Guid.NewGuid().ToString("N"));
         readonly MDBApplication m_App;
 
-        public TelneViaDocsJobsTests()
+        public TelneViaDocsTests()
         {
             Directory.CreateDirectory(m_Dir);
             m_App = TelneViaDb.CreateWithAdministrator(Path.Combine(m_Dir, "t.db"));
@@ -48,7 +48,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job20_document_is_stored_under_its_alias_listed_copied_thumbnailed_and_deleted()
+        public void Document_is_stored_under_its_alias_listed_copied_thumbnailed_and_deleted()
         {
             Sql("insert into \"$$DOCCAT_DOCUMENT_ALIASES\" (NAME, PATH, TYPE) values ('DEFAULT', '" + m_Dir + "', 'MDBW')");
             Assert.Equal(1, MDBDocumentType.CreateType(m_App, "immagine", "png").ID);
@@ -73,7 +73,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job21_note_on_a_class_record_is_inserted_updated_deleted_with_history_and_reminder()
+        public void Note_on_a_class_record_is_inserted_updated_deleted_with_history_and_reminder()
         {
             Clienti();
             new MDBNoteType(m_App) { NomeTabella = "clienti", Descrizione = "Telefonata" }.SaveToDb();
@@ -97,7 +97,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job22_legends_appointments_opening_hours_and_settings()
+        public void Legends_appointments_opening_hours_and_settings()
         {
             MDBClass cls = Clienti();
             Sql("insert into \"$$SCHED_LEGENDS\" (CLASSCODE, USERID, TYPE, NOMECAMPO, VALORECAMPO, BGCOLOR) values ('AN001', 0, 1, 'nome', 'Rossi Srl', '#0F0'), ('AN001', 1, 1, 'nome', 'Rossi Srl', '#F00')");
@@ -124,7 +124,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job23_menu_options_class_layout_and_alarms_are_stored()
+        public void Menu_options_class_layout_and_alarms_are_stored()
         {
             Clienti();
             Sql("insert into menu (id, id_application, section, text, id_parent, user_authorization, position) values (1, " + (int)m_App.Application + ", 'main', 'Tutti', 0, '*', 1), "
@@ -172,7 +172,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job24_fixer_finds_and_mends_orphan_fields_control_rights_and_system_tables()
+        public void Fixer_finds_and_mends_orphan_fields_control_rights_and_system_tables()
         {
             Sql("insert into \"$$ListaCampi\" (NomeTabella, NomeCampo) values ('sparita', 'x')");
             var fixer = new MDBFixer(m_App);
@@ -204,7 +204,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job25_token_is_signed_with_the_pem_key_and_files_go_over_sftp()
+        public void Token_is_signed_with_the_pem_key_and_files_go_over_sftp()
         {
             var gen = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
             gen.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 2048));
@@ -242,7 +242,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Job26_licence_server_lookups_find_customer_product_licence_release_and_module()
+        public void Licence_server_lookups_find_customer_product_licence_release_and_module()
         {
             Sql("insert into LC_Customer (Username, Password) values ('u', 'p'); insert into LC_Product (ProductName, Version, ProductVersionType) values ('TOPak', '2023', 1), ('LX', null, 2);"
                 + "insert into LC_License (CustomerID, ProductID, LicenseTypeID) values (1, 1, 1), (1, 2, 1); insert into LC_ReleaseTypes (Description) values ('s');"
