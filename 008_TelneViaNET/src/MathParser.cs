@@ -29,7 +29,7 @@ namespace TelneVia
                 if (t.Groups[1].Value == "-") {
                     if (i == 0) {
                         s = "(" + s;
-                        t = toks[++i];
+                        t = toks[i = OperandEnd(toks, i + 1)];
                         s = s.Insert(t.Index + adj + (t.Length + 1), ")");
                         adj += 2;
                     }
@@ -39,7 +39,7 @@ namespace TelneVia
                             t = toks[i];
                             s = s.Insert(t.Index + adj, "(");
                             adj += 1;
-                            t = toks[++i];
+                            t = toks[i = OperandEnd(toks, i + 1)];
                             s = s.Insert(t.Index + adj + t.Length, ")");
                             adj += 1;
                         }
@@ -48,6 +48,19 @@ namespace TelneVia
             }
             _tokens = Regex.Matches(s, pattern, RegexOptions.Compiled).Cast<Match>().GetEnumerator();
             Next();
+        }
+
+        // index of the last token of the operand starting at i: a number, a name with its argument list, or a (...) group
+        private static int OperandEnd(MatchCollection toks, int i) {
+            if (char.IsLetter(toks[i].Groups[1].Value[0]) && i + 1 < toks.Count && toks[i + 1].Groups[1].Value == "(")
+                i++;
+            for (int depth = 0; i < toks.Count; i++) {
+                string v = toks[i].Groups[1].Value;
+                if (v == "(") depth++;
+                else if (v == ")") depth--;
+                if (depth == 0) return i;
+            }
+            return toks.Count - 1;
         }
         
         bool _valid = true;

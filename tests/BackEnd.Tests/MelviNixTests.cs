@@ -204,6 +204,7 @@ namespace BackEnd.Tests
                 report.Update(true, "prima versione");
                 report.Name = "Persone rinominato";
                 report.Update(false, null);
+                app.DbProvider.ExecuteCommand("update \"$$Reports_Storico\" set Filter = 'eta > 0'");   // the version had a filter
 
                 var loc = new Localizer(new ResourceManager("MelviNix.L10n.msg", typeof(Report).Assembly));
                 var utils = new Utils(new LicenseCheckerCommon.Common());
@@ -242,6 +243,7 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { "UPDATE", "UPDATE", "RESTORE" }, rows.Rows.Cast<DataRow>().Select(r => r[1].ToString()));
                 Assert.Equal("prima del ripristino", rows.Rows[1][2]);
                 Assert.Equal("Persone", rows.Rows[0][0]);
+                Assert.Equal("eta > 0", app.DbProvider.ExecuteScalar("select Filter from \"$$Reports\" where ID = " + m_ReportId));   // restored with the version
 
                 // change log of a report on a view
                 app.DbProvider.ExecuteCommand("create view v_adulti as select id, nome from persone where eta >= 18");
@@ -269,6 +271,7 @@ namespace BackEnd.Tests
         {
             var rm = new MDBReportManagement { Language = "I", ConnectionString = m_Conn };
             rm.CreateReport(new GetReportApiModel { ReportId = m_ReportId });
+            Assert.Equal("P01", new ReportExportApiModel { ReportId = m_ReportId, Codice = "P01" }.GetReportModel().Codice);
             foreach (string ext in new[] { "csv", "docx", "rtf", "xlsx", "pdf" })
             {
                 string file = Path.Combine(m_Dir, "persone." + ext);

@@ -70,7 +70,10 @@ namespace BackEnd.Tests
             loc.LanguageId = "E";
             loc.LanguageId = "I";
             Assert.Equal("Ciao\nmondo", loc.GetMsg(3));
+            string heard = null;
+            loc.ActiveChanged += (s, e) => heard = loc.GetMsg(3);
             loc.LanguageId = "E";
+            Assert.Equal("Hello", heard);   // a listener re-reads its texts in the new language
             Assert.Equal("Hello", loc.GetMsg(3));
             Assert.Equal("Message(9) not found !", loc.GetMsg(9));
         }

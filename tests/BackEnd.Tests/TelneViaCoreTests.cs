@@ -43,6 +43,16 @@ namespace BackEnd.Tests
             + "insert or ignore into \"$$S_ColumnSecurity\" select 1, ID, 1, 1 from \"$$S_Columns\"";
     }
 
+    // an entity of a table in the schema "arch"
+    [MDB_DBClass_Def(TableName = "voci", Schema = "arch")]
+    public class ArchVoce : MDB_DBClass
+    {
+        [MDB_DBColumn()] public int id { get; set; }
+        [MDB_DBColumn(Size = 50)] public string nome { get; set; }
+        public ArchVoce() { }
+        public ArchVoce(MDBApplication a_App) : base(a_App) { Initialize(this); }
+    }
+
     // 008 TelneVia on a SQLite file made from 008_TelneViaNET/sql/TelneVia.sqlite.sql
     public class TelneViaCoreTests
     {
@@ -95,6 +105,9 @@ namespace BackEnd.Tests
                 list.Load_FromDB(app.Vn("Name") + " <> 'administrator'");
                 Assert.Equal("mario Bianchi", string.Join(";", list.Select(u => u.Name + " " + u.LastName)));
                 Assert.Throws<MDBEndUserException>(() => new EVTAFEN_User(app) { Name = new string('x', 51) }.Save_ToDB());
+                app.DbProvider.ExecuteCommand("create table voci (id integer primary key, nome varchar(50)); attach database '" + Path.GetTempFileName() + "' as arch; create table arch.voci (id integer primary key, nome varchar(50))");
+                new ArchVoce(app) { nome = "carta" }.Save_ToDB(7);   // saved with its own ID, in its schema
+                Assert.Equal("7 carta", Col(app, "select id || ' ' || nome from arch.voci").Single());
                 Assert.Equal(new[] { "CREATED", "CREATED", "MODIFIED", "DELETED" }, Col(app, "select Action from \"$$HistoryOfValues\" order by ID"));
                 Assert.Equal("Bianchi", Col(app, "select newvalue from \"$$HistoryOfValuesDetail\" where fieldname = 'LastName'").Single());
             }
@@ -110,6 +123,7 @@ namespace BackEnd.Tests
                 Assert.True(app.DbProvider.CheckIfObjectIsView("v_clienti", null));
                 Assert.Equal("clienti", cls.TableName);
                 Assert.Equal(5, cls.GetColumns().Count);
+                Assert.Equal("", string.Join(",", cls.WildcharLayerNames));   // a class without layers
                 var cols = new EVTAFENColumns(app);
                 cols.Add(new MDBColumn("id", EColumnDataType.Int, 0, true, true, false, false));
                 EVTAFENTable.CreateTable(app, "fornitori", cols, true);   // a class table: its rights are written
@@ -149,13 +163,19 @@ namespace BackEnd.Tests
                 MDBDataRow verdi = dp.Rows[0];
                 verdi["email"] = "v@example.org";
                 Assert.True(verdi.Update());
+                EVTAFENTable t = app.GetTable("clienti");
+                t.Fill();
+                var rossi = new MDBDataRow(app, cls, t.DataSource.Rows[0]);   // a row built by the caller from a table row
+                rossi["email"] = "r@example.org";
+                Assert.True(rossi.Update());
+                Assert.Equal("r@example.org", app.DbProvider.ExecuteScalar("select email from clienti where nome = 'Rossi'"));
+                Assert.Equal(-10.0, MathParser.Evaluate("-(2+3)*2"));   // calculated default values: a minus before a bracket group
                 Assert.Equal("Trento", app.DbProvider.GetTableData(new MDBClassDataProvider(app, cls).GetLookupDecodedQuery("nome,id_comune")).Rows[1]["id_comune_LOOKUP"]);
                 var from = new EVTAFENColumns(); from.Add(cls.GetColumns()["id_comune"]);
                 var to = new EVTAFENColumns(); to.Add(app.GetClass("AN002").GetColumns()["id"]);
                 MDBLink link = MDBLink.CreateLink("cl_co", cls.Table, from, app.GetTable("comuni"), to, app);
                 Assert.Equal(1, verdi.GetLinkedRecordsDataTable(link).Rows.Count);
                 verdi.Delete();
-                EVTAFENTable t = app.GetTable("clienti");
                 t.Fill();
                 Assert.Equal("Rossi,Bianchi", string.Join(",", t.DataSource.Rows.Cast<System.Data.DataRow>().Select(r => r["nome"])));
             }
@@ -218,6 +238,8 @@ namespace BackEnd.Tests
 
                 // a task of the section "security": created, granted to Administrators, listed, checked, deleted
                 app.DbProvider.ExecuteCommand("insert into \"$$s_tasktype\" (name, description) values ('azione', 'Azione')");
+                new MDBTaskSection(app);
+                Assert.False(app.DbProvider.SkipSecurity);   // a task section leaves the permission filters on
                 int task = MDBTaskSecurityUtils.Create(app, new TelneVia.DbProviderModels.EVTAFENTaskModel { id_application_section = 1, name = "Esporta", tasktypeid = 1, gestione_auth = true });
                 Assert.False(MDBTaskSecurityUtils.Check_TaskAuthorization(app, "security", "Esporta"));
                 MDBTaskSecurityUtils.UpdateSecurity(app, new TelneVia.DbProviderModels.EVTAFENTaskModel { id = task, id_gruppi = new System.Collections.Generic.List<int> { 1 } });

@@ -190,7 +190,11 @@ namespace BackEnd.Tests
         {
             using (var app = NewDb())
             {
-                Sql(app, "insert into clienti (nome, email, geom) values ('Rossi', 'r@example.org', 'POINT(11.1 46.1)'), ('Verdi', null, 'POINT(11.3 46.5)'), ('Bianchi', 'b@x.org', 'POINT(10.9 45.9)')");
+                Sql(app, "insert into clienti (nome, email, geom) values ('Rossi', 'r@example.org', 'POINT(11.1 46.1)'), ('Verdi', null, null), ('Bianchi', 'b@x.org', 'POINT(10.9 45.9)')");
+                var verdi = new MDBClassDataProvider(app, app.GetClass("CL001"), "nome = 'Verdi'", null);
+                verdi.Load();
+                verdi.Rows[0]["geom"] = "POINT(11.3 46.5)";   // a geometry written by a row update
+                verdi.Rows[0].Update();
                 foreach (string fmt in new[] { "csv", "xlsx", "ods" })
                     Assert.Equal(3, MDBExportUtils.QueryToFile(new QueryToFile_Par { mdbApplication = app, query = "select id, nome from clienti order by nome", filePath = Path.Combine(m_Dir, "q." + fmt), format = fmt }));
                 Assert.Equal("id;nome|3;Bianchi|1;Rossi|2;Verdi", string.Join("|", File.ReadAllLines(Path.Combine(m_Dir, "q.csv"))));

@@ -153,6 +153,8 @@ namespace BackEnd.Tests
             Assert.Equal("[nome] = 'Rossi Srl'", gridLayout.Filter);   // read back on the same object
             new MDBGroupLayout("AN001", "Dati", 1, 1, "<div/>", 1, m_App).UpdateLayout("<b/>");
             Assert.Equal("<b/>", m_App.DbProvider.ExecuteScalar("select Layout from \"$$GroupLayouts\""));
+            new MDBGroupLayout("AN002", "Dati", 1, 1, "<i/>", 1, m_App);   // another class's layout is not the group's
+            Assert.Equal("<b/>", cls.ColumnGroups.Cast<EVTAFENColumnGroup>().First(g => g.Name == "Dati").GroupLayouts.GetPreferedLayout().Layout);
             new MDBCustom(m_App, "Mappa", "", "", 300, 400, CustomType.Class, new EVTAFENClasses { cls }).SaveNewCustom();
             Assert.Equal("Mappa", Assert.Single(new MDBCustoms(m_App, cls)).Name);
             MDBCustomProcedure.CreateProcedure("Stampa", "stampa", new System.Collections.ArrayList { "AN001" }, null, m_App);

@@ -48,10 +48,6 @@ namespace ObneRex
                 if (m_Language != value)
                 {
                     m_Language = value;
-                    if (m_Parser != null)
-                    {
-                        RaiseActiveChanged();
-                    }
                     switch (value)
                     {
                         case "I":
@@ -69,6 +65,10 @@ namespace ObneRex
                         case "S":
                             Thread.CurrentThread.CurrentUICulture = new CultureInfo("es");
                             break;
+                    }
+                    if (m_Parser != null)
+                    {
+                        RaiseActiveChanged();
                     }
                 }
             }

@@ -748,6 +748,17 @@ namespace TelneVia
             await ExecuteCommandAsync(InsertSql(null, p_TableName, p_Values));
         }
 
+        /// <summary>Inserisce un record nella tabella dello schema indicato</summary>
+        public void ExecuteInsert(ExecuteInsert_Par p_par)
+        {
+            ExecuteCommand(InsertSql(p_par.Schema, p_par.TableName, p_par.Values));
+        }
+
+        public async Task ExecuteInsertAsync(ExecuteInsert_Par p_par)
+        {
+            await ExecuteCommandAsync(InsertSql(p_par.Schema, p_par.TableName, p_par.Values));
+        }
+
         /// <summary>Inserisce un record (come riga di dati, es. storico note)</summary>
         public void InsertDataRow(string p_TableName, MDBMap p_Values)
         {

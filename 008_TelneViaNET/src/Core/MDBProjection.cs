@@ -93,6 +93,8 @@ namespace TelneVia
                 case "bessel": l_a = 6377397.155; l_invf = 299.1528128; break;
                 case "wgs84": l_a = 6378137; l_invf = 298.257223563; break;
                 default:
+                    if (l_ellps != null && !l_p.ContainsKey("a"))
+                        throw new MDBException("Ellipsoid '" + l_ellps + "' not supported.");
                     l_a = Get(l_p, "a", 6378137);
                     double l_b = Get(l_p, "b", l_a == 6378137 && !l_p.ContainsKey("b") ? 6356752.314245179 : l_a);
                     l_invf = l_b == l_a ? 0 : l_a / (l_a - l_b);

@@ -131,10 +131,10 @@ namespace TelneVia
 			using (var sftpClient = new SftpClient(p_url_ftp, SFTP_GetPort(p_port_ftp), p_login_ftp, p_pwd_ftp))
 			{
 				sftpClient.Connect();
-				IEnumerable<ISftpFile> files = sftpClient.ListDirectory(".");
+				IEnumerable<ISftpFile> files = sftpClient.ListDirectory(".").Where(file => file.IsDirectory && file.Name != "." && file.Name != "..");
 				foreach (var file in files)
 				{
-					letture.Add(file.FullName.Replace("/", ""));
+					letture.Add(file.Name);
 				}
 			}
 			return letture;

@@ -285,6 +285,12 @@ namespace TelneVia
 			Table = a_Version.Table;
 			m_sColumns = a_Version.ColumnsString;
 			m_Columns = null;
+			// link, colonne dei link e filtro della versione, non esposti da MDBReportVersion
+			MDB_ReportVersions l_Version = new MDB_ReportVersions(m_Application);
+			l_Version.Load_FromDB(a_Version.ID);
+			Link = string.IsNullOrEmpty(l_Version.LinkName) ? null : m_Application.Links[l_Version.LinkName];
+			m_sLinkColumns = l_Version.LinkColumns;
+			Filter = l_Version.Filter;
 			m_dcLink = null;
 			Layout = a_Version.Layout;
 			PrintOrientation = a_Version.PrintOrientation;

@@ -589,11 +589,12 @@ namespace TelneVia
                     //scrive l'id fornito come valore della primary key
                     m_Accessor[Instance, l_key.Name] = p_id;
                     Values.Add(l_key.Name, p_id);
+                    ExecuteInsert_Par l_insert = new ExecuteInsert_Par { TableName = m_TableName, LinkedServer = m_LinkedServer, Values = Values, Schema = ClassDef.Schema };
 
                     if (p_sync)
-                        m_mdbApplication.DbProvider.ExecuteInsert(m_TableName, Values);
+                        m_mdbApplication.DbProvider.ExecuteInsert(l_insert);
                     else
-                        await m_mdbApplication.DbProvider.ExecuteInsertAsync(m_TableName, Values);
+                        await m_mdbApplication.DbProvider.ExecuteInsertAsync(l_insert);
                 }
 
                 operation = "CREATED";

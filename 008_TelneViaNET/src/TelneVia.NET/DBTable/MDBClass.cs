@@ -33,8 +33,8 @@ namespace TelneVia
 		private string m_sDescriptionTemplate = null;
 		private string m_sTooltipFields = null;
 		private bool m_bVisibile;
-		private string m_sLayerNames = null;
-		private string m_sWildcharLayerNames = null;
+		private string m_sLayerNames = string.Empty;
+		private string m_sWildcharLayerNames = string.Empty;
 		private string m_sADE_ID_FieldNames = null;
 		private string m_sKeyFieldNames = null;
 		private string m_sBlockNames = null;

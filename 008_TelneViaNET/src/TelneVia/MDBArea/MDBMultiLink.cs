@@ -283,7 +283,7 @@ namespace TelneVia
 				fields.AppendFormat ("FromClassField{0},", i.ToString());
 				fieldsjoined.AppendFormat("{0} and ", c.Name);
 				
-				tcs.Add(c);
+				tcs.Add(new MDBColumn("FromClassField" + i.ToString(), c.DataType, null, c.Length, false));
 			}
 			
 			fields.Remove (fields.Length - 1, 1);
@@ -300,7 +300,7 @@ namespace TelneVia
 				fields2.AppendFormat ("ToClassField{0},", i.ToString());
 				fieldsjoined2.AppendFormat("{0} and ", c.Name);
 
-				tcs.Add(c);
+				tcs.Add(new MDBColumn("ToClassField" + i.ToString(), c.DataType, null, c.Length, false));
 			}
 		
 			fields2.Remove (fields2.Length - 1, 1);

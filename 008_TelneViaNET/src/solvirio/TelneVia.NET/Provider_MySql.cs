@@ -238,9 +238,11 @@ namespace TelneVia {
 					return "bigint";
 
 				case "System.Single":
+					return "float";
+
 				case "System.Decimal":
 				case "System.Double":
-					return "float";
+					return "double";
 
 				case "System.Boolean":
 					return "tinyint";

@@ -23,16 +23,16 @@ namespace TelneVia
         {
             id = -1;
             m_mdbApplication = p_Application;
-
-            m_mdbApplication.DbProvider.SkipSecurity = true;
         }
 
         public MDBTaskSection(MDBApplication p_Application, int p_id)
         {
             id = -1;
             m_mdbApplication = p_Application;
+            bool l_skipSec = m_mdbApplication.DbProvider.SkipSecurity;
             m_mdbApplication.DbProvider.SkipSecurity = true;
             Load_FromDB(p_id);
+            m_mdbApplication.DbProvider.SkipSecurity = l_skipSec;
         }
 
         public void Load_FromDB(int p_id)

@@ -116,10 +116,9 @@ namespace TelneVia
                 a_Application.DbProvider.BeginTransaction();
                 MDBMap map = new MDBMap();
                 map.Add("NAME", a_sName);
-                a_Application.DbProvider.ExecuteInsert("$$DOCCAT_DOCUMENT_CATEGORIES", map);
+                int l_newID = a_Application.DbProvider.ExecuteInsert_GetIdentity("$$DOCCAT_DOCUMENT_CATEGORIES", map);
                 MDBDocumentCategory newCategory = new MDBDocumentCategory(a_Application);
-                string s = String.Format("select max({0}) from {1}", a_Application.DbProvider.ValidateName("ID"), a_Application.DbProvider.ValidateName("$$DOCCAT_DOCUMENT_CATEGORIES"));
-                newCategory.m_nID = Convert.ToInt32(a_Application.DbProvider.ExecuteScalar(s));
+                newCategory.m_nID = l_newID;
                 newCategory.m_sName = a_sName;
                 a_Application.DocumentCatalog.Categories.Add(newCategory);
                 a_Application.DbProvider.CommitTransaction();

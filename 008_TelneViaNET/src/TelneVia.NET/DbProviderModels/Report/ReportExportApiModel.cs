@@ -16,6 +16,7 @@ namespace TelneVia.DbProviderModels.Report
             {
                 Id = this.Id,
                 ReportId = this.ReportId,
+                Codice = this.Codice,
                 ReportName = this.ReportName,
                 ReportDescription = this.ReportDescription,
                 DateRequest = this.DateRequest,

@@ -56,6 +56,7 @@ namespace TelneVia
 		{
 			m_Application = a_Application;
 			m_Class = a_Class;
+			m_Rows = new MDBDataRows(a_Application, a_Class);
 			m_Columns = a_Class.Table.GetColumns();
 			EnviromentData = new Dictionary<string, object>();
 
@@ -466,9 +467,9 @@ namespace TelneVia
 						return string.Format("{0}= ST_GeomFromText('{1}', find_srid('public', '{2}', '{3}')),", m_Application.DbProvider.ValidateName(p_col.Name), escapedValue, m_Class.Table.Name, p_col.Name);
 				default:
 					if (p_insert)
-						return string.Format("{0},", p_value);
+						return string.Format("{0},", m_Application.DbProvider.ValidateValue(p_value, p_col));
 					else
-						return string.Format("{0}= {1},", m_Application.DbProvider.ValidateName(p_col.Name), p_value);
+						return string.Format("{0}= {1},", m_Application.DbProvider.ValidateName(p_col.Name), m_Application.DbProvider.ValidateValue(p_value, p_col));
 			}
 		}
 

@@ -23,6 +23,7 @@ namespace TelneVia
             { LTUID = LTUID + gg.ID.ToString() + ","; }
             if (LTUID.Length > 0) LTUID = LTUID.Substring(0, LTUID.Length - 1);
             EVTAFENTableDataProvider TDP = m_Application.GetTable("$$GroupLayouts", false).DataProvider;
+            TDP.Filter = string.Format("ClassCode='{0}' AND GroupName='{1}' AND GroupID IN ({2})", m_Group.Class.Code.Replace("'", "''"), m_Group.Name.Replace("'", "''"), LTUID.Length > 0 ? LTUID : "NULL");
             TDP.Load();
             foreach (EVTAFENTableRow TR in TDP.Rows)
             {
